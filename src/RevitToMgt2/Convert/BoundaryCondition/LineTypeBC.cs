@@ -1,0 +1,14 @@
+using System;
+
+using Gen;
+using GenExpt;
+
+namespace DALVITIX.Convert.BoundaryCondition
+{
+    internal static class LineTypeBC
+    {
+        public static void Rvt2Gen()
+        {
+        }
+    }
+}

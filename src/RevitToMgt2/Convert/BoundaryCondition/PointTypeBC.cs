@@ -1,0 +1,16 @@
+using System;
+
+using Autodesk.Revit.DB.Structure;
+
+using Gen;
+using GenExpt;
+
+namespace DALVITIX.Convert.BoundaryCondition
+{
+    internal static class PointTypeBC
+    {
+        public static void Rvt2Gen()
+        {
+        }
+    }
+}

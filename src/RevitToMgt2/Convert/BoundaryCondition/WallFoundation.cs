@@ -1,0 +1,16 @@
+using System;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB;
+using Gen;
+using GenExpt;
+
+
+namespace DALVITIX.Convert.BoundaryCondition
+{
+    internal static class WallFoundation
+    {
+        public static void Rvt2Gen()
+        {
+        }
+    }
+}

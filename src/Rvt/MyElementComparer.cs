@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Rvt
+{
+  public class MyElementComparer : IEqualityComparer<Element>
+  {
+    public bool Equals(Element left, Element right)
+    {
+      return left.Id.Equals((object) right.Id);
+    }
+
+    public int GetHashCode(Element type)
+    {
+      int hCode = type.Id.GetHashCode();
+      type.GetHashCode();
+      type.Id.Value.GetHashCode();
+      return hCode;
+    }
+  }
+}
