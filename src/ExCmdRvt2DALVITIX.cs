@@ -18,12 +18,10 @@ namespace DALVITIX
 	using System.Windows;
 	using System.Windows.Forms;
 
-	using Rvt = DALVITIX.REX;
-	using Gen = DALVITIX.REX.GenStructure;
-	using GenExpt = DALVITIX.REX.GenExport;
 	using DALVITIX.R2G;
 
-	public class ExCmdRvt2DALVITIX
+	[Transaction(TransactionMode.Manual)]
+	public class ExCmdRvt2DALVITIX : IExternalCommand
 	{
 
 		//외부명령의 Execute( ) 메소드의 시작부 등 필요한 부분에서 초기화
@@ -142,7 +140,7 @@ namespace DALVITIX
 
 			RvtCmdContext = RvtExtCmdData;
 
-			JtHndle = new JtWindowHandle(Process.GetCurrentProcess().MainWindowHandle);
+			JtHndle = new JtWindowHandle(RvtExtCmdData.Application.MainWindowHandle);
 
 			LocalizationUtilities.setUICulturePerRegistrySetting();
 			LocalizationUtilities.initializeRevitString();

@@ -17,9 +17,6 @@ using REX.ContentGenerator.Geometry;
 using REX.ContentGenerator.Families;
 
 using DALVITIX.R2G;
-using Rvt = DALVITIX.GenUtility.Rvt;
-using Gen = DALVITIX.GenUtility.Gen;
-using ResourcesSection = DALVITIX.R2G.Properties.Resources;
 using RexFamText = REX.ContentGenerator.Families.Text;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Point = System.Drawing.Point;
@@ -151,7 +148,7 @@ namespace DALVITIX.R2G
             this.pictureBox1.Image = Gen.Section.Images[this.cbxShape.SelectedIndex];
 
             StringCollection strColSrc = new StringCollection();
-            DALVITIX.GenExpt.SectionUtil.Instance.GetCodeAll(strColSrc);
+            GenExpt.SectionUtil.Instance.GetCodeAll(strColSrc);
 
             this.cbxCode.Items.AddRange(strColSrc.Cast<string>().ToArray());
 
@@ -214,12 +211,12 @@ namespace DALVITIX.R2G
 
             if (IsNameMapping() && this.result != null)
 			{
-				DALVITIX.GenExpt.SectionUtil.Instance.DrawSection(hdc, owner);
+				GenExpt.SectionUtil.Instance.DrawSection(hdc, owner);
 			}
 			if (IsParametricMapping() && this.GenSizes != null)
 			{
-				DALVITIX.GenExpt.SectionUtil.Instance.SetSectionInfo(this.result.GenSection.shape, this.GenSizes);
-				DALVITIX.GenExpt.SectionUtil.Instance.DrawSection(hdc, owner);
+				GenExpt.SectionUtil.Instance.SetSectionInfo(this.result.GenSection.shape, this.GenSizes);
+				GenExpt.SectionUtil.Instance.DrawSection(hdc, owner);
 			}
 
 			g.ReleaseHdc(hdc);
@@ -620,7 +617,7 @@ namespace DALVITIX.R2G
 		private bool CheckGenSectionParams()
 		{
 			this.GetGenParamValues();
-			return DALVITIX.GenExpt.SectionUtil.Instance.CheckSectSize(this.result.GenSection.shape, this.GenSizes);
+			return GenExpt.SectionUtil.Instance.CheckSectSize(this.result.GenSection.shape, this.GenSizes);
 		}
 
 		private void buttonOK_Click(object sender, EventArgs e)
@@ -744,7 +741,7 @@ namespace DALVITIX.R2G
 
 			if (this.IsNameMapping())
 			{
-				DALVITIX.GenExpt.SectionUtil.Instance.SetSectionInfo(this.result.GenSection);
+				GenExpt.SectionUtil.Instance.SetSectionInfo(this.result.GenSection);
 			}
 			else
 			{
@@ -908,7 +905,7 @@ namespace DALVITIX.R2G
 			string code = this.cbxCode.SelectedItem.ToString();
 			string shape = Gen.Section.Shapes[this.cbxShape.SelectedIndex];
 			StringCollection strSrc = new StringCollection();
-			DALVITIX.GenExpt.SectionUtil.Instance.GetSectionAll(code, shape, strSrc);
+			GenExpt.SectionUtil.Instance.GetSectionAll(code, shape, strSrc);
 
 			this.cbxName.Items.AddRange(strSrc.Cast<string>().ToArray());
 

@@ -46,7 +46,7 @@ namespace DALVITIX
             RvtUIApp = revit.Application;
             RvtUIDoc = RvtUIApp.ActiveUIDocument;
             RvtDoc = RvtUIDoc.Document;
-            JtHndle = new JtWindowHandle(Process.GetCurrentProcess().MainWindowHandle);
+            JtHndle = new JtWindowHandle(RvtUIApp.MainWindowHandle);
 
             LocalizationUtilities.setUICulturePerRegistrySetting();
             LocalizationUtilities.initializeRevitString();

@@ -168,7 +168,7 @@ namespace DALVITIX
                 {
                     return false;
                 }
-                int regCultureId = Convert.ToInt32(key.GetValue("CultureId"));
+                int regCultureId = System.Convert.ToInt32(key.GetValue("CultureId"));
 
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(regCultureId);
 

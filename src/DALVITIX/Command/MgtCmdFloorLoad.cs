@@ -54,7 +54,15 @@ namespace Gen
         /// </summary>
         public override void Convert()
         {
-
+            FilteredElementCollector fec = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
+            foreach (Autodesk.Revit.DB.Element elem in fec.OfClass(typeof(AreaLoad)).ToElements())
+            {
+                AreaLoad al = elem as AreaLoad;
+                if (al != null)
+                {
+                    getAreaLoad(al);
+                }
+            }
         }
 
         /// <summary>

@@ -85,6 +85,20 @@ namespace Gen
 		public override void writeCmd(ref StringBuilder sb)
 		{
 			if(m_cmdData.Count == 0) return;
+			System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
+
+			sb.AppendFormat(culture, "*{0}  ; {1}\n", m_cmdName, m_cmdComment);
+			sb.Append(m_cmdDesc + "\n");
+
+			List<Story> stories = new List<Story>();
+			foreach (Story st in m_cmdData)
+				stories.Add(st);
+			stories.Sort((a, b) => a.level.CompareTo(b.level));
+
+			// NAME, LEVEL, bFLDIAP (read back by MgtCompareStory)
+			foreach (Story st in stories)
+				sb.AppendFormat(culture, " {0}, {1}, {2}\n", Utils.RemoveMgtReservedChars(st.sName), st.level * ExCmdRvt2DALVITIX.UnitFactor.LengthRatio, st.bFLDIAP ? "YES" : "NO");
+			sb.Append("\n");
 		}
 		private List<MGTNode> GetNodeList(Dictionary<double, List<MGTNode>> _allNodeDic, double level)
 		{

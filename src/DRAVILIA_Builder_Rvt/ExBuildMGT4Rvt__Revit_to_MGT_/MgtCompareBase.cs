@@ -4,7 +4,7 @@ using DALVITIX.G2R;
 
 namespace DALVITIX.G2R
 {
-	class MgtCompareBase
+	partial class MgtCompareBase
 	{
 		internal Hashtable Originals	= new Hashtable();
 		internal ArrayList Reviseds		= new ArrayList();

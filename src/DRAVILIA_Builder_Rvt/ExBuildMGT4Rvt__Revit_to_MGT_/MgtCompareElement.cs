@@ -159,8 +159,8 @@ namespace DALVITIX.G2R
 			}
 			ele.iMAT	= int.Parse(revArr[2].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			ele.iPRO	= int.Parse(revArr[3].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
-			ele.iN1		= int.Parse(revArr[5].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
-			ele.iN2		= int.Parse(revArr[4].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
+			ele.iN1		= int.Parse(revArr[4].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
+			ele.iN2		= int.Parse(revArr[5].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			if( (int)ele.type < 4 ) // have angle
 				ele.angle	= double.Parse(revArr[6].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 
@@ -194,8 +194,8 @@ namespace DALVITIX.G2R
 			}
 			ele.iMAT	= int.Parse(revArr[2].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			ele.iPRO	= int.Parse(revArr[3].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
-			ele.iN1		= int.Parse(revArr[5].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
-			ele.iN2		= int.Parse(revArr[4].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
+			ele.iN1		= int.Parse(revArr[4].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
+			ele.iN2		= int.Parse(revArr[5].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			if( (int)ele.type < 4 ) // have angle
 				ele.angle	= double.Parse(revArr[6].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			origiArraylist.Add( ele );

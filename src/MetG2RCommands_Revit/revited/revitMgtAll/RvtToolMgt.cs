@@ -9,12 +9,6 @@ using System.Drawing;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.REX.Framework;
-using Gen = NORBEVIAInterOpNet;
-using GenProject = NORBEVIAInterOpNet.Project;
-using GenBldg = NORBEVIAInterOpNet.Building;
-using GenNode = NORBEVIAInterOpNet.MGTNode;
-using GenExpt = NorbeviaGenTools;
-using CopyVectValue = MgenStructTools.CopyVectValue;
 using ChildCollection = System.Collections.Generic.IEnumerable<object>;
 using TypeDictionary = System.Collections.Generic.Dictionary<System.Type, object>;
 using IDictionaryEnumerator = System.Collections.IDictionaryEnumerator;
@@ -90,7 +84,7 @@ namespace DALVITIX.G2R
                 return false;
             }
 
-            ArrayList diffMem = ImptDatabase.Members.DiffMemberList;
+            Hashtable diffMem = ImptDatabase.Members.DiffMemberList;
 
             int total = DiffElems.Count + DiffNodes.Count;
             ExCmdDALVITIX2Rvt.ProgressForm.progressMaximum = total;
@@ -2824,7 +2818,7 @@ namespace DALVITIX.G2R
                 return null;
             }
             Gen.Section genSec = ImptDatabase.RevisedSections[iSec] as Gen.Section;
-            if (genSec.type != Gen.SectionType.Section_S || genSec.shape != "SB")
+            if (genSec.type != Gen.SectionType.DBUSER || genSec.shape != "SB")
             {
                 return null;
             }
@@ -2901,7 +2895,7 @@ namespace DALVITIX.G2R
                 return null;
             }
             Gen.Section genSec = ImptDatabase.RevisedSections[iSec] as Gen.Section;
-            if (genSec.type != Gen.SectionType.Section_S || genSec.shape != "SB")
+            if (genSec.type != Gen.SectionType.DBUSER || genSec.shape != "SB")
             {
                 return null;
             }

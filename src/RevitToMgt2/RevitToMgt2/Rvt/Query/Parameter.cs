@@ -38,5 +38,16 @@ namespace Rvt.Query
             }
             return null;
         }
+
+        // Get converted to T (enum or number); default(T) when the parameter is missing
+        internal static T Get<T>(Element e, BuiltInParameter btpEnum, ForgeTypeId parameterGroup)
+        {
+            object o = Get(e, btpEnum, parameterGroup);
+            if (o == null)
+                return default(T);
+            if (typeof(T).IsEnum)
+                return (T)Enum.ToObject(typeof(T), o);
+            return (T)System.Convert.ChangeType(o, typeof(T));
+        }
     }
 }
