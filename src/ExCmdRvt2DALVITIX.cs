@@ -1286,10 +1286,10 @@ namespace DALVITIX
 							if (iThik != -1) {
 								if (gen_thickness.type == Gen.ThicknessType.Slab) {
 
-									Utils.AddMappingRvtGen(mb.pe.Id, iThik, "s-thickness");
+									Utils.AddMappingRvtGen(mb.pe.GetTypeId(), iThik, "s-thickness");
 								}
 								if (gen_thickness.type == Gen.ThicknessType.Wall) {
-									Utils.AddMappingRvtGen(mb.pe.Id, iThik, "w-thickness");
+									Utils.AddMappingRvtGen(mb.pe.GetTypeId(), iThik, "w-thickness");
 								}
 							}
 							else {

@@ -139,8 +139,7 @@ namespace DALVITIX.R2G
             }
             else
             {
-                _fsList = FindFamilyTypes(BuiltInCategory.OST_StructConnectionProfiles);
-                _fsList = _fsList.Union(FindFamilyTypes(BuiltInCategory.OST_StructConnectionStiffeners)).ToDictionary(pair => pair.Key, pair => pair.Value);
+                _fsList = Rvt.Query.Family.GetAllFamilySymbols();
 
                 cbxFamily.Items.AddRange(_fsList.Keys.ToArray());
             }
@@ -504,8 +503,7 @@ namespace DALVITIX.R2G
 			ExCmdRvt2DALVITIX.myTransaction.RollBack();
 			Document FamDoc = ExCmdRvt2DALVITIX.RvtDoc.EditFamily(this.symbol.Family);
 
-            var dicAll = FindFamilyTypes(BuiltInCategory.OST_StructConnectionProfiles);
-            dicAll = dicAll.Union(FindFamilyTypes(BuiltInCategory.OST_StructConnectionStiffeners)).ToDictionary(pair => pair.Key, pair => pair.Value);
+            var dicAll = Rvt.Query.Family.GetAllFamilySymbols();
 
             this.loaded_fam_types = dicAll.First(kvp => kvp.Key == this.symbol.Family.Name).Value;
 

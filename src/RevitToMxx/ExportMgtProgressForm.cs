@@ -16,9 +16,9 @@ namespace DALVITIX
             progressLabel = new Label { Name = "progressLabel", Location = new Point(12, 12), Size = new Size(360, 18) };
             progressBar = new ProgressBar { Name = "progressBar", Location = new Point(12, 36), Size = new Size(360, 23), Minimum = 0 };
 
+            this.ClientSize = new Size(384, 72);
             this.Controls.Add(progressLabel);
             this.Controls.Add(progressBar);
-            this.ClientSize = new Size(384, 72);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.ControlBox = false;
             this.ShowInTaskbar = false;

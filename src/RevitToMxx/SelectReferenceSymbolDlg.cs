@@ -29,10 +29,10 @@ namespace DALVITIX
             symbolList.DoubleClick += new EventHandler(this.okBtn_Click);
             okBtn.Click += new EventHandler(this.okBtn_Click);
 
+            this.ClientSize = new Size(360, 297);
             this.Controls.AddRange(new Control[] { promptLabel, symbolList, okBtn, cancelBtn });
             this.AcceptButton = okBtn;
             this.CancelButton = cancelBtn;
-            this.ClientSize = new Size(360, 297);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

@@ -128,6 +128,7 @@ namespace DALVITIX
             okBtn.Click += new EventHandler(this.okBtn_Click);
             cancelBtn.Click += new EventHandler(this.cancelBtn_Click);
 
+            this.ClientSize = new Size(528, 159);
             this.Controls.AddRange(new Control[] {
                 new Label { Name = "revitModelLbl", Text = "Original model (*.rmg)", Location = new Point(12, 20), AutoSize = true, TabIndex = 0 },
                 revitModelText, revitModelBrowseBtn,
@@ -137,7 +138,6 @@ namespace DALVITIX
                 logFileText, logFileBrowseBtn, okBtn, cancelBtn });
             this.AcceptButton = okBtn;
             this.CancelButton = cancelBtn;
-            this.ClientSize = new Size(528, 159);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

@@ -149,7 +149,7 @@ namespace Autodesk.Revit.DB
 		internal double rotation;
 		internal ElementId hostId = ElementId.InvalidElementId;
 
-		public FamilySymbol Symbol { get => Document.GetElement(typeId) as FamilySymbol; set => typeId = value.Id; }
+		public FamilySymbol Symbol { get => Document.GetElement(typeId) as FamilySymbol; set => typeId = (value ?? throw new Exceptions.ArgumentNullException("Symbol")).Id; }
 		public StructuralType StructuralType => structuralType;
 		public Element Host => Document.GetElement(hostId);
 		public ElementId StructuralMaterialId { get => IdParam(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM); set => SetParam(BuiltInParameter.STRUCTURAL_MATERIAL_PARAM, value); }
@@ -279,8 +279,14 @@ namespace Autodesk.Revit.DB
 		public double Elevation { get; set; }
 		public double ProjectElevation => Elevation;
 
-		public static Level Create(Document document, double elevation) =>
-			document.Add(new Level { Elevation = elevation, Name = "Level " + (document.elements.Values.OfType<Level>().Count() + 1) });
+		// a new level named "Level n" with the first n not in use
+		public static Level Create(Document document, double elevation)
+		{
+			int n = 1;
+			while (document.elements.Values.OfType<Level>().Any(l => l.Name == "Level " + n))
+				n++;
+			return document.Add(new Level { Elevation = elevation, Name = "Level " + n });
+		}
 
 		internal override bool InView => true;
 	}
@@ -400,7 +406,7 @@ namespace Autodesk.Revit.DB
 	{
 		public Wall() { category = BuiltInCategory.OST_Walls; }
 
-		public WallType WallType { get => Document.GetElement(typeId) as WallType; set => typeId = value.Id; }
+		public WallType WallType { get => Document.GetElement(typeId) as WallType; set => typeId = (value ?? throw new Exceptions.ArgumentNullException("WallType")).Id; }
 		public double Width => WallType.Width;
 	}
 
@@ -408,7 +414,7 @@ namespace Autodesk.Revit.DB
 	{
 		public Floor() { category = BuiltInCategory.OST_Floors; }
 
-		public FloorType FloorType { get => Document.GetElement(typeId) as FloorType; set => typeId = value.Id; }
+		public FloorType FloorType { get => Document.GetElement(typeId) as FloorType; set => typeId = (value ?? throw new Exceptions.ArgumentNullException("FloorType")).Id; }
 	}
 
 	public class FamilyParameter

@@ -14,9 +14,7 @@ namespace Autodesk.Revit.DB
 		public XYZ() { }
 		public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
 
-		public static XYZ Zero => new XYZ();
 		public static XYZ BasisX => new XYZ(1, 0, 0);
-		public static XYZ BasisY => new XYZ(0, 1, 0);
 		public static XYZ BasisZ => new XYZ(0, 0, 1);
 
 		public double DistanceTo(XYZ p) => (this - p).GetLength();
@@ -58,14 +56,13 @@ namespace Autodesk.Revit.DB
 		public UV Min { get; set; }
 		public UV Max { get; set; }
 
-		public BoundingBoxUV() { }
 		public BoundingBoxUV(double minU, double minV, double maxU, double maxV) { Min = new UV(minU, minV); Max = new UV(maxU, maxV); }
 	}
 
 	public class Outline
 	{
-		public XYZ MinimumPoint { get; set; }
-		public XYZ MaximumPoint { get; set; }
+		public XYZ MinimumPoint { get; }
+		public XYZ MaximumPoint { get; }
 
 		public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
 	}
@@ -112,7 +109,7 @@ namespace Autodesk.Revit.DB
 		public Edge EdgeObject { get; internal set; }
 	}
 
-	public class IntersectionResultArray : IEnumerable
+	public class IntersectionResultArray
 	{
 		readonly List<IntersectionResult> items = new List<IntersectionResult>();
 
@@ -121,8 +118,6 @@ namespace Autodesk.Revit.DB
 		public IntersectionResult this[int index] => items[index];
 		public IntersectionResult get_Item(int index) => items[index];
 		public IntersectionResultArrayIterator ForwardIterator() => new IntersectionResultArrayIterator(items);
-		public IEnumerator GetEnumerator() => items.GetEnumerator();
-
 		internal void Append(IntersectionResult result) => items.Add(result);
 	}
 
@@ -134,7 +129,6 @@ namespace Autodesk.Revit.DB
 		internal IntersectionResultArrayIterator(List<IntersectionResult> items) { this.items = items; }
 
 		public bool MoveNext() => ++index < items.Count;
-		public void Reset() => index = -1;
 		public object Current => items[index];
 	}
 }

@@ -43,8 +43,6 @@ namespace Autodesk.Revit.DB
 
 		public static Line CreateBound(XYZ endpoint1, XYZ endpoint2) => new Line(endpoint1, endpoint2);
 
-		public XYZ Origin => p0;
-		public XYZ Direction => (p1 - p0) / length;
 		public override double Length => length;
 
 		public override XYZ GetEndPoint(int index) => index == 0 ? p0 : p1;
@@ -144,7 +142,6 @@ namespace Autodesk.Revit.DB
 		internal CurveLoopIterator(List<Curve> curves) { this.curves = curves; }
 
 		public bool MoveNext() => ++index < curves.Count;
-		public void Reset() => index = -1;
 		public Curve Current => curves[index];
 	}
 
@@ -152,8 +149,6 @@ namespace Autodesk.Revit.DB
 	{
 		readonly List<Curve> curves = new List<Curve>();
 
-		public int Size => curves.Count;
-		public Curve this[int index] => curves[index];
 		public void Append(Curve curve) => curves.Add(curve);
 		public IEnumerator GetEnumerator() => curves.GetEnumerator();
 	}
@@ -162,8 +157,6 @@ namespace Autodesk.Revit.DB
 	{
 		readonly List<CurveArray> arrays = new List<CurveArray>();
 
-		public int Size => arrays.Count;
-		public CurveArray this[int index] => arrays[index];
 		public void Append(CurveArray curveArray) => arrays.Add(curveArray);
 		public IEnumerator GetEnumerator() => arrays.GetEnumerator();
 	}

@@ -269,9 +269,7 @@ namespace Autodesk.Revit.DB
 	{
 		readonly List<Edge> edges = new List<Edge>();
 
-		public int Size => edges.Count;
-		public Edge this[int index] => edges[index];
-		public void Append(Edge edge) => edges.Add(edge);
+		internal void Append(Edge edge) => edges.Add(edge);
 		public IEnumerator GetEnumerator() => edges.GetEnumerator();
 	}
 
@@ -281,7 +279,7 @@ namespace Autodesk.Revit.DB
 
 		public int Size => arrays.Count;
 		public EdgeArray this[int index] => arrays[index];
-		public void Append(EdgeArray edgeArray) => arrays.Add(edgeArray);
+		internal void Append(EdgeArray edgeArray) => arrays.Add(edgeArray);
 		public IEnumerator GetEnumerator() => arrays.GetEnumerator();
 	}
 
@@ -289,9 +287,7 @@ namespace Autodesk.Revit.DB
 	{
 		readonly List<Face> faces = new List<Face>();
 
-		public int Size => faces.Count;
-		public Face this[int index] => faces[index];
-		public void Append(Face face) => faces.Add(face);
+		internal void Append(Face face) => faces.Add(face);
 		public IEnumerator GetEnumerator() => faces.GetEnumerator();
 	}
 

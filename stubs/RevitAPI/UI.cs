@@ -106,6 +106,11 @@ namespace Autodesk.Revit.Exceptions
 	{
 		public ArgumentOutOfRangeException(string message) : base(message) { }
 	}
+
+	public class ArgumentNullException : ArgumentException
+	{
+		public ArgumentNullException(string message) : base(message) { }
+	}
 }
 
 namespace Autodesk.Revit.DB.Analysis

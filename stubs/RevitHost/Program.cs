@@ -10,10 +10,10 @@ using Autodesk.Revit.UI;
 
 namespace RevitHost
 {
-	static class Program
+	public static class Program
 	{
 		[STAThread]
-		static int Main(string[] args)
+		public static int Main(string[] args)
 		{
 			if (args.Length != 2 && !(args.Length == 4 && args[2] == "--save")) {
 				Console.Error.WriteLine("usage: RevitHost <model.json> <command class> [--save <out.json>]");
