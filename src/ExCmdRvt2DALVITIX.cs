@@ -417,7 +417,7 @@ namespace DALVITIX
 											var curveArr = new CurveArray();
 											foreach (var curve in sortedCurveLoops.First()[i])
 											{
-												curveArr.Append(curve);
+												mb.amCurves.Add(curve);
 											}
 											curveArr1.Append(curveArr);
 										}
@@ -448,7 +448,7 @@ namespace DALVITIX
 											{
 												var edge = (Edge)obj;
 												var curve = edge.AsCurve();
-												curveArr.Append(curve);
+												mb.amCurves.Add(curve);
 											}
 
 											curveArr1.Append(curveArr);

@@ -252,7 +252,7 @@ namespace DALVITIX.R2G
 				case ESectionType.CircleSolid:
 				case ESectionType.EccentricCircle:
 				case ESectionType.IsoscelesTrapezoid:
-					this.result.GenSection.shape = "B";
+					this.result.GenSection.shape = "SB";
 					break;
 				case ESectionType.CircleHollow:
 					this.result.GenSection.shape = "SB";
@@ -751,6 +751,7 @@ namespace DALVITIX.R2G
 
 					foreach (System.Windows.Forms.DataGridViewRow row in dataGridView1.Rows)
 					{
+						if (row.Cells[1].Value == null) continue;
 						int idx1 = 0;
 						string param1 = row.Cells[0].Value.ToString().Trim();
 						for (int i = 0; i < values.Count; i++)

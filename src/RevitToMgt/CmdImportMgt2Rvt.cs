@@ -46,6 +46,7 @@ namespace DALVITIX
             RvtUIApp = revit.Application;
             RvtUIDoc = RvtUIApp.ActiveUIDocument;
             RvtDoc = RvtUIDoc.Document;
+            ExCmdRvt2DALVITIX.RvtDoc = null; // Rvt.Query.Family.GetCurDoc would take the document of an earlier export
             JtHndle = new JtWindowHandle(RvtUIApp.MainWindowHandle);
 
             LocalizationUtilities.setUICulturePerRegistrySetting();
@@ -75,14 +76,13 @@ namespace DALVITIX
 
             ImptDatabase.instance.Initialize();
 
-            ImptDatabase.instance.ReadMgtOriginal(originalMgtFilePath);
-            ImptDatabase.instance.ReadMgtRevised(revisedMgtFilePath);
-
             RvtUpdater revitUpdater = new RvtUpdater();
 
-            if (revitUpdater.Run() == false)
+            if (!ImptDatabase.instance.ReadMgtOriginal(originalMgtFilePath) || !ImptDatabase.instance.ReadMgtRevised(revisedMgtFilePath)
+                || revitUpdater.Run() == false)
             {
                 Trace.WriteLine(string.Format("{0:G} {1}\n", System.DateTime.Now.ToString(), RevitMgtText.FailUpdateRevit));
+                Trace.Close();
                 myTransaction.RollBack();
                 return Result.Failed;
             }

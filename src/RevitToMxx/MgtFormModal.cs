@@ -291,8 +291,8 @@ namespace DALVITIX{
         {
             // getting directory name
             String dir;
-            if (path != null && path.LastIndexOf('\\') != -1)
-                dir = path.Substring(0, path.LastIndexOf('\\') + 1);
+            if (path != null && path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) != -1)
+                dir = path.Substring(0, path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
             else
                 dir = path;
             // getting revit file name without extension

@@ -82,14 +82,6 @@ namespace DALVITIX
                 MessageBox.Show(this, RevitMgtText.EnterNecessaryFileName);
                 return;
             }
-            foreach (string file in new string[] { RevitModelFile, NorbeviaModelFile })
-            {
-                if (!File.Exists(file))
-                {
-                    MessageBox.Show(this, file, "File not found", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    return;
-                }
-            }
             if (File.Exists(LogFile)
                 && (MessageBox.Show(this, String.Format(RevitMgtText.OverWriteFile, LogFile),
                 RevitMgtText.ExistingFile, MessageBoxButtons.YesNo, MessageBoxIcon.Question,

@@ -111,6 +111,7 @@ namespace Rvt
               break;
             case SetComparisonResult.Subset:
             case SetComparisonResult.Superset:
+            case SetComparisonResult.Overlap:
               IntersectionResultArrayIterator resultIter = listResult.ForwardIterator();
               for (int k = 0; k < listResult.Size; k++)
               {
@@ -201,6 +202,7 @@ namespace Rvt
               break;
             case SetComparisonResult.Subset:
             case SetComparisonResult.Superset:
+            case SetComparisonResult.Overlap:
               IntersectionResultArrayIterator resultIter = listResult.ForwardIterator();
               for (int i = 0; i < listResult.Size; i++)
               {
@@ -270,7 +272,7 @@ namespace Rvt
 
         switch (res)
         {
-          case SetComparisonResult.Subset:
+          case SetComparisonResult.Overlap:
             IntersectionResultArrayIterator resultIter1 = listResult.ForwardIterator();
             for (int i = 0; i < listResult.Size; i++)
             {
@@ -281,7 +283,7 @@ namespace Rvt
             }
             break;
 
-          case SetComparisonResult.Superset:
+          case SetComparisonResult.Subset:
             #region
 
             string prt = String.Format("{0}; {1}", mbc.AMID.ToString(), mbs.AMID.ToString());

@@ -202,6 +202,7 @@ namespace Autodesk.Revit.DB
 					break;
 				case LoadCombination cb:
 					X("state", () => cb.State, v => cb.State = v);
+					X("type", () => cb.Type, v => cb.Type = v);
 					X("usages", () => cb.usages, v => cb.usages = v);
 					X("components", () => cb.components, v => cb.components = v);
 					break;

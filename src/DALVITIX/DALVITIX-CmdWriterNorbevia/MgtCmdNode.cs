@@ -142,7 +142,7 @@ namespace Gen
                 }
                 catch (System.Exception)
                 {
-
+                    return (int)m_cmdData[nd];
                 }
 
                 m_KdTree.insert(posdata, nd);

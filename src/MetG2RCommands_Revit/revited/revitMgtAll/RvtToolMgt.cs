@@ -26,6 +26,7 @@ namespace DALVITIX.G2R
         private Hashtable RvtBeamSections = new Hashtable();
         private Hashtable RvtColumnSections = new Hashtable();
         private Hashtable RvtDiffFamilySections = new Hashtable();
+        private Hashtable RvtRevisedMaterials = new Hashtable();
         private ArrayList DiffNodes, DiffElems;
         private const double PRECISION = 0.1;
         private FamilySymbol DefaultBeamSection;
@@ -196,6 +197,7 @@ namespace DALVITIX.G2R
                     // Update Revit Material Data
                     Convert(revised, mmr.RvtMaterial);
                 }
+                RvtRevisedMaterials[pair.Key] = mmr.RvtMaterial;
             }
 
             if (matMapResult.Count > 0)
@@ -1063,6 +1065,11 @@ namespace DALVITIX.G2R
                 Gen.Section section = ImptDatabase.RevisedSections[pair.Key.GenSectionKey] as Gen.Section;
                 SectionMappingResult result = pair.Value as SectionMappingResult;
 
+                // new members of this section take the new type too
+                ElementId refId = IDMAP.GetRevitID(pair.Key.GenSectionKey, "section");
+                if (pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Column) RvtColumnSections[refId] = result.RvtSymbolColumn;
+                else RvtBeamSections[refId] = pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Brace ? result.RvtSymbolBrace : result.RvtSymbolBeam;
+
                 foreach (ElementId id in result.members)
                 {
                     Element re = ExCmdDALVITIX2Rvt.RvtDoc.GetElement(id);
@@ -1760,11 +1767,11 @@ namespace DALVITIX.G2R
             }
             Gen.MaterialType genMatlType = ImptDatabase.RevisedMaterials[iMat].type;
 
-            Material first_rMat = null;
+            Material first_rMat = RvtRevisedMaterials[iMat] as Material;
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
             {
                 IDMAP id = deID.Value as IDMAP;
-                if (id.type == "material")
+                if (first_rMat == null && id.type == "material" && id.gen == iMat)
                 {
                     ElementId rmatEleId = new ElementId(id.revit.Value);
                     Material rMat = ExCmdDALVITIX2Rvt.RvtDoc.GetElement(rmatEleId) as Material;
@@ -2408,7 +2415,7 @@ namespace DALVITIX.G2R
                 foreach (DictionaryEntry de in allRelatedElement)
                 {
                     Gen.MGTElement e = de.Value as Gen.MGTElement;
-                    ModifyRevitModelElement(e);
+                    ModifyRevitModelElement(MemberSpan(e));
                 }
                 ExCmdDALVITIX2Rvt.ProgressForm.performStep();
                 ExCmdDALVITIX2Rvt.ProgressForm.Update();
@@ -2458,6 +2465,22 @@ namespace DALVITIX.G2R
                 }
             }
             return true;
+        }
+        // the Revit member of an element of a *MEMBER spans from its first to its last element
+        private Gen.MGTElement MemberSpan(Gen.MGTElement e)
+        {
+            foreach (NorbeviaMember m in ImptDatabase.Members.Originals.Values)
+            {
+                if (m.iPrimElmNo == e.iEL || m.subElmList.Contains(e.iEL))
+                {
+                    Gen.MGTElement span = new Gen.MGTElement((Gen.MGTElement)ImptDatabase.Elems.OrgDeepCopy[m.iPrimElmNo]);
+                    int last = m.subElmList.Count > 0 ? (int)m.subElmList[m.subElmList.Count - 1] : m.iPrimElmNo;
+                    span.iN2 = ((Gen.MGTElement)ImptDatabase.Elems.OrgDeepCopy[last]).iN2;
+                    ImptDatabase.Elems.OrgDeepCopy[span.iEL] = span;
+                    return span;
+                }
+            }
+            return e;
         }
         private bool UpdateMemberElements() // added... 
         {
@@ -2515,6 +2538,7 @@ namespace DALVITIX.G2R
                             }
                         }
 
+                        editedGenMembers[m.iPrimElmNo] = 1;
                         foreach (int iEL in m.subElmList)
                         {
                             if (!editedGenMembers.ContainsKey(iEL))
@@ -2544,7 +2568,7 @@ namespace DALVITIX.G2R
                     if (de.Key == e.iEL)
                     {
                         bFound = true;
-                        e.Flag = Gen.MemberStatus.New;
+                        if (e.Flag != Gen.MemberStatus.Delete) e.Flag = Gen.MemberStatus.New;
                         DiffElems[i] = e;
                         break;
                     }
@@ -2761,6 +2785,7 @@ namespace DALVITIX.G2R
 
                 if (symbol != null && symbol.Category != null)
                 {
+                    if (!symbol.IsActive) symbol.Activate();
                     string catName = symbol.Category.Name;
                     if (bColumn == false)// Beam or Brace
                     {
@@ -2967,11 +2992,7 @@ namespace DALVITIX.G2R
         }
         private bool IsBeam(ref XYZ endp1, ref XYZ endp2)
         {
-            int nDiff = 0;
-            if (Math.Abs(endp1.Z - endp2.Z) < PRECISION) ++nDiff;
-            if (Math.Abs(endp1.X - endp2.X) < PRECISION) ++nDiff;
-            if (Math.Abs(endp1.Y - endp2.Y) < PRECISION) ++nDiff;
-            return (nDiff > 1);
+            return Math.Abs(endp1.Z - endp2.Z) < PRECISION;
         }
         private bool IsColumn(ref XYZ endp1, ref XYZ endp2)
         {

@@ -14,8 +14,8 @@ namespace Rvt.Query
     {
         internal static void LoadGenSectionFamilies()
         {
-            string beamPath = DALVITIX.ExCmdDllPath.Location + @"\Families\Frame";
-            string columnPath = DALVITIX.ExCmdDllPath.Location + @"\Families\Column";
+            string beamPath = Path.Combine(DALVITIX.ExCmdDllPath.Location, "Families", "Frame");
+            string columnPath = Path.Combine(DALVITIX.ExCmdDllPath.Location, "Families", "Column");
 
             string[] beamFiles = Directory.GetFiles(beamPath);
             string[] columnFiles = Directory.GetFiles(columnPath);
@@ -36,7 +36,7 @@ namespace Rvt.Query
 
         internal static FamilySymbol GetBeamFamilySymbol (string shape)
         {
-            string[] beamFiles = Directory.GetFiles(DALVITIX.ExCmdDllPath.Location + @"\Families\Frame"); 
+            string[] beamFiles = Directory.GetFiles(Path.Combine(DALVITIX.ExCmdDllPath.Location, "Families", "Frame")); 
             string familyBaseName = "NORBEVIA Civil USER " + shape + " Frame";
             string familyName = familyBaseName + ".rfa";
 
@@ -63,7 +63,7 @@ namespace Rvt.Query
 
         internal static FamilySymbol GetColumnFamilySymbol(string shape)
         {
-            string[] columnFiles = Directory.GetFiles(DALVITIX.ExCmdDllPath.Location + @"\Families\Column");
+            string[] columnFiles = Directory.GetFiles(Path.Combine(DALVITIX.ExCmdDllPath.Location, "Families", "Column"));
             string familyName1 = "NORBEVIA Civil USER " + shape + " Column.rfa";
             string familyName2 = "NORBEVIA Civil USER " + shape + " Column";
             Autodesk.Revit.DB.Family family = null;

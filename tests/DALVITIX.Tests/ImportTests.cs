@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Xunit;
+
+namespace DALVITIX.Tests
+{
+	// "Update model" from the host: examples/frame.json is exported, its .mct edited as a user of the analysis program would, then imported
+	public class ImportTests : IClassFixture<ImportTests.Exported>
+	{
+		public class Exported
+		{
+			internal readonly string Mct = Path.Combine(HostRun.TempDir(), "frame.mct");
+
+			public Exported()
+			{
+				// the export's own answers (ExportTests)
+				MethodInfo answer = typeof(ExportTests).GetMethod("Answer", BindingFlags.NonPublic | BindingFlags.Static);
+				Assert.Equal(0, HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" },
+					f => (bool)answer.Invoke(null, new object[] { f, Mct, new List<string>() })));
+			}
+		}
+
+		readonly Exported exported;
+		public ImportTests(Exported exported) { this.exported = exported; }
+
+		int Import(string mct, string log, string saved)
+		{
+			return HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdCiv2Rvt", "--save", saved }, f => {
+				if (f.GetType().Name == "StartImportMgtForm") {
+					HostRun.Set(f, "revitModelText", Path.ChangeExtension(exported.Mct, ".rmg"));
+					HostRun.Set(f, "norbeviaModelText", mct);
+					HostRun.Set(f, "logFileText", log);
+				}
+				else if (f.GetType().Name != "DlgSectionMappingResult")
+					return false;
+				f.BeginInvoke((Action)(() => HostRun.Click(f, "okBtn")));
+				return true;
+			});
+		}
+
+		// the MGT rows of a command: the line numbers and fields
+		static List<KeyValuePair<int, string[]>> Rows(string[] lines, string cmd)
+		{
+			int start = Array.FindIndex(lines, l => l.StartsWith("*" + cmd + " "));
+			return lines.Select((l, i) => new KeyValuePair<int, string[]>(i, l.Split(',').Select(s => s.Trim()).ToArray()))
+				.Skip(start + 1).TakeWhile(r => !lines[r.Key].StartsWith("*")).Where(r => r.Value[0] != "" && !r.Value[0].StartsWith(";")).ToList();
+		}
+
+		[Fact]
+		public void UpdateModelAppliesTheChangesOfTheRevisedModel()
+		{
+			string dir = HostRun.TempDir(), mct = Path.Combine(dir, "revised.mct"), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			List<string> lines = File.ReadAllLines(exported.Mct).ToList();
+			string[] rmg = File.ReadAllLines(Path.ChangeExtension(exported.Mct, ".rmg"));
+			Func<string, string, string[]> gen = (revitId, type) => Rows(rmg, "REVITMGTMAP").Where(r => r.Value[0] == revitId && r.Value[2] == type).Select(r => r.Value[1]).ToArray();
+			Func<string, string, KeyValuePair<int, string[]>> row = (cmd, id) => Rows(lines.ToArray(), cmd).Single(r => r.Value[0] == id);
+			Action<KeyValuePair<int, string[]>> put = r => lines[r.Key] = " " + string.Join(", ", r.Value);
+			Func<string, double[]> at = n => row("NODE", n).Value.Skip(1).Select(double.Parse).ToArray();
+			Func<double, double, string> top = (x, y) => Rows(lines.ToArray(), "NODE").Single(r => r.Value.Skip(1).Select(double.Parse).SequenceEqual(new[] { x, y, 3.6576 })).Value[0];
+
+			// the base of a column goes 0.5 m down
+			KeyValuePair<int, string[]> node = gen("402", "element").SelectMany(e => row("ELEMENT", e).Value.Skip(4).Take(2)).Select(n => row("NODE", n)).Single(n => n.Value[3] == "0");
+			node.Value[3] = "-0.5"; put(node);
+			// the section of the W12x26 beams becomes another DB section; the steel's elastic modulus 210 GPa; the slab 250 mm thick
+			KeyValuePair<int, string[]> sect = row("SECTION", gen("312", "section")[0]);
+			sect.Value[2] = sect.Value[15] = "H 300x300x10/15"; put(sect);
+			KeyValuePair<int, string[]> matl = row("MATERIAL", gen("203", "material")[0]);
+			matl.Value[10] = "210000000"; put(matl);
+			KeyValuePair<int, string[]> thik = row("THICKNESS", gen("500", "s-thickness")[0]);
+			thik.Value[3] = "0.25"; put(thik);
+			// one element of a beam deleted, one beam added between existing nodes
+			KeyValuePair<int, string[]> gone = row("ELEMENT", gen("411", "element").Last());
+			double goneLength = Math.Abs(at(gone.Value[5])[0] - at(gone.Value[4])[0]) / 0.3048;
+			List<KeyValuePair<int, string[]>> elems = Rows(lines.ToArray(), "ELEMENT");
+			lines.Insert(elems.Last().Key + 1, string.Format(" {0}, BEAM, {1}, {2}, {3}, {4}, 0", elems.Max(e => int.Parse(e.Value[0])) + 1,
+				matl.Value[0], sect.Value[0], top(0, 0), top(7.3152, 6.096)));
+			lines.RemoveAt(gone.Key);
+			File.WriteAllLines(mct, lines);
+
+			Assert.Equal(0, Import(mct, log, saved));
+			Document doc = Document.Open(saved);
+			List<FamilyInstance> members = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+			Func<XYZ, XYZ, bool> near = (a, b) => a.DistanceTo(b) < 1e-6;
+
+			// the whole column now starts at a new level 0.5 m down
+			FamilyInstance column = members.Single(m => m.Location is LocationPoint lp && near(lp.Point, new XYZ(24, 20, -0.5 / 0.3048)));
+			Assert.Null(doc.GetElement(new ElementId(402)));
+			Assert.Equal(-0.5 / 0.3048, ((Level)doc.GetElement(column.get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM).AsElementId())).Elevation, 6);
+			Assert.Equal(12, ((Level)doc.GetElement(column.get_Parameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM).AsElementId())).Elevation, 6);
+			// the beams of the changed section, and the new beam, take a new type of the shipped H family
+			FamilyInstance added = members.Single(m => m.Location is LocationCurve lc
+				&& near(lc.Curve.GetEndPoint(0), new XYZ(0, 0, 12)) && near(lc.Curve.GetEndPoint(1), new XYZ(24, 20, 12)));
+			IEnumerable<ElementId> w12 = new FilteredElementCollector(Document.Open(HostRun.Example("frame.json"))).OfClass(typeof(FamilyInstance))
+				.Cast<FamilyInstance>().Where(m => m.Symbol.Id.IntegerValue == 312).Select(m => m.Id);
+			foreach (FamilyInstance beam in w12.Select(id => (FamilyInstance)doc.GetElement(id)).Concat(new[] { added })) {
+				Assert.Equal(StructuralType.Beam, beam.StructuralType);
+				Assert.Equal("NORBEVIA Civil USER H Frame", beam.Symbol.Family.Name);
+				Assert.Equal(0.30 / 0.3048, beam.Symbol.LookupParameter("H").AsDouble(), 6);
+			}
+			// the steel members, new ones too, take the revised steel (Pa = 0.3048 kg/(ft s2))
+			foreach (FamilyInstance steel in new[] { (FamilyInstance)doc.GetElement(new ElementId(410)), added }) {
+				Material m = (Material)doc.GetElement(steel.StructuralMaterialId);
+				Assert.Equal(210e9 * 0.3048, ((PropertySetElement)doc.GetElement(m.StructuralAssetId)).GetStructuralAsset().YoungModulus.X, 0);
+			}
+			// the beam with a deleted element is re-made of the others
+			Assert.Null(doc.GetElement(new ElementId(411)));
+			List<FamilyInstance> pieces = members.Where(m => m.Location is LocationCurve lc && near(lc.Curve.GetEndPoint(0), new XYZ(lc.Curve.GetEndPoint(0).X, 20, 12))
+				&& near(lc.Curve.GetEndPoint(1), new XYZ(lc.Curve.GetEndPoint(1).X, 20, 12))).ToList();
+			Assert.Equal(gen("411", "element").Length - 1, pieces.Count);
+			Assert.Equal(24 - goneLength, pieces.Sum(p => ((LocationCurve)p.Location).Curve.Length), 6);
+			Assert.Equal(0.25 / 0.3048, ((FloorType)doc.GetElement(new ElementId(500))).GetCompoundStructure().GetWidth(), 6);
+
+			string text = File.ReadAllText(log);
+			foreach (string count in new[] { "Thicknesses edited: 1", "Sections edited: 1", "Materials edited: 1", "Members deleted: 1", "Members added: " + (pieces.Count + 1), "1 by end points" })
+				Assert.Contains(count, text);
+		}
+
+		[Fact]
+		public void AMissingRevisedModelFailsAndLeavesTheModel()
+		{
+			string dir = HostRun.TempDir(), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			Assert.Equal(1, Import(Path.Combine(dir, "missing.mct"), log, saved));
+			Assert.Contains("FileNotFoundException", File.ReadAllText(log));
+			Func<string, int> count = model => new FilteredElementCollector(Document.Open(model)).OfClass(typeof(FamilyInstance)).GetElementCount();
+			Assert.Equal(count(HostRun.Example("frame.json")), count(saved));
+		}
+	}
+}
