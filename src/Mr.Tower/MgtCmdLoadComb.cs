@@ -342,7 +342,7 @@ namespace Gen
                         sAnal = "CB";
                         break;
                 }
-                lc.iType = (int)lcb.State;
+                lc.iType = (int)lcb.Type;
 
                 lcb.GetCaseAndCombinationIds();
                 IList<LoadComponent> lcbCmpnts = lcb.GetComponents();

@@ -82,15 +82,6 @@ namespace DALVITIX
                 MessageBox.Show(this, RevitMgtText.EnterNecessaryFileName);
                 return;
             }
-            if (File.Exists(LogFile)
-                && (MessageBox.Show(this, String.Format(RevitMgtText.OverWriteFile, LogFile),
-                RevitMgtText.ExistingFile, MessageBoxButtons.YesNo, MessageBoxIcon.Question,
-                MessageBoxDefaultButton.Button1) == DialogResult.No))
-            {
-                this.DialogResult = DialogResult.Cancel;
-                this.Close();
-                return;
-            }
             this.DialogResult = DialogResult.OK;
             this.Close();
         }

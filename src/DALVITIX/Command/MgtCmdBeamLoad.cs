@@ -137,7 +137,7 @@ namespace Gen
         /// </summary>
         private void getLineLoad(LineLoad ll)
         {
-            if (ll.IsHosted) return;
+            if (!ll.IsHosted) return;
 
             //部材リストから部材線に保存されているIDを検索する。
 

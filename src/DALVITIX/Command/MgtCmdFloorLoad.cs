@@ -129,8 +129,8 @@ namespace Gen
                 }
 
                 //辺に対応する梁が存在するか確認する
-                int iEl = ExptDatabase.cmdElement.getElementNumber(ElementType.BEAM, iN1, iN2, 0.0);
-                if (iEl == -1)
+                // beams are split at every joint: one beam member holds both corner nodes
+                if (!ExCmdRvt2DALVITIX.ListMember.Exists(m => m.eElemType == ElementType.BEAM && m.Nodes.Contains(iN1) && m.Nodes.Contains(iN2)))
                 {
                     System.Diagnostics.Trace.WriteLine(String.Format(DALVITIX.RevitMgtText.NotFoundSupportBeamForAreaload,
                                                                      iN1, iN2, al.Id.Value.ToString()));

@@ -126,7 +126,7 @@ namespace Gen
         /// </summary>
         private void getLineLoad(LineLoad ll)
         {
-            if (ll.IsHosted) return;
+            if (!ll.IsHosted) return;
 
             //部材リストから部材線に保存されているIDを検索する。
 
@@ -261,7 +261,7 @@ namespace Gen
         /// </summary>
         private void getAreaLoad(AreaLoad al)
         {
-            if (al.IsHosted) return;
+            if (!al.IsHosted) return;
 
             //部材リストから部材線に保存されているIDを検索する。
 

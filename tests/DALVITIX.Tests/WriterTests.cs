@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DALVITIX.Tests
+{
+	// the export's writers of levels, grids, supports, links, releases, load cases, loads and combinations on examples/frame.json
+	public class WriterTests
+	{
+		static bool Answer(Form f, string mct)
+		{
+			switch (f.GetType().Name) {
+				case "StartExportMgtForm":
+					HostRun.Set(f, "MgtFileText", mct);
+					HostRun.Set(f, "backupFileText", Path.ChangeExtension(mct, ".rmg"));
+					f.BeginInvoke((Action)(() => HostRun.Click(f, "okBtn")));
+					return true;
+				case "DlgSectionMappingResult":
+					f.BeginInvoke((Action)(() => {
+						DataGridView grid = HostRun.Find<DataGridView>(f, "resultGrid");
+						foreach (DataGridViewRow row in grid.Rows)
+							if ((string)row.Cells[3].Value == "Unmapped") {
+								grid.CurrentCell = row.Cells[0];
+								HostRun.Click(f, "editBtn");
+							}
+						HostRun.Click(f, "okBtn");
+					}));
+					return true;
+				case "DlgDefineSectionMapping":
+					HostRun.Find<ComboBox>(f, "cbxCode").SelectedItem = "KS";
+					HostRun.Find<ComboBox>(f, "cbxName").SelectedItem = HostRun.Find<ComboBox>(f, "cbxType").Text == "W12x26" ? "H 300x150x6.5/9" : "SB 400x400";
+					f.BeginInvoke((Action)(() => HostRun.Click(f, "buttonOK")));
+					return true;
+				case "MessageBoxForm":
+					f.Close();
+					return true;
+			}
+			return false;
+		}
+
+		// every data row of the file: its command, the load case it is written under (*USE-STLD) and its fields
+		static List<Tuple<string, string, string[]>> Rows(string file)
+		{
+			var rows = new List<Tuple<string, string, string[]>>();
+			string cmd = "", lc = "";
+			foreach (string l in File.ReadAllLines(file).Where(l => l.Trim() != "" && !l.StartsWith(";"))) {
+				if (l.StartsWith("*USE-STLD"))
+					lc = l.Split(',')[1].Trim();
+				else if (l.StartsWith("*"))
+					cmd = l.Split(' ')[0].Substring(1);
+				else
+					rows.Add(Tuple.Create(cmd, lc, l.Split(',').Select(s => s.Trim()).ToArray()));
+			}
+			return rows;
+		}
+
+		[Fact]
+		public void EachCommandHasTheRowsTheModelImplies()
+		{
+			string mct = Path.Combine(HostRun.TempDir(), "frame.mct");
+			Assert.Equal(0, HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" }, f => Answer(f, mct)));
+			var all = Rows(mct);
+			Func<string, string[][]> of = cmd => all.Where(r => r.Item1 == cmd).Select(r => r.Item3).ToArray();
+			Func<string, string, string[][]> under = (cmd, lc) => all.Where(r => r.Item1 == cmd && r.Item2 == lc).Select(r => r.Item3).ToArray();
+			// nodes in feet as in the model; the elements of a Revit element from the id map
+			Dictionary<string, double[]> nodes = of("NODE").ToDictionary(r => r[0], r => r.Skip(1).Select(v => double.Parse(v) / 0.3048).ToArray());
+			Func<double, double, double, string> at = (x, y, z) => nodes.Single(n => Math.Abs(n.Value[0] - x) + Math.Abs(n.Value[1] - y) + Math.Abs(n.Value[2] - z) < 1e-6).Key;
+			var map = Rows(Path.ChangeExtension(mct, ".rmg")).Where(r => r.Item1 == "REVITMGTMAP").Select(r => r.Item3).ToArray();
+			Func<string, string[]> elems = id => map.Where(r => r[0] == id && r[2] == "element").Select(r => r[1]).ToArray();
+
+			Assert.Equal(new[] { "Level 1|0|NO", "Level 2|3.6576|NO" }, of("STORY").Select(r => string.Join("|", r)));
+			Assert.Equal(new[] { "Name=default", "X=", "0|", "7.3152", "Y=", "0|", "6.096" }, of("GRIDLINE").Select(r => string.Join("|", r)));
+
+			// fixed column bases; the wall's line spring on every node of its base
+			Assert.Equal(new[] { at(0, 0, 0), at(24, 0, 0), at(24, 20, 0), at(0, 20, 0) }.OrderBy(n => n), of("CONSTRAINT").Where(r => r[1] == "111111").Select(r => r[0]).OrderBy(n => n));
+			Assert.Equal(nodes.Where(n => n.Value[0] == 0 && n.Value[2] == 0).Select(n => n.Key).OrderBy(n => n), of("SPRING").Select(r => r[0]).OrderBy(n => n));
+			Assert.Equal(new[] { "1", at(12, 0, 12), at(12, -2, 12), "GEN" }, of("ELASTICLINK").Single().Take(4));
+
+			// the beam pinned at both ends: its first element released at i, its last at j; the member lists its elements
+			string[] beam = elems("414");
+			string[][] rls = of("FRAME-RLS");
+			Assert.Equal(new[] { beam.First(), "NO", "000111" }, rls[0].Take(3));
+			Assert.Equal("000000", rls[1][0]);
+			Assert.Equal(new[] { beam.Last(), "NO", "000000" }, rls[2].Take(3));
+			Assert.Equal("000111", rls[3][0]);
+			Assert.Contains(of("MEMBER"), r => r[1] == beam[0] && r.Skip(3).SequenceEqual(beam.Skip(1)));
+
+			// loads in kN and m under their load cases
+			Assert.Equal(new[] { "DL|D|Dead", "LL|L|Live", "WL|W|Wind" }, of("STLDCASE").Select(r => string.Join("|", r)));
+			string[] pl = under("CONLOAD", "LL").Single(), wl = under("CONLOAD", "WL").Single();
+			Assert.Equal(at(12, 20, 12), pl[0]);
+			Assert.Equal(-10, double.Parse(pl[3]), 6);
+			Assert.Equal(at(0, 20, 12), wl[0]);
+			Assert.Equal(5, double.Parse(wl[1]), 6);
+			Assert.Equal(elems("410").OrderBy(e => e), under("BEAMLOAD", "DL").Select(r => r[0]).OrderBy(e => e));
+			Assert.All(under("BEAMLOAD", "DL"), r => Assert.Equal(new[] { "LINE", "UNILOAD", "GZ", "NO", "NO", "", "", "", "", "0", "-5", "1", "-5" }, r.Skip(1).Take(13)));
+			Assert.Equal(elems("501").OrderBy(e => e), under("PRESSURE", "LL").Select(r => r[0]).OrderBy(e => e));
+			Assert.All(under("PRESSURE", "LL"), r => Assert.Equal(new[] { "PRES", "PLATE", "FACE", "GZ", "0", "0", "0", "NO", "-3" }, r.Skip(1).Take(9)));
+
+			// the floor load on the bay framed by beams, whose edges are split at every joint
+			Assert.Equal(new[] { "DL", "-1.5", "NO" }, of("FLOADTYPE")[1]);
+			Assert.Equal(new[] { of("FLOADTYPE")[0][0], "4", "GZ", "NO", "", "", at(0, 0, 12), at(12, 0, 12), at(12, 20, 12), at(0, 20, 12) }, of("FLOORLOAD").Single());
+
+			// combinations: a sum (iTYPE 0) of the load cases with their factors
+			string[][] comb = of("LOADCOMB");
+			Assert.Equal(new[] { "NAME=gLCB1", "GEN", "INACTIVE", "0", "0" }, comb[0].Take(5));
+			Assert.Equal(new[] { "ST", "DL", "1.35", "ST", "LL", "1.5" }, comb[1]);
+			Assert.Equal(new[] { "ST", "DL", "1.35", "ST", "LL", "1.05", "ST", "WL", "1.5" }, comb[3]);
+		}
+	}
+}
