@@ -56,7 +56,7 @@ namespace DALVITIX.Tests
 			return false;
 		}
 
-		static int Export(string mct, List<string> seen)
+		internal static int Export(string mct, List<string> seen)
 		{
 			return HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" }, f => Answer(f, mct, seen));
 		}

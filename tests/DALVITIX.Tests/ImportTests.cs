@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Xunit;
@@ -19,9 +18,7 @@ namespace DALVITIX.Tests
 			public Exported()
 			{
 				// the export's own answers (ExportTests)
-				MethodInfo answer = typeof(ExportTests).GetMethod("Answer", BindingFlags.NonPublic | BindingFlags.Static);
-				Assert.Equal(0, HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" },
-					f => (bool)answer.Invoke(null, new object[] { f, Mct, new List<string>() })));
+				Assert.Equal(0, ExportTests.Export(Mct, new List<string>()));
 			}
 		}
 

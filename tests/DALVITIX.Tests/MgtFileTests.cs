@@ -51,7 +51,7 @@ namespace DALVITIX.Tests
 			Assert.Equal(new[] { n1, n2, n3, n4 }, new[] { p.iN1, p.iN2, p.iN3, p.iN4 });
 			Assert.Equal("H 300x300x10/15", ImptDatabase.OriginalSections[iSec].name);
 			Assert.Equal(0.5 * 0.3048, ImptDatabase.OriginalThicknesses[iThk].dTHIK_IN, 6);
-			Assert.Equal(1, ImptDatabase.Materials.Originals.Count);
+			Assert.Single(ImptDatabase.Materials.Originals);
 			Assert.Equal(345, IDMAP.GetRevitID(beam, "element").IntegerValue);
 			Assert.Equal(77, IDMAP.GetRevitID(iSec, "section").IntegerValue);
 			Assert.Equal(ElementId.InvalidElementId, IDMAP.GetRevitID(plate, "section"));

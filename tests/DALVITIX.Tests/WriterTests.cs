@@ -10,37 +10,6 @@ namespace DALVITIX.Tests
 	// the export's writers of levels, grids, supports, links, releases, load cases, loads and combinations on examples/frame.json
 	public class WriterTests
 	{
-		static bool Answer(Form f, string mct)
-		{
-			switch (f.GetType().Name) {
-				case "StartExportMgtForm":
-					HostRun.Set(f, "MgtFileText", mct);
-					HostRun.Set(f, "backupFileText", Path.ChangeExtension(mct, ".rmg"));
-					f.BeginInvoke((Action)(() => HostRun.Click(f, "okBtn")));
-					return true;
-				case "DlgSectionMappingResult":
-					f.BeginInvoke((Action)(() => {
-						DataGridView grid = HostRun.Find<DataGridView>(f, "resultGrid");
-						foreach (DataGridViewRow row in grid.Rows)
-							if ((string)row.Cells[3].Value == "Unmapped") {
-								grid.CurrentCell = row.Cells[0];
-								HostRun.Click(f, "editBtn");
-							}
-						HostRun.Click(f, "okBtn");
-					}));
-					return true;
-				case "DlgDefineSectionMapping":
-					HostRun.Find<ComboBox>(f, "cbxCode").SelectedItem = "KS";
-					HostRun.Find<ComboBox>(f, "cbxName").SelectedItem = HostRun.Find<ComboBox>(f, "cbxType").Text == "W12x26" ? "H 300x150x6.5/9" : "SB 400x400";
-					f.BeginInvoke((Action)(() => HostRun.Click(f, "buttonOK")));
-					return true;
-				case "MessageBoxForm":
-					f.Close();
-					return true;
-			}
-			return false;
-		}
-
 		// every data row of the file: its command, the load case it is written under (*USE-STLD) and its fields
 		static List<Tuple<string, string, string[]>> Rows(string file)
 		{
@@ -61,7 +30,7 @@ namespace DALVITIX.Tests
 		public void EachCommandHasTheRowsTheModelImplies()
 		{
 			string mct = Path.Combine(HostRun.TempDir(), "frame.mct");
-			Assert.Equal(0, HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" }, f => Answer(f, mct)));
+			Assert.Equal(0, ExportTests.Export(mct, new List<string>()));
 			var all = Rows(mct);
 			Func<string, string[][]> of = cmd => all.Where(r => r.Item1 == cmd).Select(r => r.Item3).ToArray();
 			Func<string, string, string[][]> under = (cmd, lc) => all.Where(r => r.Item1 == cmd && r.Item2 == lc).Select(r => r.Item3).ToArray();
