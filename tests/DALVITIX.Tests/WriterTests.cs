@@ -43,9 +43,12 @@ namespace DALVITIX.Tests
 			Assert.Equal(new[] { "Level 1|0|NO", "Level 2|3.6576|NO" }, of("STORY").Select(r => string.Join("|", r)));
 			Assert.Equal(new[] { "Name=default", "X=", "0|", "7.3152", "Y=", "0|", "6.096" }, of("GRIDLINE").Select(r => string.Join("|", r)));
 
-			// fixed column bases; the wall's line spring on every node of its base
-			Assert.Equal(new[] { at(0, 0, 0), at(24, 0, 0), at(24, 20, 0), at(0, 20, 0) }.OrderBy(n => n), of("CONSTRAINT").Where(r => r[1] == "111111").Select(r => r[0]).OrderBy(n => n));
-			Assert.Equal(nodes.Where(n => n.Value[0] == 0 && n.Value[2] == 0).Select(n => n.Key).OrderBy(n => n), of("SPRING").Select(r => r[0]).OrderBy(n => n));
+			// the wall's fixed base line and the fixed column bases; the pinned base at the wall's end merged with the wall's fixity
+			Assert.Equal(nodes.Where(n => n.Value[0] == 0 && n.Value[2] == 0).Select(n => n.Key).Concat(new[] { at(24, 0, 0) }).OrderBy(n => n),
+				of("CONSTRAINT").Where(r => r[1] == "111111").Select(r => r[0]).OrderBy(n => n));
+			Assert.Equal(of("CONSTRAINT").Length, of("CONSTRAINT").Count(r => r[1] == "111111"));
+			// the spring base: 1000 kN/m vertically, rigid in the fixed directions
+			Assert.Equal(new[] { at(24, 20, 0), "LINEAR", "100000000000000", "100000000000000", "1000" }, of("SPRING").Single().Take(5));
 			Assert.Equal(new[] { "1", at(12, 0, 12), at(12, -2, 12), "GEN" }, of("ELASTICLINK").Single().Take(4));
 
 			// the beam pinned at both ends: its first element released at i, its last at j; the member lists its elements

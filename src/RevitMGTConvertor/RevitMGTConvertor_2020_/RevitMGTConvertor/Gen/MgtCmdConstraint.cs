@@ -33,6 +33,9 @@ namespace Gen
                 if (Ry == 1) { con.Replace('0', '1', 4, 1); }
                 if (Rz == 1) { con.Replace('0', '1', 5, 1); }
                 t2.constraint = con.ToString();
+                object iValue = m_cmdData.GetByIndex(i);
+                m_cmdData.RemoveAt(i);
+                m_cmdData.Add(t2, iValue);
             }
             else
             {
