@@ -70,6 +70,13 @@ namespace DALVITIX.Tests
 			matl.Value[10] = "210000000"; put(matl);
 			KeyValuePair<int, string[]> thik = row("THICKNESS", gen("500", "s-thickness")[0]);
 			thik.Value[3] = "0.25"; put(thik);
+			// the elements of one girder move to a section the original model lacks
+			KeyValuePair<int, string[]> newSect = row("SECTION", gen("311", "section")[0]);
+			newSect.Value[0] = (Rows(lines.ToArray(), "SECTION").Max(r => int.Parse(r.Value[0])) + 1).ToString();
+			foreach (KeyValuePair<int, string[]> e in gen("416", "element").Select(e => row("ELEMENT", e))) {
+				e.Value[3] = newSect.Value[0]; put(e);
+			}
+			lines.Insert(Rows(lines.ToArray(), "SECTION").Last().Key + 1, " " + string.Join(", ", newSect.Value));
 			// one element of a beam deleted, one beam added between existing nodes
 			KeyValuePair<int, string[]> gone = row("ELEMENT", gen("411", "element").Last());
 			double goneLength = Math.Abs(at(gone.Value[5])[0] - at(gone.Value[4])[0]) / 0.3048;
@@ -110,10 +117,19 @@ namespace DALVITIX.Tests
 				&& near(lc.Curve.GetEndPoint(1), new XYZ(lc.Curve.GetEndPoint(1).X, 20, 12))).ToList();
 			Assert.Equal(gen("411", "element").Length - 1, pieces.Count);
 			Assert.Equal(24 - goneLength, pieces.Sum(p => ((LocationCurve)p.Location).Curve.Length), 6);
+			// the girder is re-made of its elements, in the type the Section Mapping made for the new section
+			List<FamilyInstance> girder = members.Where(m => m.Location is LocationCurve lc && near(lc.Curve.GetEndPoint(0), new XYZ(24, lc.Curve.GetEndPoint(0).Y, 6))
+				&& near(lc.Curve.GetEndPoint(1), new XYZ(24, lc.Curve.GetEndPoint(1).Y, 6))).ToList();
+			Assert.Null(doc.GetElement(new ElementId(416)));
+			Assert.Equal(gen("416", "element").Length, girder.Count);
+			foreach (FamilyInstance piece in girder) {
+				Assert.Equal("NORBEVIA Civil USER H Frame", piece.Symbol.Family.Name);
+				Assert.Equal(0.40 / 0.3048, piece.Symbol.LookupParameter("H").AsDouble(), 6);
+			}
 			Assert.Equal(0.25 / 0.3048, ((FloorType)doc.GetElement(new ElementId(500))).GetCompoundStructure().GetWidth(), 6);
 
 			string text = File.ReadAllText(log);
-			foreach (string count in new[] { "Thicknesses edited: 1", "Sections edited: 1", "Materials edited: 1", "Members deleted: 1", "Members added: " + (pieces.Count + 1), "1 by end points" })
+			foreach (string count in new[] { "Thicknesses edited: 1", "Sections edited: 2", "Materials edited: 1", "Members deleted: 1", "Members added: " + (pieces.Count + girder.Count + 1), "0 with the default section", "1 by end points" })
 				Assert.Contains(count, text);
 		}
 

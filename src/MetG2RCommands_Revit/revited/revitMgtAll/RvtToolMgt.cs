@@ -27,6 +27,8 @@ namespace DALVITIX.G2R
         private Hashtable RvtColumnSections = new Hashtable();
         private Hashtable RvtDiffFamilySections = new Hashtable();
         private Hashtable RvtRevisedMaterials = new Hashtable();
+        private Hashtable RvtRevisedBeamSections = new Hashtable();
+        private Hashtable RvtRevisedColumnSections = new Hashtable();
         private ArrayList DiffNodes, DiffElems;
         private const double PRECISION = 0.1;
         private FamilySymbol DefaultBeamSection;
@@ -1065,10 +1067,9 @@ namespace DALVITIX.G2R
                 Gen.Section section = ImptDatabase.RevisedSections[pair.Key.GenSectionKey] as Gen.Section;
                 SectionMappingResult result = pair.Value as SectionMappingResult;
 
-                // new members of this section take the new type too
-                ElementId refId = IDMAP.GetRevitID(pair.Key.GenSectionKey, "section");
-                if (pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Column) RvtColumnSections[refId] = result.RvtSymbolColumn;
-                else RvtBeamSections[refId] = pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Brace ? result.RvtSymbolBrace : result.RvtSymbolBeam;
+                // new and re-made members of this section take the new type too
+                if (pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Column) RvtRevisedColumnSections[pair.Key.GenSectionKey] = result.RvtSymbolColumn;
+                else RvtRevisedBeamSections[pair.Key.GenSectionKey] = pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Brace ? result.RvtSymbolBrace : result.RvtSymbolBeam;
 
                 foreach (ElementId id in result.members)
                 {
@@ -1502,9 +1503,9 @@ namespace DALVITIX.G2R
                     ElementId revitRefEleId = ElementId.InvalidElementId;
                     FamilySymbol ss = null;
                     revitRefEleId = IDMAP.GetRevitID(ele.iPRO, "section");
-                    if (revitRefEleId.Value > 1)
+                    if (revitRefEleId.Value > 1 || RvtRevisedBeamSections[ele.iPRO] != null)
                     {
-                        ss = RvtBeamSections[revitRefEleId] as FamilySymbol;
+                        ss = (RvtRevisedBeamSections[ele.iPRO] ?? RvtBeamSections[revitRefEleId]) as FamilySymbol;
                         if (ss != null)
                         {
                             ele_FamInst.Symbol = ss;
@@ -1670,10 +1671,10 @@ namespace DALVITIX.G2R
 
                     FamilySymbol ss = ele_FamInst.Symbol;
                     ElementId revitRefEleId = ElementId.InvalidElementId;
-                    if (IDMAP.GetRevitID(ele.iPRO, "section") != ElementId.InvalidElementId)
+                    if (IDMAP.GetRevitID(ele.iPRO, "section") != ElementId.InvalidElementId || RvtRevisedColumnSections[ele.iPRO] != null)
                     {
                         revitRefEleId = IDMAP.GetRevitID(ele.iPRO, "section");
-                        ss = RvtColumnSections[revitRefEleId] as FamilySymbol;
+                        ss = (RvtRevisedColumnSections[ele.iPRO] ?? RvtColumnSections[revitRefEleId]) as FamilySymbol;
                         if (ss != null)
                         {
                             ele_FamInst.Symbol = ss;
@@ -2732,11 +2733,11 @@ namespace DALVITIX.G2R
                 FamilySymbol refSymbol = ExCmdDALVITIX2Rvt.RvtDoc.GetElement(refIdSection) as FamilySymbol;
 
                 bool bDefaultSection = false;
-                if (refIdSection.Value > 1)
+                if (refIdSection.Value > 1 || (bColumn ? RvtRevisedColumnSections : RvtRevisedBeamSections)[ele.iPRO] != null)
                 {
                     if (bColumn)
                     {
-                        symbol = RvtColumnSections[refIdSection] as FamilySymbol;
+                        symbol = (RvtRevisedColumnSections[ele.iPRO] ?? RvtColumnSections[refIdSection]) as FamilySymbol;
                         if (symbol == null)
                         {
                             symbol = RvtDiffFamilySections[ele.iPRO] as FamilySymbol;
@@ -2749,7 +2750,7 @@ namespace DALVITIX.G2R
                     }
                     else
                     {
-                        symbol = RvtBeamSections[refIdSection] as FamilySymbol;
+                        symbol = (RvtRevisedBeamSections[ele.iPRO] ?? RvtBeamSections[refIdSection]) as FamilySymbol;
                         if (symbol == null)
                         {
                             symbol = RvtDiffFamilySections[ele.iPRO] as FamilySymbol;
