@@ -73,7 +73,7 @@ namespace DALVITIX.Tests
 			// the elements of one girder move to a section the original model lacks
 			KeyValuePair<int, string[]> newSect = row("SECTION", gen("311", "section")[0]);
 			newSect.Value[0] = (Rows(lines.ToArray(), "SECTION").Max(r => int.Parse(r.Value[0])) + 1).ToString();
-			foreach (KeyValuePair<int, string[]> e in gen("416", "element").Select(e => row("ELEMENT", e))) {
+			foreach (KeyValuePair<int, string[]> e in gen("416", "element").Select(id => row("ELEMENT", id))) {
 				e.Value[3] = newSect.Value[0]; put(e);
 			}
 			lines.Insert(Rows(lines.ToArray(), "SECTION").Last().Key + 1, " " + string.Join(", ", newSect.Value));
