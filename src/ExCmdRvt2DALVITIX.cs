@@ -112,7 +112,7 @@ namespace DALVITIX
 					bAppend = true;
 					sb_failure.AppendFormat(usCulture,
 											  "\tAnalytical model [{0}] of physical model [{1}] named as {2}\n",
-											  mb.AMID.ToString(), mb.PMID.ToString(), mb.pe.Name);
+											  mb.AMID.ToString(), mb.PMID.ToString(), (mb.pe ?? mb.ae).Name);
 				}
 			}
 
@@ -466,7 +466,7 @@ namespace DALVITIX
 						mb.amFace = null;
 						mb.SetAsCurve();
 						mb.amCurves = new List<Curve>();
-						LocationCurve lc = pe.Location as LocationCurve;
+						LocationCurve lc = pe?.Location as LocationCurve;
 						if (lc != null) {
 							mb.amCurves.Add(lc.Curve);
 						}
@@ -1308,7 +1308,7 @@ namespace DALVITIX
 		private FilteredElementCollector FindIntersectingElements(Document RvtDoc, Member mb)
 		{
 			//Member -> BoundingBox -> BoundingBoxIntersectsFilter -> FilteredElementCollector 검색 
-			BoundingBoxXYZ bb = mb.pe.get_BoundingBox(null);
+			BoundingBoxXYZ bb = (mb.pe ?? mb.ae).get_BoundingBox(null);
 			if (bb == null) {
 				return null;
 			}

@@ -56,9 +56,9 @@ namespace DALVITIX.Tests
 			return false;
 		}
 
-		internal static int Export(string mct, List<string> seen)
+		internal static int Export(string mct, List<string> seen, string model = null)
 		{
-			return HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" }, f => Answer(f, mct, seen));
+			return HostRun.Run(new[] { model ?? HostRun.Example("frame.json"), "DALVITIX.ExCmdRvt2DALVITIX" }, f => Answer(f, mct, seen));
 		}
 
 		// the rows of one MGT command, split at the commas
@@ -106,6 +106,22 @@ namespace DALVITIX.Tests
 				double x = p.Average(q => q[0]), y = p.Average(q => q[1]);
 				return x > 16 && x < 20 && y > 6 && y < 12;
 			});
+		}
+
+		// Revit allows an analytical member with no physical element: it is exported from its own curve and splits what it crosses
+		[Fact]
+		public void AnAnalyticalMemberWithoutPhysicalElementIsExported()
+		{
+			string dir = HostRun.TempDir(), model = Path.Combine(dir, "frame.json"), mct = Path.Combine(dir, "frame.mct");
+			File.WriteAllText(model, File.ReadAllText(HostRun.Example("frame.json")).Replace("\"elements\": [",
+				"\"elements\": [\n{ \"id\": 490, \"class\": \"AnalyticalMember\", \"role\": \"Beam\", \"material\": 203, \"curve\": [[12, 0, 6], [12, 20, 6]] },"));
+			List<string> seen = new List<string>();
+			Assert.Equal(0, Export(mct, seen, model));
+			Assert.Equal("Sending Revit Model to norbevia Civil has been done.", seen.Last());
+
+			string text = File.ReadAllText(mct);
+			string joint = Rows(text, "NODE").Single(r => Math.Abs(double.Parse(r[1]) / 0.3048 - 12) + Math.Abs(double.Parse(r[2]) / 0.3048 - 10) + Math.Abs(double.Parse(r[3]) / 0.3048 - 6) < 1e-6)[0];
+			Assert.Equal(4, Rows(text, "ELEMENT").Count(e => e[4] == joint || e[5] == joint));
 		}
 
 		[Fact]

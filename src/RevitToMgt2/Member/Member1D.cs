@@ -77,7 +77,7 @@ namespace DALVITIX
                     if (e > 0)
                     {
                         myElemList.Add(e);
-                        ExptDatabase.IDs.Add(new IDMAP(pe.Id, e, "element"));
+                        ExptDatabase.IDs.Add(new IDMAP((pe ?? ae).Id, e, "element"));
                     }
                 }
             }
@@ -94,11 +94,11 @@ namespace DALVITIX
         // beta angle in degrees, as the import sets it back (RvtToolMgt: "Cross-Section Rotation", PlaceColumn turns by angle - 90)
         private double GetAngle()
         {
-            LocationPoint lp = pe.Location as LocationPoint;
+            LocationPoint lp = pe?.Location as LocationPoint;
             if (lp != null)
                 return lp.Rotation * 180.0 / Math.PI + 90.0;
 
-            Parameter rot = pe.LookupParameter("Cross-Section Rotation");
+            Parameter rot = pe?.LookupParameter("Cross-Section Rotation");
             if (rot != null)
                 return rot.AsDouble() * 180.0 / Math.PI;
 
