@@ -1284,11 +1284,11 @@ namespace DALVITIX
 						if (iThik == -1) {
 							iThik = Gen.ExptDatabase.cmdThickness.addThickness(gen_thickness);
 							if (iThik != -1) {
-								if (gen_thickness.type == Gen.ThicknessType.Slab) {
+								if (gen_thickness.type == Gen.ThicknessType.Slab && mb.pe != null) {
 
 									Utils.AddMappingRvtGen(mb.pe.GetTypeId(), iThik, "s-thickness");
 								}
-								if (gen_thickness.type == Gen.ThicknessType.Wall) {
+								if (gen_thickness.type == Gen.ThicknessType.Wall && mb.pe != null) {
 									Utils.AddMappingRvtGen(mb.pe.GetTypeId(), iThik, "w-thickness");
 								}
 							}

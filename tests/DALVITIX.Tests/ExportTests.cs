@@ -108,20 +108,22 @@ namespace DALVITIX.Tests
 			});
 		}
 
-		// Revit allows an analytical member with no physical element: it is exported from its own curve and splits what it crosses
+		// Revit allows analytical members and panels with no physical element: they are exported from their own geometry; the member splits the beam it crosses
 		[Fact]
 		public void AnAnalyticalMemberWithoutPhysicalElementIsExported()
 		{
 			string dir = HostRun.TempDir(), model = Path.Combine(dir, "frame.json"), mct = Path.Combine(dir, "frame.mct");
 			File.WriteAllText(model, File.ReadAllText(HostRun.Example("frame.json")).Replace("\"elements\": [",
-				"\"elements\": [\n{ \"id\": 490, \"class\": \"AnalyticalMember\", \"role\": \"Beam\", \"material\": 203, \"curve\": [[12, 0, 6], [12, 20, 6]] },"));
+				"\"elements\": [\n{ \"id\": 490, \"class\": \"AnalyticalMember\", \"role\": \"Beam\", \"material\": 203, \"curve\": [[12, 0, 6], [12, 20, 6]] },\n"
+				+ "{ \"id\": 491, \"class\": \"AnalyticalPanel\", \"role\": \"PlateFloor\", \"material\": 201, \"thickness\": 0.5, \"outline\": [[2, 2, 6], [8, 2, 6], [8, 8, 6], [2, 8, 6]] },"));
 			List<string> seen = new List<string>();
 			Assert.Equal(0, Export(mct, seen, model));
 			Assert.Equal("Sending Revit Model to norbevia Civil has been done.", seen.Last());
 
 			string text = File.ReadAllText(mct);
-			string joint = Rows(text, "NODE").Single(r => Math.Abs(double.Parse(r[1]) / 0.3048 - 12) + Math.Abs(double.Parse(r[2]) / 0.3048 - 10) + Math.Abs(double.Parse(r[3]) / 0.3048 - 6) < 1e-6)[0];
-			Assert.Equal(4, Rows(text, "ELEMENT").Count(e => e[4] == joint || e[5] == joint));
+			Func<double, double, double, string> at = (x, y, z) => Rows(text, "NODE").SingleOrDefault(r => Math.Abs(double.Parse(r[1]) / 0.3048 - x) + Math.Abs(double.Parse(r[2]) / 0.3048 - y) + Math.Abs(double.Parse(r[3]) / 0.3048 - z) < 1e-6)?[0];
+			Assert.Equal(4, Rows(text, "ELEMENT").Count(e => e[4] == at(12, 10, 6) || e[5] == at(12, 10, 6)));
+			Assert.Contains(Rows(text, "ELEMENT"), e => e[1] == "PLATE" && e.Skip(4).Take(4).Contains(at(8, 8, 6)));
 		}
 
 		[Fact]
