@@ -12,7 +12,8 @@ namespace Rvt
 
     public int GetHashCode(XYZ key)
     {
-      return (int) (key.X + key.Y + key.Z);
+      // Equals takes points closer than 1e-08 as equal: only a hash equal for all points keeps every such pair together
+      return 0;
     }
   }
 }

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using Line = Autodesk.Revit.DB.Line;
+using XYZ = Autodesk.Revit.DB.XYZ;
 
 namespace DALVITIX.Tests
 {
@@ -124,6 +126,15 @@ namespace DALVITIX.Tests
 			Func<double, double, double, string> at = (x, y, z) => Rows(text, "NODE").SingleOrDefault(r => Math.Abs(double.Parse(r[1]) / 0.3048 - x) + Math.Abs(double.Parse(r[2]) / 0.3048 - y) + Math.Abs(double.Parse(r[3]) / 0.3048 - z) < 1e-6)?[0];
 			Assert.Equal(4, Rows(text, "ELEMENT").Count(e => e[4] == at(12, 10, 6) || e[5] == at(12, 10, 6)));
 			Assert.Contains(Rows(text, "ELEMENT"), e => e[1] == "PLATE" && e.Skip(4).Take(4).Contains(at(8, 8, 6)));
+		}
+
+		// the intersection search's geometry helpers: end points shared by two curves, points within the tolerance as one key
+		[Fact]
+		public void CurvesSharingTheirEndPointsAndNearPointsCompareEqual()
+		{
+			XYZ p = new XYZ(0.99999999999, 0, 0), q = new XYZ(1, 0, 0), r = new XYZ(1, 2, 0);
+			Assert.True(Rvt.Query.Geom.EqualEndPoint(Line.CreateBound(q, r), Line.CreateBound(r, q)));
+			Assert.Single(new HashSet<XYZ>(new[] { p, q }, new Rvt.myXYZComparer()));
 		}
 
 		[Fact]

@@ -61,7 +61,8 @@ namespace Gen
         public override int GetHashCode()
         {
             int hashKey = 83;
-            return (int)((int)((int)(1 * hashKey + this.cx) * hashKey + this.cy) * hashKey + this.cz);
+            // Equals takes nodes within PRECISION as equal: only a hash equal for all nodes keeps every such pair together
+            return hashKey;
         }
 
         public string toString()

@@ -11,7 +11,7 @@ namespace Rvt.Query
     public static bool EqualEndPoint(Curve c1, Curve c2)
     {
       // end point 비교
-      if (c1.Intersect(c2) != SetComparisonResult.Disjoint)
+      if (c1.Intersect(c2) == SetComparisonResult.Disjoint)
         return false;
       XYZ c1p1 = c1.GetEndPoint(0);
       XYZ c1p2 = c1.GetEndPoint(1);
