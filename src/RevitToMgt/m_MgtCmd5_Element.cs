@@ -125,7 +125,7 @@ namespace Gen
                         IntersectionResultArrayIterator iter = arr.ForwardIterator();
                         while (iter.MoveNext())
                         {
-                            XYZ xyz = iter.Current as XYZ;
+                            XYZ xyz = (iter.Current as IntersectionResult)?.XYZPoint;
 
                             if (xyz != null && retsult.Contains(xyz) == false)
                             {

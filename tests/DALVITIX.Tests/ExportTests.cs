@@ -128,13 +128,16 @@ namespace DALVITIX.Tests
 			Assert.Contains(Rows(text, "ELEMENT"), e => e[1] == "PLATE" && e.Skip(4).Take(4).Contains(at(8, 8, 6)));
 		}
 
-		// the intersection search's geometry helpers: end points shared by two curves, points within the tolerance as one key
+		// the geometry helpers: end points shared by two curves, points within the tolerance as one key, crossing points of wall lines
 		[Fact]
-		public void CurvesSharingTheirEndPointsAndNearPointsCompareEqual()
+		public void GeometryHelpersFindSharedEndsNearPointsAndCrossings()
 		{
 			XYZ p = new XYZ(0.99999999999, 0, 0), q = new XYZ(1, 0, 0), r = new XYZ(1, 2, 0);
 			Assert.True(Rvt.Query.Geom.EqualEndPoint(Line.CreateBound(q, r), Line.CreateBound(r, q)));
 			Assert.Single(new HashSet<XYZ>(new[] { p, q }, new Rvt.myXYZComparer()));
+			// two wall lines crossing at (1, 0, 0)
+			var walls = new Dictionary<Autodesk.Revit.DB.Wall, List<Autodesk.Revit.DB.Curve>> { { new Autodesk.Revit.DB.Wall(), new List<Autodesk.Revit.DB.Curve> { Line.CreateBound(new XYZ(0, 0, 0), new XYZ(2, 0, 0)), Line.CreateBound(new XYZ(1, -1, 0), r) } } };
+			Assert.True(q.IsAlmostEqualTo(new Gen.MgtCmdElement("ELEMENT", "", "").calcNodeOFCrossElem(walls).Single()));
 		}
 
 		[Fact]
