@@ -409,7 +409,6 @@ namespace DALVITIX
                     continue;
 
                 XYZ p3d = ExptDatabase.cmdNode.getPointByNodeNumber(n);
-                nodes3d.Add(p3d);
 
                 IntersectionResult res;
                 try
@@ -426,6 +425,7 @@ namespace DALVITIX
                 {
                     runtimeNodeMapForFacade.Add(n, nodesUvm.Count);
                     runtimeNodeMapReverseForFacade.Add(nodesUvm.Count, n);
+                    nodes3d.Add(p3d);
 
                     nodesUvm.Add(new UVPoint(res.UVPoint.U * UFactor, res.UVPoint.V * VFactor));
                 }
