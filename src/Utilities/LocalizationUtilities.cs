@@ -163,7 +163,7 @@ namespace DALVITIX
             try
             {
 
-                RegistryKey key = Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Autodesk").OpenSubKey("Revit").OpenSubKey("Norbevia Link 2009");
+                using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Autodesk\Revit\Norbevia Link 2009");
                 if (key == null)
                 {
                     return false;
@@ -216,16 +216,16 @@ namespace DALVITIX
                     break;
             }
 
-            csStructuralColumns = getStringFromRevitResource(IDS_STRUCTURAL_COLUMNS);
-            csStructuralFraming = getStringFromRevitResource(IDS_STRUCTURAL_FRAMING);
-            csAccidental = getStringFromRevitResource(IDS_LOAD_NATURE_ACCIDENTAL);
-            csDead = getStringFromRevitResource(IDS_LOAD_NATURE_DEAD);
-            csLive = getStringFromRevitResource(IDS_LOAD_NATURE_LIVE);
-            csRoofLive = getStringFromRevitResource(IDS_LOAD_NATURE_ROOF_LIVE);
-            csSeismic = getStringFromRevitResource(IDS_LOAD_NATURE_SEISMIC);
-            csSnow = getStringFromRevitResource(IDS_LOAD_NATURE_SNOW);
-            csTemperature = getStringFromRevitResource(IDS_LOAD_NATURE_TEMP);
-            csWind = getStringFromRevitResource(IDS_LOAD_NATURE_WIND);
+            csStructuralColumns = getStringFromRevitResource(IDS_STRUCTURAL_COLUMNS) ?? csStructuralColumns;
+            csStructuralFraming = getStringFromRevitResource(IDS_STRUCTURAL_FRAMING) ?? csStructuralFraming;
+            csAccidental = getStringFromRevitResource(IDS_LOAD_NATURE_ACCIDENTAL) ?? csAccidental;
+            csDead = getStringFromRevitResource(IDS_LOAD_NATURE_DEAD) ?? csDead;
+            csLive = getStringFromRevitResource(IDS_LOAD_NATURE_LIVE) ?? csLive;
+            csRoofLive = getStringFromRevitResource(IDS_LOAD_NATURE_ROOF_LIVE) ?? csRoofLive;
+            csSeismic = getStringFromRevitResource(IDS_LOAD_NATURE_SEISMIC) ?? csSeismic;
+            csSnow = getStringFromRevitResource(IDS_LOAD_NATURE_SNOW) ?? csSnow;
+            csTemperature = getStringFromRevitResource(IDS_LOAD_NATURE_TEMP) ?? csTemperature;
+            csWind = getStringFromRevitResource(IDS_LOAD_NATURE_WIND) ?? csWind;
         }
 
         private static string getResourcePath()

@@ -140,6 +140,14 @@ namespace DALVITIX.Tests
 			Assert.True(q.IsAlmostEqualTo(new Gen.MgtCmdElement("ELEMENT", "", "").calcNodeOFCrossElem(walls).Single()));
 		}
 
+		// without Revit's resource library (as here) the Revit names keep their defaults
+		[Fact]
+		public void RevitStringsKeepTheirDefaultsWithoutTheResourceLibrary()
+		{
+			LocalizationUtilities.initializeRevitString();
+			Assert.Equal("Structural Columns", LocalizationUtilities.csStructuralColumns);
+		}
+
 		[Fact]
 		public void AnEmptyFileNameFails()
 		{
