@@ -135,6 +135,7 @@ namespace DALVITIX
 		private void Initialize(ExternalCommandData RvtExtCmdData)
 		{
 			if (AppDomain.CurrentDomain != null) {
+				AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(OnAssemblyResolve);
 				AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(OnAssemblyResolve);
 			}
 
