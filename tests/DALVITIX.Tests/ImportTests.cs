@@ -25,11 +25,11 @@ namespace DALVITIX.Tests
 		readonly Exported exported;
 		public ImportTests(Exported exported) { this.exported = exported; }
 
-		int Import(string mct, string log, string saved)
+		int Import(string mct, string log, string saved, string rmg = null)
 		{
 			return HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdCiv2Rvt", "--save", saved }, f => {
 				if (f.GetType().Name == "StartImportMgtForm") {
-					HostRun.Set(f, "revitModelText", Path.ChangeExtension(exported.Mct, ".rmg"));
+					HostRun.Set(f, "revitModelText", rmg ?? Path.ChangeExtension(exported.Mct, ".rmg"));
 					HostRun.Set(f, "norbeviaModelText", mct);
 					HostRun.Set(f, "logFileText", log);
 				}
@@ -139,6 +139,26 @@ namespace DALVITIX.Tests
 			string dir = HostRun.TempDir(), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
 			Assert.Equal(1, Import(Path.Combine(dir, "missing.mct"), log, saved));
 			Assert.Contains("FileNotFoundException", File.ReadAllText(log));
+			Func<string, int> count = model => new FilteredElementCollector(Document.Open(model)).OfClass(typeof(FamilyInstance)).GetElementCount();
+			Assert.Equal(count(HostRun.Example("frame.json")), count(saved));
+		}
+
+		// a row that cannot be read, in the revised model or in the original, fails the update as a missing file does
+		[Theory]
+		[InlineData("ELEMENT", false), InlineData("SECTION", false), InlineData("MATERIAL", false), InlineData("THICKNESS", false), InlineData("ELEMENT", true)]
+		public void AnUnreadableRowFailsAndLeavesTheModel(string cmd, bool inOriginal)
+		{
+			string dir = HostRun.TempDir(), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			string mct = Path.Combine(dir, "revised.mct"), rmg = Path.Combine(dir, "original.rmg");
+			File.Copy(exported.Mct, mct);
+			File.Copy(Path.ChangeExtension(exported.Mct, ".rmg"), rmg);
+			string[] lines = File.ReadAllLines(inOriginal ? rmg : mct);
+			int bad = Rows(lines, cmd).First().Key;
+			lines[bad] = " x" + lines[bad].Trim();
+			File.WriteAllLines(inOriginal ? rmg : mct, lines);
+
+			Assert.Equal(1, Import(mct, log, saved, rmg));
+			Assert.Contains("FormatException", File.ReadAllText(log));
 			Func<string, int> count = model => new FilteredElementCollector(Document.Open(model)).OfClass(typeof(FamilyInstance)).GetElementCount();
 			Assert.Equal(count(HostRun.Example("frame.json")), count(saved));
 		}

@@ -46,6 +46,7 @@ namespace DALVITIX.G2R
 			{
 				excpt.ToString();
 				System.Console.WriteLine( excpt );
+				throw;
 			}
 
 			return Originals;
@@ -80,6 +81,7 @@ namespace DALVITIX.G2R
 			{
 				excpt.ToString();
 				System.Console.WriteLine( excpt );
+				throw;
 			}
 
 			return Reviseds;

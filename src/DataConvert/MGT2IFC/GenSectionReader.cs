@@ -44,6 +44,7 @@ namespace DALVITIX.G2R
             {
                 e.ToString();
                 System.Console.WriteLine(e);
+                throw;
             }
         }
 
