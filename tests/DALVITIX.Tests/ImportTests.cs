@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Xunit;
@@ -25,7 +26,7 @@ namespace DALVITIX.Tests
 		readonly Exported exported;
 		public ImportTests(Exported exported) { this.exported = exported; }
 
-		int Import(string mct, string log, string saved, string rmg = null)
+		int Import(string mct, string log, string saved, string rmg = null, Action<DataGridView> mapping = null)
 		{
 			return HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdCiv2Rvt", "--save", saved }, f => {
 				if (f.GetType().Name == "StartImportMgtForm") {
@@ -35,7 +36,10 @@ namespace DALVITIX.Tests
 				}
 				else if (f.GetType().Name != "DlgSectionMappingResult")
 					return false;
-				f.BeginInvoke((Action)(() => HostRun.Click(f, "okBtn")));
+				f.BeginInvoke((Action)(() => {
+					if (mapping != null && f.GetType().Name == "DlgSectionMappingResult") mapping(HostRun.Find<DataGridView>(f, "resultGrid"));
+					HostRun.Click(f, "okBtn");
+				}));
 				return true;
 			});
 		}
@@ -131,6 +135,33 @@ namespace DALVITIX.Tests
 			string text = File.ReadAllText(log);
 			foreach (string count in new[] { "Thicknesses edited: 1", "Sections edited: 2", "Materials edited: 1", "Members deleted: 1", "Members added: " + (pieces.Count + girder.Count + 1), "0 with the default section", "1 by end points" })
 				Assert.Contains(count, text);
+		}
+
+		// a new beam and a new brace take the section of the concrete columns: each gets a type of the shipped framing family,
+		// or the Revit type picked in its row of the Section Mapping
+		[Theory]
+		[InlineData(null), InlineData("Pipe : P216.3x8.2")]
+		public void ABeamAndABraceOfAColumnSectionTakeAFramingType(string picked)
+		{
+			string dir = HostRun.TempDir(), mct = Path.Combine(dir, "revised.mct"), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			List<string> lines = File.ReadAllLines(exported.Mct).ToList();
+			Func<double, double, double, string> node = (x, y, z) => Rows(lines.ToArray(), "NODE").Single(r => r.Value.Skip(1).Select(double.Parse).SequenceEqual(new[] { x, y, z })).Value[0];
+			KeyValuePair<int, string[]> column = Rows(lines.ToArray(), "ELEMENT").First(r => r.Value[1] == "BEAM" && r.Value[3] == "1");
+			List<KeyValuePair<int, string[]>> elems = Rows(lines.ToArray(), "ELEMENT");
+			int next = elems.Max(e => int.Parse(e.Value[0])) + 1;
+			lines.Insert(elems.Last().Key + 1, string.Format(" {0}, BEAM, {1}, 1, {2}, {3}, 0", next, column.Value[2], node(0, 0, 3.6576), node(7.3152, 6.096, 3.6576)));
+			lines.Insert(elems.Last().Key + 2, string.Format(" {0}, BEAM, {1}, 1, {2}, {3}, 0", next + 1, column.Value[2], node(0, 0, 0), node(7.3152, 6.096, 3.6576)));
+			File.WriteAllLines(mct, lines);
+
+			Assert.Equal(0, Import(mct, log, saved, null, picked == null ? (Action<DataGridView>)null : grid => {
+				foreach (DataGridViewRow row in grid.Rows) row.Cells[5].Value = picked;
+			}));
+			Document doc = Document.Open(saved);
+			List<FamilyInstance> added = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+				.Where(m => m.Location is LocationCurve lc && lc.Curve.GetEndPoint(1).DistanceTo(new XYZ(24, 20, 12)) < 1e-6 && lc.Curve.GetEndPoint(0).X + lc.Curve.GetEndPoint(0).Y < 1e-6).ToList();
+			Assert.Equal(new[] { StructuralType.Beam, StructuralType.Brace }, added.Select(m => m.StructuralType).OrderBy(t => t).ToArray());
+			foreach (FamilyInstance m in added)
+				Assert.Equal(picked ?? "NORBEVIA Civil USER SB Frame", picked == null ? m.Symbol.Family.Name : m.Symbol.Family.Name + " : " + m.Symbol.Name);
 		}
 
 		[Fact]

@@ -736,6 +736,7 @@ namespace DALVITIX.G2R
                                     key.type = Autodesk.Revit.DB.Structure.StructuralType.Brace;
                                     key.bDiffFamily = true;
 
+                                    result = new SectionMappingResult { bNeedBrace = true }; // a row of its own, apart from the beams
                                     result.members.AddRange(membersBr.Distinct().ToList());
                                     GenExpt.GenSectEntry codeGenSect = new GenExpt.GenSectEntry();
                                     codeGenSect.code    = pair.Value.DB;
@@ -746,7 +747,7 @@ namespace DALVITIX.G2R
                                     {
                                         result.eMappedBy = MappedBy.Unmapped; // mapping to default
                                     }
-                                    else if (result.RvtSymbolBeam == null)
+                                    else if (result.RvtSymbolBrace == null)
                                     {
                                         result.bNeedLoad = true;
                                     }
@@ -905,6 +906,7 @@ namespace DALVITIX.G2R
                     SectionMappingKey key = new SectionMappingKey();
                     key.GenSectionKey = secId;
                     key.type = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+                    result = new SectionMappingResult { bNeedBeam = true }; // a row of its own, apart from the columns
                     result.members.AddRange(membersB.Distinct().ToList());
 
                     if (!myMappingRule.FindSectMapping(codeGenSect, result))
@@ -923,12 +925,13 @@ namespace DALVITIX.G2R
                     SectionMappingKey key = new SectionMappingKey();
                     key.GenSectionKey = secId;
                     key.type = Autodesk.Revit.DB.Structure.StructuralType.Brace;
+                    result = new SectionMappingResult { bNeedBrace = true }; // a row of its own, apart from the beams
                     result.members.AddRange(membersBr.Distinct().ToList());
                     if (!myMappingRule.FindSectMapping(codeGenSect, result))
                     {
                         result.eMappedBy = MappedBy.Unmapped; // mapping to default
                     }
-                    else if (result.RvtSymbolBeam == null)
+                    else if (result.RvtSymbolBrace == null)
                     {
                         result.bNeedLoad = true;
                     }
@@ -961,19 +964,19 @@ namespace DALVITIX.G2R
                     {
                         if (result.bNeedColumn)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolColumn);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolColumn;
                         }
                         else if (result.bNeedBeam)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolBeam);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolBeam;
                         }
                         else if (result.bNeedBrace)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolBrace);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolBrace;
                         }
                         else // ??? --> default section...
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolBeam);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolBeam;
                         }
                     }
                 }
@@ -1052,7 +1055,7 @@ namespace DALVITIX.G2R
 
                         if (pair.Key.bDiffFamily)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, newSection);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = newSection;
                         }
                     }
                 }   
