@@ -137,6 +137,39 @@ namespace DALVITIX.Tests
 				Assert.Contains(count, text);
 		}
 
+		// the revised concrete, under the name of the Revit material, changes that material's asset; a column of one element
+		// (both files: its elements joined, as a coarser element size gives) turns to its new beta angle
+		[Fact]
+		public void ARevitMaterialAndAColumnTakeTheRevisedValues()
+		{
+			string dir = HostRun.TempDir(), mct = Path.Combine(dir, "revised.mct"), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			string rmg = Path.Combine(dir, "original.rmg");
+			Func<string, string, string[]> oneElement = (file, angle) => {
+				List<string> lines = File.ReadAllLines(file).ToList();
+				KeyValuePair<int, string[]> member = Rows(lines.ToArray(), "MEMBER").First();
+				List<KeyValuePair<int, string[]>> elems = Rows(lines.ToArray(), "ELEMENT").Where(r => r.Value[0] == member.Value[1] || member.Value.Skip(3).Contains(r.Value[0])).ToList();
+				elems[0].Value[5] = elems.Last().Value[5];
+				elems[0].Value[6] = angle;
+				lines[elems[0].Key] = " " + string.Join(", ", elems[0].Value);
+				foreach (int i in elems.Skip(1).Select(r => r.Key).Concat(new[] { member.Key }).OrderByDescending(i => i))
+					lines.RemoveAt(i);
+				return lines.ToArray();
+			};
+			File.WriteAllLines(rmg, oneElement(Path.ChangeExtension(exported.Mct, ".rmg"), "90"));
+			string[] revised = oneElement(exported.Mct, "30");
+			KeyValuePair<int, string[]> conc = Rows(revised, "MATERIAL").Single(r => r.Value[1] == "CONC");
+			revised[conc.Key] = " " + conc.Value[0] + ", CONC, Concrete C30/37, 0, 0, , C, NO, 0, 2, 33000000, 0.2, 1E-05, 24, 0";
+			File.WriteAllLines(mct, revised);
+
+			Assert.Equal(0, Import(mct, log, saved, rmg));
+			Document doc = Document.Open(saved);
+			Assert.Equal(33e9 * 0.3048, ((PropertySetElement)doc.GetElement(new ElementId(200))).GetStructuralAsset().YoungModulus.X, 0);
+			// PlaceColumn's convention: a column of beta angle b stands turned by b - 90 degrees
+			double turned = ((LocationPoint)doc.GetElement(new ElementId(400)).Location).Rotation - (30 - 90) * Math.PI / 180;
+			Assert.Equal(0, Math.Sin(turned), 9);
+			Assert.Equal(1, Math.Cos(turned), 9);
+		}
+
 		// a new beam and a new brace take the section of the concrete columns: each gets a type of the shipped framing family,
 		// or the Revit type picked in its row of the Section Mapping
 		[Theory]

@@ -554,6 +554,10 @@ namespace DALVITIX.G2R
                 rm.SetMaterialAspectByPropertySet(
                     MaterialAspect.Structural, pse.Id);
             }
+            else // the asset got is a copy: write it back
+            {
+                (ExCmdDALVITIX2Rvt.RvtDoc.GetElement(rm.StructuralAssetId) as PropertySetElement).SetStructuralAsset(structAsset);
+            }
 
             if (rm.ThermalAssetId == null || rm.ThermalAssetId.Value == -1) // new material
             {
@@ -562,6 +566,10 @@ namespace DALVITIX.G2R
 
                 rm.SetMaterialAspectByPropertySet(
                     MaterialAspect.Thermal, pse.Id);
+            }
+            else
+            {
+                (ExCmdDALVITIX2Rvt.RvtDoc.GetElement(rm.ThermalAssetId) as PropertySetElement).SetThermalAsset(thermalAsset);
             }
         }
 
@@ -1737,7 +1745,7 @@ namespace DALVITIX.G2R
                         XYZ SP = new XYZ(lp.Point.X, lp.Point.Y, lp.Point.Z + 1);
                         Line axis = Line.CreateBound(BP, SP);
 
-                        double angle = -((ele.angle + 90) * Math.PI / 180.0) - lp.Rotation;
+                        double angle = (ele.angle - 90) * Math.PI / 180.0 - lp.Rotation; // PlaceColumn turns a new column by angle - 90
                         ElementTransformUtils.RotateElement(ExCmdDALVITIX2Rvt.RvtDoc, ele_FamInst.Id, axis, angle);
                         Summary.NumEditMem.NumEditByRotationAngle++;
                     }
