@@ -57,6 +57,17 @@ namespace DALVITIX.Tests
 			Assert.Equal(ElementId.InvalidElementId, IDMAP.GetRevitID(plate, "section"));
 		}
 
+		// the example's upper story stands at 12 ft = 3.6576 m: the same story in both files is no change
+		[Fact]
+		public void AStoryOffAWholeMetreIsMatched()
+		{
+			string[] rows = { "*STORY  ; Story", " Level 1, 0, NO", " Level 2, 3.6576, NO" };
+			G2R.MgtCompareStory stories = new G2R.MgtCompareStory();
+			stories.ReadMgtOriginal(ref rows);
+			stories.ReadMgtRevised(ref rows);
+			Assert.Empty(stories.FindChanges());
+		}
+
 		[Fact]
 		public void UnitFactorsIgnoreTheCaseOfUnitNames()
 		{

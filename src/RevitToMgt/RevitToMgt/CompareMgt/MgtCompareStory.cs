@@ -73,7 +73,7 @@ namespace DALVITIX.G2R
             story.level = double.Parse(words[1].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
             story.bFLDIAP = words[2].ToString().Trim() == "YES";
 
-            origiHashtable.Add(Math.Round(story.level), story);
+            origiHashtable.Add(story.level, story);
             return true;
         }
 
