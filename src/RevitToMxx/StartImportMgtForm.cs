@@ -58,6 +58,7 @@ namespace DALVITIX
                 box.SelectionStart = box.Text.Length;
                 FillEmptyFiles();
             }
+            dlg.Dispose();
         }
 
         private void revitModelBrowseBtn_Click(object sender, EventArgs e)
