@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Xunit;
@@ -25,17 +26,20 @@ namespace DALVITIX.Tests
 		readonly Exported exported;
 		public ImportTests(Exported exported) { this.exported = exported; }
 
-		int Import(string mct, string log, string saved)
+		int Import(string mct, string log, string saved, string rmg = null, Action<DataGridView> mapping = null)
 		{
 			return HostRun.Run(new[] { HostRun.Example("frame.json"), "DALVITIX.ExCmdCiv2Rvt", "--save", saved }, f => {
 				if (f.GetType().Name == "StartImportMgtForm") {
-					HostRun.Set(f, "revitModelText", Path.ChangeExtension(exported.Mct, ".rmg"));
+					HostRun.Set(f, "revitModelText", rmg ?? Path.ChangeExtension(exported.Mct, ".rmg"));
 					HostRun.Set(f, "norbeviaModelText", mct);
 					HostRun.Set(f, "logFileText", log);
 				}
 				else if (f.GetType().Name != "DlgSectionMappingResult")
 					return false;
-				f.BeginInvoke((Action)(() => HostRun.Click(f, "okBtn")));
+				f.BeginInvoke((Action)(() => {
+					if (mapping != null && f.GetType().Name == "DlgSectionMappingResult") mapping(HostRun.Find<DataGridView>(f, "resultGrid"));
+					HostRun.Click(f, "okBtn");
+				}));
 				return true;
 			});
 		}
@@ -133,12 +137,92 @@ namespace DALVITIX.Tests
 				Assert.Contains(count, text);
 		}
 
+		// the revised concrete, under the name of the Revit material, changes that material's asset; a column of one element
+		// (both files: its elements joined, as a coarser element size gives) turns to its new beta angle
+		[Fact]
+		public void ARevitMaterialAndAColumnTakeTheRevisedValues()
+		{
+			string dir = HostRun.TempDir(), mct = Path.Combine(dir, "revised.mct"), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			string rmg = Path.Combine(dir, "original.rmg");
+			Func<string, string, string[]> oneElement = (file, angle) => {
+				List<string> lines = File.ReadAllLines(file).ToList();
+				KeyValuePair<int, string[]> member = Rows(lines.ToArray(), "MEMBER").First();
+				List<KeyValuePair<int, string[]>> elems = Rows(lines.ToArray(), "ELEMENT").Where(r => r.Value[0] == member.Value[1] || member.Value.Skip(3).Contains(r.Value[0])).ToList();
+				elems[0].Value[5] = elems.Last().Value[5];
+				elems[0].Value[6] = angle;
+				lines[elems[0].Key] = " " + string.Join(", ", elems[0].Value);
+				foreach (int i in elems.Skip(1).Select(r => r.Key).Concat(new[] { member.Key }).OrderByDescending(i => i))
+					lines.RemoveAt(i);
+				return lines.ToArray();
+			};
+			File.WriteAllLines(rmg, oneElement(Path.ChangeExtension(exported.Mct, ".rmg"), "90"));
+			string[] revised = oneElement(exported.Mct, "30");
+			KeyValuePair<int, string[]> conc = Rows(revised, "MATERIAL").Single(r => r.Value[1] == "CONC");
+			revised[conc.Key] = " " + conc.Value[0] + ", CONC, Concrete C30/37, 0, 0, , C, NO, 0, 2, 33000000, 0.2, 1E-05, 24, 0";
+			File.WriteAllLines(mct, revised);
+
+			Assert.Equal(0, Import(mct, log, saved, rmg));
+			Document doc = Document.Open(saved);
+			Assert.Equal(33e9 * 0.3048, ((PropertySetElement)doc.GetElement(new ElementId(200))).GetStructuralAsset().YoungModulus.X, 0);
+			// PlaceColumn's convention: a column of beta angle b stands turned by b - 90 degrees
+			double turned = ((LocationPoint)doc.GetElement(new ElementId(400)).Location).Rotation - (30 - 90) * Math.PI / 180;
+			Assert.Equal(0, Math.Sin(turned), 9);
+			Assert.Equal(1, Math.Cos(turned), 9);
+		}
+
+		// a new beam and a new brace take the section of the concrete columns: each gets a type of the shipped framing family,
+		// or the Revit type picked in its row of the Section Mapping
+		[Theory]
+		[InlineData(null), InlineData("Pipe : P216.3x8.2")]
+		public void ABeamAndABraceOfAColumnSectionTakeAFramingType(string picked)
+		{
+			string dir = HostRun.TempDir(), mct = Path.Combine(dir, "revised.mct"), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			List<string> lines = File.ReadAllLines(exported.Mct).ToList();
+			Func<double, double, double, string> node = (x, y, z) => Rows(lines.ToArray(), "NODE").Single(r => r.Value.Skip(1).Select(double.Parse).SequenceEqual(new[] { x, y, z })).Value[0];
+			KeyValuePair<int, string[]> column = Rows(lines.ToArray(), "ELEMENT").First(r => r.Value[1] == "BEAM" && r.Value[3] == "1");
+			List<KeyValuePair<int, string[]>> elems = Rows(lines.ToArray(), "ELEMENT");
+			int next = elems.Max(e => int.Parse(e.Value[0])) + 1;
+			lines.Insert(elems.Last().Key + 1, string.Format(" {0}, BEAM, {1}, 1, {2}, {3}, 0", next, column.Value[2], node(0, 0, 3.6576), node(7.3152, 6.096, 3.6576)));
+			lines.Insert(elems.Last().Key + 2, string.Format(" {0}, BEAM, {1}, 1, {2}, {3}, 0", next + 1, column.Value[2], node(0, 0, 0), node(7.3152, 6.096, 3.6576)));
+			File.WriteAllLines(mct, lines);
+
+			Assert.Equal(0, Import(mct, log, saved, null, picked == null ? (Action<DataGridView>)null : grid => {
+				foreach (DataGridViewRow row in grid.Rows) row.Cells[5].Value = picked;
+			}));
+			Document doc = Document.Open(saved);
+			List<FamilyInstance> added = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+				.Where(m => m.Location is LocationCurve lc && lc.Curve.GetEndPoint(1).DistanceTo(new XYZ(24, 20, 12)) < 1e-6 && lc.Curve.GetEndPoint(0).X + lc.Curve.GetEndPoint(0).Y < 1e-6).ToList();
+			Assert.Equal(new[] { StructuralType.Beam, StructuralType.Brace }, added.Select(m => m.StructuralType).OrderBy(t => t).ToArray());
+			foreach (FamilyInstance m in added)
+				Assert.Equal(picked ?? "NORBEVIA Civil USER SB Frame", picked == null ? m.Symbol.Family.Name : m.Symbol.Family.Name + " : " + m.Symbol.Name);
+		}
+
 		[Fact]
 		public void AMissingRevisedModelFailsAndLeavesTheModel()
 		{
 			string dir = HostRun.TempDir(), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
 			Assert.Equal(1, Import(Path.Combine(dir, "missing.mct"), log, saved));
 			Assert.Contains("FileNotFoundException", File.ReadAllText(log));
+			Func<string, int> count = model => new FilteredElementCollector(Document.Open(model)).OfClass(typeof(FamilyInstance)).GetElementCount();
+			Assert.Equal(count(HostRun.Example("frame.json")), count(saved));
+		}
+
+		// a row that cannot be read, in the revised model or in the original, fails the update as a missing file does
+		[Theory]
+		[InlineData("ELEMENT", false), InlineData("SECTION", false), InlineData("MATERIAL", false), InlineData("THICKNESS", false), InlineData("ELEMENT", true)]
+		public void AnUnreadableRowFailsAndLeavesTheModel(string cmd, bool inOriginal)
+		{
+			string dir = HostRun.TempDir(), log = Path.Combine(dir, "update.log"), saved = Path.Combine(dir, "out.json");
+			string mct = Path.Combine(dir, "revised.mct"), rmg = Path.Combine(dir, "original.rmg");
+			File.Copy(exported.Mct, mct);
+			File.Copy(Path.ChangeExtension(exported.Mct, ".rmg"), rmg);
+			string[] lines = File.ReadAllLines(inOriginal ? rmg : mct);
+			int bad = Rows(lines, cmd).First().Key;
+			lines[bad] = " x" + lines[bad].Trim();
+			File.WriteAllLines(inOriginal ? rmg : mct, lines);
+
+			Assert.Equal(1, Import(mct, log, saved, rmg));
+			Assert.Contains("FormatException", File.ReadAllText(log));
 			Func<string, int> count = model => new FilteredElementCollector(Document.Open(model)).OfClass(typeof(FamilyInstance)).GetElementCount();
 			Assert.Equal(count(HostRun.Example("frame.json")), count(saved));
 		}

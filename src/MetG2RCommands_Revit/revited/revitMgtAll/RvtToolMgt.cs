@@ -554,6 +554,10 @@ namespace DALVITIX.G2R
                 rm.SetMaterialAspectByPropertySet(
                     MaterialAspect.Structural, pse.Id);
             }
+            else // the asset got is a copy: write it back
+            {
+                (ExCmdDALVITIX2Rvt.RvtDoc.GetElement(rm.StructuralAssetId) as PropertySetElement).SetStructuralAsset(structAsset);
+            }
 
             if (rm.ThermalAssetId == null || rm.ThermalAssetId.Value == -1) // new material
             {
@@ -562,6 +566,10 @@ namespace DALVITIX.G2R
 
                 rm.SetMaterialAspectByPropertySet(
                     MaterialAspect.Thermal, pse.Id);
+            }
+            else
+            {
+                (ExCmdDALVITIX2Rvt.RvtDoc.GetElement(rm.ThermalAssetId) as PropertySetElement).SetThermalAsset(thermalAsset);
             }
         }
 
@@ -736,6 +744,7 @@ namespace DALVITIX.G2R
                                     key.type = Autodesk.Revit.DB.Structure.StructuralType.Brace;
                                     key.bDiffFamily = true;
 
+                                    result = new SectionMappingResult { bNeedBrace = true }; // a row of its own, apart from the beams
                                     result.members.AddRange(membersBr.Distinct().ToList());
                                     GenExpt.GenSectEntry codeGenSect = new GenExpt.GenSectEntry();
                                     codeGenSect.code    = pair.Value.DB;
@@ -746,7 +755,7 @@ namespace DALVITIX.G2R
                                     {
                                         result.eMappedBy = MappedBy.Unmapped; // mapping to default
                                     }
-                                    else if (result.RvtSymbolBeam == null)
+                                    else if (result.RvtSymbolBrace == null)
                                     {
                                         result.bNeedLoad = true;
                                     }
@@ -905,6 +914,7 @@ namespace DALVITIX.G2R
                     SectionMappingKey key = new SectionMappingKey();
                     key.GenSectionKey = secId;
                     key.type = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+                    result = new SectionMappingResult { bNeedBeam = true }; // a row of its own, apart from the columns
                     result.members.AddRange(membersB.Distinct().ToList());
 
                     if (!myMappingRule.FindSectMapping(codeGenSect, result))
@@ -923,12 +933,13 @@ namespace DALVITIX.G2R
                     SectionMappingKey key = new SectionMappingKey();
                     key.GenSectionKey = secId;
                     key.type = Autodesk.Revit.DB.Structure.StructuralType.Brace;
+                    result = new SectionMappingResult { bNeedBrace = true }; // a row of its own, apart from the beams
                     result.members.AddRange(membersBr.Distinct().ToList());
                     if (!myMappingRule.FindSectMapping(codeGenSect, result))
                     {
                         result.eMappedBy = MappedBy.Unmapped; // mapping to default
                     }
-                    else if (result.RvtSymbolBeam == null)
+                    else if (result.RvtSymbolBrace == null)
                     {
                         result.bNeedLoad = true;
                     }
@@ -961,19 +972,19 @@ namespace DALVITIX.G2R
                     {
                         if (result.bNeedColumn)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolColumn);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolColumn;
                         }
                         else if (result.bNeedBeam)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolBeam);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolBeam;
                         }
                         else if (result.bNeedBrace)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolBrace);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolBrace;
                         }
                         else // ??? --> default section...
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, result.RvtSymbolBeam);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = result.RvtSymbolBeam;
                         }
                     }
                 }
@@ -1052,7 +1063,7 @@ namespace DALVITIX.G2R
 
                         if (pair.Key.bDiffFamily)
                         {
-                            RvtDiffFamilySections.Add(pair.Key.GenSectionKey, newSection);
+                            RvtDiffFamilySections[pair.Key.GenSectionKey] = newSection;
                         }
                     }
                 }   
@@ -1734,7 +1745,7 @@ namespace DALVITIX.G2R
                         XYZ SP = new XYZ(lp.Point.X, lp.Point.Y, lp.Point.Z + 1);
                         Line axis = Line.CreateBound(BP, SP);
 
-                        double angle = -((ele.angle + 90) * Math.PI / 180.0) - lp.Rotation;
+                        double angle = (ele.angle - 90) * Math.PI / 180.0 - lp.Rotation; // PlaceColumn turns a new column by angle - 90
                         ElementTransformUtils.RotateElement(ExCmdDALVITIX2Rvt.RvtDoc, ele_FamInst.Id, axis, angle);
                         Summary.NumEditMem.NumEditByRotationAngle++;
                     }
