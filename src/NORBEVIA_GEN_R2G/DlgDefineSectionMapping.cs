@@ -52,6 +52,7 @@ namespace DALVITIX.R2G
 		private Font myFont;
 
 		private ComboBox EditingControlCombo = null;
+		private Document famDoc = null;   // the family opened for editing, closed with the dialog or when another type is picked
 
         internal DlgDefineSectionMapping(FamilySymbol fs, SectionMappingResult smr, Mode mode)
         {
@@ -124,6 +125,7 @@ namespace DALVITIX.R2G
 
             SetControlStates();
 
+            string savedShape = this.result.GenSection.shape;
             if (this.symbol != null)
             {
                 this.GuessGenSectionShape();
@@ -153,12 +155,15 @@ namespace DALVITIX.R2G
 
             if (this.mode == Mode.Modify && this.result.eMappedBy == MappedBy.Custom_Name)
             {
+                this.result.GenSection.shape = savedShape;
                 this.cbxShape.SelectedIndex = this.GetShapeIndex();
                 this.cbxCode.SelectedIndex = this.cbxCode.FindStringExact(this.result.GenSection.code);
                 this.cbxName.SelectedIndex = this.cbxName.FindStringExact(this.result.GenSection.name);
             }
             else if (this.mode == Mode.Modify && this.result.eMappedBy == MappedBy.Custom_Param)
             {
+                this.result.GenSection.shape = savedShape;
+                this.cbxShape.SelectedIndex = this.GetShapeIndex();
                 this.PopulateDataGridView1();
             }
         }
@@ -232,16 +237,17 @@ namespace DALVITIX.R2G
                 RexAnalyze();
             }
 
-            g.FillRectangle(new SolidBrush(Color.White), owner.ClientRectangle);  
-			g.DrawRectangle(new Pen(new SolidBrush(Color.Black), 1.0F), owner.ClientRectangle);
+            g.FillRectangle(Brushes.White, owner.ClientRectangle);  
+			g.DrawRectangle(Pens.Black, owner.ClientRectangle);
 
             LinearGradientBrush lgbr = new LinearGradientBrush(new Point(owner.ClientRectangle.Left, owner.ClientRectangle.Top), new Point(owner.ClientRectangle.Right, owner.ClientRectangle.Bottom),
                                                                Color.White, Color.Gray);  
 			if (this.RvtSectPath != null)
             {
 				g.FillPath(lgbr, this.RvtSectPath);
-				g.DrawPath(new Pen(new SolidBrush(Color.Black), 1.0F), this.RvtSectPath);
+				g.DrawPath(Pens.Black, this.RvtSectPath);
 			}
+			lgbr.Dispose();
         }
 
         private void GuessGenSectionShape()
@@ -311,6 +317,11 @@ namespace DALVITIX.R2G
 			var rvtFamType = new REX.ContentGenerator.Converters.RVTFamilyConverter(ExCmdRvt2DALVITIX.RvtCmdContext, false).GetFamily(this.symbol, ECategoryType.OST_StructConnectionProfiles);
             if (rvtFamType == null)
             {
+                if (activate_flag)
+                {
+                    ExCmdRvt2DALVITIX.myTransaction.RollBack();
+                    ExCmdRvt2DALVITIX.myTransaction.Start();
+                }
                 return ESectionType.Unknown;
             }
             else
@@ -325,6 +336,7 @@ namespace DALVITIX.R2G
 
                 while (contour.Shape.Count > 0 && pictureBox3 != null)
                 {
+                    if (RvtSectPath != null) RvtSectPath.Dispose();
                     RvtSectPath = new GraphicsPath();
 
                     BoundingBoxREXxyz BoundBox = null;
@@ -501,7 +513,8 @@ namespace DALVITIX.R2G
 		private void GetRexRevitFamilyInfo()
 		{
 			ExCmdRvt2DALVITIX.myTransaction.RollBack();
-			Document FamDoc = ExCmdRvt2DALVITIX.RvtDoc.EditFamily(this.symbol.Family);
+			if (this.famDoc != null) this.famDoc.Close(false);
+			Document FamDoc = this.famDoc = ExCmdRvt2DALVITIX.RvtDoc.EditFamily(this.symbol.Family);
 
             var dicAll = Rvt.Query.Family.GetAllFamilySymbols();
 
@@ -711,6 +724,7 @@ namespace DALVITIX.R2G
 			if (dataGridView1.Columns[dataGridView1.CurrentCell.ColumnIndex].Name.Equals("cbxCol"))
 			{
 				EditingControlCombo = (ComboBox)e.Control;
+				EditingControlCombo.DropDownClosed -= new System.EventHandler(dataGridView1_ComboCellTextChanged);
 				EditingControlCombo.DropDownClosed += new System.EventHandler(dataGridView1_ComboCellTextChanged);
 			}
 		}
@@ -752,7 +766,7 @@ namespace DALVITIX.R2G
 					foreach (System.Windows.Forms.DataGridViewRow row in dataGridView1.Rows)
 					{
 						if (row.Cells[1].Value == null) continue;
-						int idx1 = 0;
+						int idx1 = -1;
 						string param1 = row.Cells[0].Value.ToString().Trim();
 						for (int i = 0; i < values.Count; i++)
 						{
@@ -763,9 +777,9 @@ namespace DALVITIX.R2G
 							}
 						}
 
-						int idx2 = 0;
+						int idx2 = -1;
 						string param2 = row.Cells[1].Value.ToString();
-						if (param2 != "Ignore")
+						if (param2 != "Ignore" && idx1 >= 0)
 						{
 							for (int i = 0; i < genParams.Length; i++)
 							{
@@ -776,7 +790,7 @@ namespace DALVITIX.R2G
 								}
 							}
 
-							GenSizes[idx2] = values[idx1].Item2;
+							if (idx2 >= 0) GenSizes[idx2] = values[idx1].Item2;
 						}
 					}
 				}
@@ -948,7 +962,7 @@ namespace DALVITIX.R2G
 
 		private void cbxName_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			this.result.GenSection.name = this.cbxName.SelectedItem.ToString();
+			this.result.GenSection.name = this.cbxName.SelectedItem?.ToString();
 			this.GetGenParamValues();
 			this.pictureBox2.Invalidate();
 		}
@@ -1045,7 +1059,7 @@ namespace DALVITIX.R2G
 			child.GenParamSelected = row.Cells[1].Value.ToString();
 			if (child.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				if (ExistDuplicateParamPair(child.RvtParamSelected, child.GenParamSelected))
+				if (child.GenParamSelected != row.Cells[1].Value.ToString() && ExistDuplicateParamPair(child.RvtParamSelected, child.GenParamSelected))
 				{
 					MessageBox.Show("Coincident Mapping already exists.");
 					return;
@@ -1077,6 +1091,13 @@ namespace DALVITIX.R2G
 			this.pictureBox2.Invalidate();
 		}
 #endregion
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			if (this.famDoc != null) this.famDoc.Close(false);
+			this.famDoc = null;
+			base.OnFormClosed(e);
+		}
 
 		protected override void Dispose(bool disposing)
 		{

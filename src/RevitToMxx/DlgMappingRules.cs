@@ -175,8 +175,8 @@ namespace DALVITIX
         // 추가 : 패밀리 타입을 골라 새 규칙 정의
         protected override MappingRule.SectRule RuleFromEditor()
         {
-            DlgDefineSectionMapping dlg = new DlgDefineSectionMapping(null, new SectionMappingResult(), DlgDefineSectionMapping.Mode.New);
-            return dlg.ShowDialog() == DialogResult.OK && dlg.symbol != null ? ToRule(dlg.symbol, dlg.result) : null;
+            using (DlgDefineSectionMapping dlg = new DlgDefineSectionMapping(null, new SectionMappingResult(), DlgDefineSectionMapping.Mode.New))
+                return dlg.ShowDialog() == DialogResult.OK && dlg.symbol != null ? ToRule(dlg.symbol, dlg.result) : null;
         }
 
         protected override void ChangeRule(ListViewItem item)
@@ -191,8 +191,8 @@ namespace DALVITIX
 
             SectionMappingResult smr = new SectionMappingResult { eMappedBy = r.eMappedBy, parameters = new List<Tuple<string, string>>(r.parameters) };
             smr.GenSection = new GenExpt.GenSectEntry { code = r.GenSection.code, shape = r.GenSection.shape, name = r.GenSection.name };
-            DlgDefineSectionMapping dlg = new DlgDefineSectionMapping(fs, smr, DlgDefineSectionMapping.Mode.Modify);
-            if (dlg.ShowDialog() == DialogResult.OK) ReplaceRow(item, ToRule(fs, dlg.result));
+            using (DlgDefineSectionMapping dlg = new DlgDefineSectionMapping(fs, smr, DlgDefineSectionMapping.Mode.Modify))
+                if (dlg.ShowDialog() == DialogResult.OK) ReplaceRow(item, ToRule(fs, dlg.result));
         }
 
         protected override void Commit(List<MappingRule.SectRule> rules)

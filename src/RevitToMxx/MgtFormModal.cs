@@ -136,7 +136,8 @@ namespace DALVITIX{
             dlg.Filter = "RMG files(*.rmg)|*.rmg|All files(*.*)|*.*";
             dlg.CheckFileExists = false;
             dlg.DefaultExt = "rmg";
-            dlg.InitialDirectory = backupFileText.Text;
+            if (backupFileText.Text.Trim() != "")
+                dlg.InitialDirectory = System.IO.Path.GetDirectoryName(backupFileText.Text);
             if (dlg.ShowDialog() == DialogResult.OK)
             {
                 backupFileText.Text = dlg.FileName;
@@ -162,7 +163,8 @@ namespace DALVITIX{
                 dlg.Filter = "MCT files(*.mct)|*.mct|All files(*.*)|*.*";
                 dlg.DefaultExt = "mct";
                 dlg.CheckFileExists = false;
-                dlg.InitialDirectory = MgtFileText.Text;
+                if (MgtFileText.Text.Trim() != "")
+                    dlg.InitialDirectory = System.IO.Path.GetDirectoryName(MgtFileText.Text);
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     MgtFileText.Text = dlg.FileName;
@@ -374,6 +376,7 @@ namespace DALVITIX{
         {
             DlgSectionAutoMappingRule dlg = new DlgSectionAutoMappingRule();
             dlg.ShowDialog();
+            dlg.Dispose();
             
         }
 
@@ -381,6 +384,7 @@ namespace DALVITIX{
         {
             DlgSectionCustomMappingRule dlg = new DlgSectionCustomMappingRule();
             dlg.ShowDialog();
+            dlg.Dispose();
 
         }
 
@@ -388,12 +392,14 @@ namespace DALVITIX{
         {
             DlgMaterialAutoMappingRule dlg = new DlgMaterialAutoMappingRule();
             dlg.ShowDialog();
+            dlg.Dispose();
         }
 
         private void buttonMatlCustom_Click(object sender, EventArgs e)
         {
             DlgMaterialCustomMappingRule dlg = new DlgMaterialCustomMappingRule();
             dlg.ShowDialog();
+            dlg.Dispose();
         }
 
 		/// <summary>

@@ -73,6 +73,9 @@ namespace Autodesk.Revit.DB
 			return fd;
 		}
 
+		// the stand-in keeps no list of open documents: closing one has nothing to save or release
+		public bool Close(bool saveModified) => true;
+
 		internal T Add<T>(T e) where T : Element
 		{
 			if (e.Id == null)

@@ -39,6 +39,7 @@ namespace DALVITIX.G2R
         private List<FamilyType> fam_types;
         private List<FamilyParameter> fam_params;
         private List<List<Tuple<string, double>>> fam_type_param_values;
+        private Document famDoc;   // the family opened for editing, closed with the dialog or when another type is picked
 
         internal Mode mode { get; private set; }
         internal Method method { get; private set; }
@@ -96,6 +97,7 @@ namespace DALVITIX.G2R
 
             SetControlStates();
 
+            string savedShape = this.result.GenSection.shape;
             if (symbol != null)
             {
                 GuessGenSectionShape();
@@ -123,12 +125,15 @@ namespace DALVITIX.G2R
 
             if (this.mode == Mode.Modify && this.result.eMappedBy == MappedBy.Custom_Name)
             {
+                this.result.GenSection.shape = savedShape;
                 this.cbxShape.SelectedIndex = GetShapeIndex();
                 this.cbxCode.SelectedIndex = this.cbxCode.FindStringExact(this.result.GenSection.code);
                 this.cbxName.SelectedIndex = this.cbxName.FindStringExact(this.result.GenSection.name);
             }
             else if (this.mode == Mode.Modify && this.result.eMappedBy == MappedBy.Custom_Param)
             {
+                this.result.GenSection.shape = savedShape;
+                this.cbxShape.SelectedIndex = GetShapeIndex();
                 PopulateDataGridView1();
             }
         }
@@ -211,6 +216,7 @@ namespace DALVITIX.G2R
 
             if (data.Shape.Count > 0 && pictureBox3 != null)
             {
+                if (this.RvtSectPath != null) this.RvtSectPath.Dispose();
                 this.RvtSectPath = new GraphicsPath();
 
                 REX.Common.Geometry.BoundingBoxREXxyz bound = null;
@@ -285,8 +291,8 @@ namespace DALVITIX.G2R
                 var estyp = RexAnalyze();
             }
 
-            g.FillRectangle(new SolidBrush(Color.White), pb.ClientRectangle);
-            g.DrawRectangle(new Pen(new SolidBrush(Color.Black), 1), pb.ClientRectangle);
+            g.FillRectangle(Brushes.White, pb.ClientRectangle);
+            g.DrawRectangle(Pens.Black, pb.ClientRectangle);
 
             LinearGradientBrush linGrBrush = new LinearGradientBrush(new Point(pb.ClientRectangle.Left, pb.ClientRectangle.Top),
                                                                      new Point(pb.ClientRectangle.Right, pb.ClientRectangle.Bottom),
@@ -294,8 +300,9 @@ namespace DALVITIX.G2R
             if (this.RvtSectPath != null)
             {
                 g.FillPath(linGrBrush, this.RvtSectPath);
-                g.DrawPath(new Pen(new SolidBrush(Color.Black), 1), this.RvtSectPath);
+                g.DrawPath(Pens.Black, this.RvtSectPath);
             }
+            linGrBrush.Dispose();
         }
 
         private void GuessGenSectionShape()
@@ -430,7 +437,8 @@ namespace DALVITIX.G2R
         {
             ExCmdRvt2DALVITIX.myTransaction.RollBack();
 
-            Document document = ExCmdRvt2DALVITIX.RvtDoc.EditFamily(symbol.Family);
+            if (famDoc != null) famDoc.Close(false);
+            Document document = famDoc = ExCmdRvt2DALVITIX.RvtDoc.EditFamily(symbol.Family);
             var fsList = Rvt.Query.Family.GetAllFamilySymbols();
 
             KeyValuePair<string, List<FamilySymbol>> familyTypes = fsList.First(kvp => kvp.Key == symbol.Family.Name);
@@ -626,6 +634,7 @@ namespace DALVITIX.G2R
             if (this.dataGridView1.Columns[this.dataGridView1.CurrentCell.ColumnIndex].Name.Equals("cbxCol"))
             {
                 EditingControlCombo = e.Control as ComboBox;
+                EditingControlCombo.DropDownClosed -= dataGridView1_ComboCellTextChanged;
                 EditingControlCombo.DropDownClosed += dataGridView1_ComboCellTextChanged;
             }
         }
@@ -662,7 +671,8 @@ namespace DALVITIX.G2R
 
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
-                    int iii = 0;
+                    if (row.Cells[1].Value == null) continue;
+                    int iii = -1;
                     string rvpara = row.Cells[0].Value.ToString().Trim();
                     for (int ii = 0; ii < list.Count; ii++)
                     {
@@ -672,7 +682,7 @@ namespace DALVITIX.G2R
                             break;
                         }
                     }
-                    int jjj = 0;
+                    int jjj = -1;
                     string genpara = row.Cells[1].Value.ToString();
                     if (genpara == "Ignore") continue;
                     for (int jj = 0; jj < paras.Length; jj++)
@@ -684,6 +694,7 @@ namespace DALVITIX.G2R
                         }
                     }
 
+                    if (iii < 0 || jjj < 0) continue;
                     GenSizes[jjj] = list[iii].Item2;
                 }
             }
@@ -846,7 +857,7 @@ namespace DALVITIX.G2R
 
         private void cbxName_SelectedIndexChanged(object sender, EventArgs e)
         {
-            result.GenSection.name = cbxName.SelectedItem.ToString();
+            result.GenSection.name = cbxName.SelectedItem?.ToString();
             GetGenParamValues();
             this.pictureBox2.Invalidate();
         }
@@ -930,7 +941,7 @@ namespace DALVITIX.G2R
 
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                if (this.ExistDuplicateParamPair(dlg.RvtParamSelected, dlg.GenParamSelected))
+                if (dlg.GenParamSelected != selRow.Cells[1].Value.ToString() && this.ExistDuplicateParamPair(dlg.RvtParamSelected, dlg.GenParamSelected))
                 {
                     MessageBox.Show("Coincident Mapping already exists.");
                     return;
@@ -961,6 +972,13 @@ namespace DALVITIX.G2R
 
             GetGenParamValues();
             pictureBox2.Invalidate();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (famDoc != null) famDoc.Close(false);
+            famDoc = null;
+            base.OnFormClosed(e);
         }
 
         protected override void Dispose(bool disposing)
