@@ -53,12 +53,14 @@ namespace DALVITIX.R2G
 
 		private ComboBox EditingControlCombo = null;
 		private Document famDoc = null;   // the family opened for editing, closed with the dialog or when another type is picked
+		private string savedShape = null;   // the shape of the mapping to modify: filling the shape combo and the guess overwrite result's
 
         internal DlgDefineSectionMapping(FamilySymbol fs, SectionMappingResult smr, Mode mode)
         {
 			this.symbol = fs;
 			this.result = smr;
             this.mode = mode;
+			this.savedShape = smr.GenSection.shape;
 
 			if (this.symbol != null)
             {
@@ -125,7 +127,6 @@ namespace DALVITIX.R2G
 
             SetControlStates();
 
-            string savedShape = this.result.GenSection.shape;
             if (this.symbol != null)
             {
                 this.GuessGenSectionShape();

@@ -113,6 +113,108 @@ namespace DALVITIX.Tests
 			}
 		}
 
+		// the section dialog of a new custom rule, opened from the start dialog; the run ends with Cancel
+		static void EditNewSectionRule(string model, params Tuple<string, Action<Form>>[] edit)
+		{
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(HostRun.TempDir(), "config"));
+			try {
+				var steps = new List<Tuple<string, Action<Form>>> {
+					Step("StartExportMgtForm", f => HostRun.Click(f, "buttonSectCustom")),
+					Step("DlgSectionCustomMappingRule", f => HostRun.Click(f, "addBtn")) };
+				steps.AddRange(edit);
+				steps.Add(Step("StartExportMgtForm", f => HostRun.Click(f, "cancelBtn")));
+				HostRun.Run(new[] { model, "DALVITIX.ExCmdRvt2DALVITIX" }, Script(steps));
+				Assert.Empty(steps);
+			}
+			finally {
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+			}
+		}
+
+		[Fact]
+		public void ANamePickedBeforeAShapeChangeIsPickedAgainAndTheRuleReopensWithItsShape()
+		{
+			string reopened = null;
+			EditNewSectionRule(HostRun.Example("frame.json"),
+				Step("DlgDefineSectionMapping", f => {
+					Pick(f, "cbxFamily", "W-Wide Flange");
+					Pick(f, "cbxType", "W12x26");
+					Pick(f, "cbxCode", "KS");
+					Pick(f, "cbxName", "H 300x150x6.5/9");
+					HostRun.Find<ComboBox>(f, "cbxShape").SelectedIndex = 7;   // Solid Rectangle: the name list empties
+					Pick(f, "cbxCode", "KS");
+					Pick(f, "cbxName", "SB 400x400");
+					HostRun.Click(f, "buttonOK");
+				}),
+				Step("DlgSectionCustomMappingRule", f => {
+					ListView list = HostRun.Find<ListView>(f, "listRules");
+					list.Items[list.Items.Count - 1].Selected = true;
+					HostRun.Click(f, "changeBtn");
+				}),
+				Step("DlgDefineSectionMapping", f => {
+					reopened = HostRun.Find<ComboBox>(f, "cbxShape").Text + "|" + HostRun.Find<ComboBox>(f, "cbxName").Text;
+					HostRun.Click(f, "buttonCancel");
+				}),
+				Step("DlgSectionCustomMappingRule", f => HostRun.Click(f, "cancelBtn")));
+			Assert.Equal("Solid Rectangle|SB 400x400", reopened);
+		}
+
+		[Fact]
+		public void AParameterRowChangesItsRevitParameterAndKeepsItsCivilOne()
+		{
+			string[] rows = null;
+			EditNewSectionRule(HostRun.Example("frame.json"),
+				Step("DlgDefineSectionMapping", f => {
+					Pick(f, "cbxFamily", "Concrete-Rectangular-Column");
+					Pick(f, "cbxType", "400x400");
+					HostRun.Find<RadioButton>(f, "radioButton2").Checked = true;
+					HostRun.Find<ComboBox>(f, "cbxShape").SelectedIndex = 7;
+					DataGridView grid = HostRun.Find<DataGridView>(f, "dataGridView1");
+					foreach (DataGridViewRow row in grid.Rows)
+						row.Cells[1].Value = ((string)row.Cells[0].Value).ToUpperInvariant();
+					grid.ClearSelection();
+					grid.Rows[0].Selected = true;
+					HostRun.Click(f, "buttonModRow");
+				}),
+				Step("DlgDefineParamMapping", f => {
+					Pick(f, "cbxRvtParam", "h");
+					HostRun.Click(f, "okBtn");
+				}),
+				Step("DlgDefineSectionMapping", f => {
+					rows = HostRun.Find<DataGridView>(f, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).ToArray();
+					HostRun.Click(f, "buttonCancel");
+				}),
+				Step("DlgSectionCustomMappingRule", f => HostRun.Click(f, "cancelBtn")));
+			Assert.Equal(new[] { "h|B", "h|H" }, rows);
+		}
+
+		// a type without a value for a parameter of its family: the parameter mapped to it sizes nothing, so the sizes are refused
+		[Fact]
+		public void AParameterWithoutAValueInTheExampleTypeIsNotTakenForAnother()
+		{
+			string model = Path.Combine(HostRun.TempDir(), "frame.json"), seen = null;
+			File.WriteAllText(model, File.ReadAllText(HostRun.Example("frame.json")).Replace("\"W12x26\", \"family\": 310, \"params\": { \"bf\": 0.5408, ", "\"W12x26\", \"family\": 310, \"params\": { "));
+			EditNewSectionRule(model,
+				Step("DlgDefineSectionMapping", f => {
+					Pick(f, "cbxFamily", "W-Wide Flange");
+					Pick(f, "cbxType", "W12x26");
+					HostRun.Find<RadioButton>(f, "radioButton2").Checked = true;
+					HostRun.Find<ComboBox>(f, "cbxShape").SelectedIndex = 2;   // I-Section
+					Dictionary<string, string> civil = new Dictionary<string, string> { { "bf", "B1" }, { "d", "H" }, { "tf", "tf1" }, { "tw", "tw" } };
+					foreach (DataGridViewRow row in HostRun.Find<DataGridView>(f, "dataGridView1").Rows)
+						row.Cells[1].Value = civil[(string)row.Cells[0].Value];
+					HostRun.Click(f, "buttonOK");
+				}),
+				Step("MessageBoxForm", f => f.Close()),   // the type's section cannot be told without bf
+				Step("MessageBoxForm", f => {
+					seen = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+					f.Close();
+				}),
+				Step("DlgDefineSectionMapping", f => HostRun.Click(f, "buttonCancel")),
+				Step("DlgSectionCustomMappingRule", f => HostRun.Click(f, "cancelBtn")));
+			Assert.Equal("Invalid User Type Mapping.", seen);
+		}
+
 		[Fact]
 		public void AutoRulesSavedByTheirDialogsDriveNameNormalisationAndMaterialMatching()
 		{

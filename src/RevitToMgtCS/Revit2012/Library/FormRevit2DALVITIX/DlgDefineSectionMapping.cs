@@ -40,6 +40,7 @@ namespace DALVITIX.G2R
         private List<FamilyParameter> fam_params;
         private List<List<Tuple<string, double>>> fam_type_param_values;
         private Document famDoc;   // the family opened for editing, closed with the dialog or when another type is picked
+        private string savedShape;   // the shape of the mapping to modify: filling the shape combo and the guess overwrite result's
 
         internal Mode mode { get; private set; }
         internal Method method { get; private set; }
@@ -51,6 +52,7 @@ namespace DALVITIX.G2R
             symbol = fs;
             result = smr;
             this.mode = mode;
+            savedShape = smr.GenSection.shape;
 
             if (symbol != null)
             {
@@ -97,7 +99,6 @@ namespace DALVITIX.G2R
 
             SetControlStates();
 
-            string savedShape = this.result.GenSection.shape;
             if (symbol != null)
             {
                 GuessGenSectionShape();
