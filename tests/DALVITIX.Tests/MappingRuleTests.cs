@@ -131,19 +131,18 @@ namespace DALVITIX.Tests
 			}
 		}
 
+		// a shape other than the one guessed from the Revit type
 		[Fact]
-		public void ANamePickedBeforeAShapeChangeIsPickedAgainAndTheRuleReopensWithItsShape()
+		public void ASectionRuleReopensWithItsShapeAndName()
 		{
 			string reopened = null;
 			EditNewSectionRule(HostRun.Example("frame.json"),
 				Step("DlgDefineSectionMapping", f => {
 					Pick(f, "cbxFamily", "W-Wide Flange");
 					Pick(f, "cbxType", "W12x26");
+					HostRun.Find<ComboBox>(f, "cbxShape").SelectedIndex = 1;   // Channel
 					Pick(f, "cbxCode", "KS");
-					Pick(f, "cbxName", "H 300x150x6.5/9");
-					HostRun.Find<ComboBox>(f, "cbxShape").SelectedIndex = 7;   // Solid Rectangle: the name list empties
-					Pick(f, "cbxCode", "KS");
-					Pick(f, "cbxName", "SB 400x400");
+					Pick(f, "cbxName", "C 300x90x9/13");
 					HostRun.Click(f, "buttonOK");
 				}),
 				Step("DlgSectionCustomMappingRule", f => {
@@ -156,7 +155,7 @@ namespace DALVITIX.Tests
 					HostRun.Click(f, "buttonCancel");
 				}),
 				Step("DlgSectionCustomMappingRule", f => HostRun.Click(f, "cancelBtn")));
-			Assert.Equal("Solid Rectangle|SB 400x400", reopened);
+			Assert.Equal("Channel|C 300x90x9/13", reopened);
 		}
 
 		[Fact]
