@@ -158,6 +158,7 @@ namespace DALVITIX.Tests
 			Assert.Equal("Channel|C 300x90x9/13", reopened);
 		}
 
+		// the row b -> B takes h and keeps B
 		[Fact]
 		public void AParameterRowChangesItsRevitParameterAndKeepsItsCivilOne()
 		{
