@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -24,6 +25,19 @@ namespace DALVITIX.Tests
 					rows.Add(Tuple.Create(cmd, lc, l.Split(',').Select(s => s.Trim()).ToArray()));
 			}
 			return rows;
+		}
+
+		// the rows of the export of examples/frame.json after the given text replacements (old, new, ...)
+		static List<Tuple<string, string, string[]>> ExportEdited(params string[] edits)
+		{
+			string dir = HostRun.TempDir(), model = Path.Combine(dir, "model.json"), mct = Path.Combine(dir, "model.mct");
+			string json = File.ReadAllText(HostRun.Example("frame.json"));
+			for (int i = 0; i < edits.Length; i += 2)
+				json = json.Replace(edits[i], edits[i + 1]);
+			File.WriteAllText(model, json);
+			MethodInfo answer = typeof(ExportTests).GetMethod("Answer", BindingFlags.NonPublic | BindingFlags.Static);
+			Assert.Equal(0, HostRun.Run(new[] { model, "DALVITIX.ExCmdRvt2DALVITIX" }, f => (bool)answer.Invoke(null, new object[] { f, mct, new List<string>() })));
+			return Rows(mct);
 		}
 
 		[Fact]
@@ -81,6 +95,23 @@ namespace DALVITIX.Tests
 			Assert.Equal(new[] { "NAME=gLCB1", "GEN", "INACTIVE", "0", "0" }, comb[0].Take(5));
 			Assert.Equal(new[] { "ST", "DL", "1.35", "ST", "LL", "1.5" }, comb[1]);
 			Assert.Equal(new[] { "ST", "DL", "1.35", "ST", "LL", "1.05", "ST", "WL", "1.5" }, comb[3]);
+		}
+
+		[Fact]
+		public void EdgePressuresFollowTheNonUniformLineLoadAlongTheEdges()
+		{
+			// a line load on the slab's edge from x = 0 to x = 18 ft: -1 kN/m at its start, -4 kN/m at its end
+			var all = ExportEdited("{ \"id\": 900,", "{ \"id\": 705, \"class\": \"LineLoad\", \"loadCase\": 611, \"host\": 470, \"curve\": [[0, 0, 12], [18, 0, 12]], " +
+				"\"force1\": [0, 0, -1000], \"force2\": [0, 0, -4000], \"moment1\": [0, 0, 0], \"moment2\": [0, 0, 0] },\n{ \"id\": 900,");
+			Dictionary<string, double> x = all.Where(r => r.Item1 == "NODE").ToDictionary(r => r.Item3[0], r => double.Parse(r.Item3[1]) / 0.3048);
+			var edges = all.Where(r => r.Item1 == "PRESSURE" && r.Item3[3] == "EDGE").Select(r => r.Item3).ToArray();
+			Assert.NotEmpty(edges);
+			foreach (string[] r in edges) {
+				string[] n = all.Single(e => e.Item1 == "ELEMENT" && e.Item3[0] == r[0]).Item3.Skip(4).Take(4).Where(v => v != "0").ToArray();
+				int k = int.Parse(r[4]) - 1;
+				Assert.Equal(-1 - 3 * x[n[k]] / 18, double.Parse(r[10]), 6);
+				Assert.Equal(-1 - 3 * x[n[(k + 1) % n.Length]] / 18, double.Parse(r[11]), 6);
+			}
 		}
 	}
 }

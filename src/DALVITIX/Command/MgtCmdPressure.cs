@@ -165,7 +165,7 @@ namespace Gen
             Autodesk.Revit.DB.Curve line = lload.GetCurve();
 
             //線荷重に接する面材の辺を取得する。
-            SortedList<double, Tuple<int, int>> pressureEdges = new SortedList<double, Tuple<int, int>>();
+            SortedList<double, Tuple<int, int, double, double>> pressureEdges = new SortedList<double, Tuple<int, int, double, double>>();
             pressureEdges.Clear();
 
             //面材の自由辺をすべて取得する。
@@ -204,7 +204,7 @@ namespace Gen
                 {
                     //たとえばlバー位置が(0.2,0.8)だと0.2を追加。
                     double p = t1 < t2 ? t1 : t2;
-                    pressureEdges.Add(p, new Tuple<int, int>(edge.Item1, edge.Item2));
+                    pressureEdges.Add(p, new Tuple<int, int, double, double>(edge.Item1, edge.Item2, line.ComputeNormalizedParameter(t1), line.ComputeNormalizedParameter(t2)));
                 }
             }
 
@@ -225,12 +225,10 @@ namespace Gen
             double[] V1 = new double[] { P1.X, P1.Y, P1.Z };
             double[] V2 = new double[] { P2.X, P2.Y, P2.Z };
             double[] diff = new double[] { P2.X - P1.X, P2.Y - P1.Y, P2.Z - P1.Z };
-            double[] inc = new double[] { diff[0] / pressureEdges.Count, diff[1] / pressureEdges.Count, diff[2] / pressureEdges.Count };
 
-            foreach (KeyValuePair<double, Tuple<int, int>> pair in pressureEdges)
+            foreach (KeyValuePair<double, Tuple<int, int, double, double>> pair in pressureEdges)
             {
-                int index = pressureEdges.IndexOfKey(pair.Key);
-                Tuple<int, int> tuple = pair.Value;
+                Tuple<int, int, double, double> tuple = pair.Value;
                 for (int j = 0; j < 3; j++)
                 {
                     if (Math.Abs(V1[j]) > 1e-08 || Math.Abs(V2[j]) > 1e-08)
@@ -244,8 +242,9 @@ namespace Gen
                         }
                         else
                         {
-                            pre.P1 = V1[j] + inc[j] * index;
-                            pre.P2 = V1[j] + inc[j] * (index + 1);
+                            //辺の始点・終点の線荷重上の位置で補間する
+                            pre.P1 = V1[j] + diff[j] * tuple.Item3;
+                            pre.P2 = V1[j] + diff[j] * tuple.Item4;
                         }
 
                         addPressure(pre);
