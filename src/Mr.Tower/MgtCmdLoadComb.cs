@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
@@ -186,6 +187,9 @@ namespace Gen
             {
                 LoadComb lCombination = lcInfo.Item1;
                 int deficientLoadCombinationIndex = lcInfo.Item2;
+                //앞서 다른 참조로 이미 복사한 하중조합이면 다시 만들지 않음
+                if (m_cmdData.Cast<LoadComb>().Any(innerLC => lCombination.lcType == innerLC.lcType && lCombination.arsLCNames[deficientLoadCombinationIndex] == innerLC.sDesc))
+                    continue;
 
                 LoadComb correspondLC = null;
                 foreach (LoadComb innerLC in m_cmdData)
@@ -213,6 +217,10 @@ namespace Gen
                         else if (newLoadCombination.active == "STRENGTH")
                             newLoadCombination.active = "INACTIVE";
                     }
+                    else if (newLoadCombination.active == "ACTIVE")
+                        newLoadCombination.active = "SERVICE";
+                    else if (newLoadCombination.active == "INACTIVE")
+                        newLoadCombination.active = "STRENGTH";
 
                     newLoadCombination.bES = correspondLC.bES;
                     string loadCombinationName = getLoadCombinationName(newLoadCombination.lcType);
@@ -299,6 +307,8 @@ namespace Gen
             for (int i = 0; i < cats.Count; i++)
             {
                 ElementId id = cats[i];
+                //용도마다 상태를 다시 정함: 앞의 FOOTING, 일반 용도의 ACTIVE/INACTIVE가 STEEL, CONCRETE, SRC로 넘어가지 않게
+                lc.active = lcb.State == LoadCombinationState.Ultimate ? "STRENGTH" : "SERVICE";
 
                 string sCatName = ExCmdRvt2DALVITIX.RvtDoc.GetElement(id).Name.ToUpper();
 
@@ -432,7 +442,7 @@ namespace Gen
                         lc.arsLCNames[i] = getFormalCombName(lc.lcType, lc.arsLCNames[i]);
                     }
 
-                    revisedDescSb.Append(string.Format("{0}  {1}{2}",
+                    revisedDescSb.Append(string.Format(new CultureInfo("en-US"), "{0}  {1}{2}",
                         i == 0 ? ": " : " + ", lc.ardFactors[i], lc.arsLCNames[i]));
                 }
 
