@@ -200,12 +200,17 @@ namespace Gen
             fy = mat.fy;		//FY			=(tensile limit strength, Steel)	   기본값 235N/mm^2 = 2.35T/cm^2
             fc = mat.fc;		//FC		  =(compression limit strength, Concrete) 기본값 21N/mm^2 = 0.21T/cm^2
 
-            Plast = "";		//""
-            tUnit = 'C'; //기본값 'C'
-            dataOption = 1; //기본값 1
+            Ex = mat.Ex; Ey = mat.Ey; Ez = mat.Ez;
+            Tx = mat.Tx; Ty = mat.Ty; Tz = mat.Tz;
+            Sxy = mat.Sxy; Sxz = mat.Sxz; Syz = mat.Syz;
+            Pxy = mat.Pxy; Pxz = mat.Pxz; Pyz = mat.Pyz;
+
+            Plast = mat.Plast;
+            tUnit = mat.tUnit;
+            dataOption = mat.dataOption;
 
             m_flag = MemberStatus.Original;
-            damp = 0;
+            damp = mat.damp;
         }
 
 

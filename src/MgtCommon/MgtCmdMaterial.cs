@@ -161,7 +161,7 @@ namespace Gen
         {
               foreach (Material m in m_cmdData.GetKeyList())
               {
-                  if (m.type == MaterialType.CONC)
+                  if (m.type == type)
                   {
                       return m.iMAT;
                   }
@@ -307,6 +307,7 @@ namespace Gen
             sw.WriteLine(";              MIN1, MIN2, MIN3");
             sw.WriteLine("; [R-DATA]: RBCODE, RBMAIN, RBSUB, FY(R), FYS");
 
+            CultureInfo culture = new CultureInfo("en-US");
             IDictionaryEnumerator myEnumerator = m_cmdData.GetEnumerator();
             SortedList realSortedList = new SortedList();
             while (myEnumerator.MoveNext())
@@ -321,22 +322,22 @@ namespace Gen
                 if (sortedMaterial.type == MaterialType.STEEL)
                 {
                     convertRevitMaterialToDisplayUnit(ref sortedMaterial);
-                    sw.WriteLine(" {0},  {1},  {2}, 1, {3}, {4}, {5}",
+                    sw.WriteLine(string.Format(culture, " {0},  {1},  {2}, 1, {3}, {4}, {5}",
                         sortedMaterial.iMAT, sortedMaterial.type.ToString(), sortedMaterial.mName,
                         //Database, Steel Code, Steel Name
                         sortedMaterial.DB, "", sortedMaterial.mName
-                        );
+                        ));
                 }
                 else if (sortedMaterial.type == MaterialType.CONC)
                 {
                     convertRevitMaterialToDisplayUnit(ref sortedMaterial);
-                    sw.WriteLine(" {0},  {1},  {2}, 1, {3}, {4}, {5}, , , , 0, 0, {6}, {7}, 0, 0",
+                    sw.WriteLine(string.Format(culture, " {0},  {1},  {2}, 1, {3}, {4}, {5}, , , , 0, 0, {6}, {7}, 0, 0",
                         sortedMaterial.iMAT, sortedMaterial.type.ToString(), sortedMaterial.mName,
                         //Database, Steel Code, Steel Name
                         sortedMaterial.DB, "", sortedMaterial.mName,
                         //fc, bServicibility
                         sortedMaterial.fc, "NO"
-                        );
+                        ));
                 }
             }
 
