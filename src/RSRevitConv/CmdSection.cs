@@ -180,6 +180,7 @@ namespace Gen
             sName = objSec.sName;
             offset = objSec.offset;
             bSD = objSec.bSD;
+            bWE = objSec.bWE;
             shape = objSec.shape;
             DB = objSec.DB;
             name = objSec.name;

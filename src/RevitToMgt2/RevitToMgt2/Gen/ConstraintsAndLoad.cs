@@ -193,7 +193,12 @@ namespace Gen
             {
                 FloadType fType = (FloadType)myEnum.Current;
                 sb.AppendFormat(new CultureInfo("en-US"), "   {0},  {1}\n", fType.name, fType.desc);              
-                sb.AppendFormat(new CultureInfo("en-US"), "   {0},  {1},  {2}\n", fType.lcName1, fType.fLoad1 * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio, fType.bSBU1 ? "YES" : "NO");                
+                sb.AppendFormat(new CultureInfo("en-US"), "   {0},  {1},  {2}", fType.lcName1, fType.fLoad1 * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio, fType.bSBU1 ? "YES" : "NO");                
+                //2~4번째 하중 케이스는 이름이 있을 때 같은 줄에 이어서 쓴다
+                if (!string.IsNullOrEmpty(fType.lcName2)) sb.AppendFormat(new CultureInfo("en-US"), ",  {0},  {1},  {2}", fType.lcName2, fType.fLoad2 * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio, fType.bSBU2 ? "YES" : "NO");
+                if (!string.IsNullOrEmpty(fType.lcName3)) sb.AppendFormat(new CultureInfo("en-US"), ",  {0},  {1},  {2}", fType.lcName3, fType.fLoad3 * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio, fType.bSBU3 ? "YES" : "NO");
+                if (!string.IsNullOrEmpty(fType.lcName4)) sb.AppendFormat(new CultureInfo("en-US"), ",  {0},  {1},  {2}", fType.lcName4, fType.fLoad4 * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio, fType.bSBU4 ? "YES" : "NO");
+                sb.Append("\n");
             }
             sb.Append("\n");
         }
