@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
+using Gen;
 using Xunit;
 
 namespace DALVITIX.Tests
@@ -112,6 +116,61 @@ namespace DALVITIX.Tests
 				Assert.Equal(-1 - 3 * x[n[k]] / 18, double.Parse(r[10]), 6);
 				Assert.Equal(-1 - 3 * x[n[(k + 1) % n.Length]] / 18, double.Parse(r[11]), 6);
 			}
+		}
+
+		[Fact]
+		public void SteelCombinationsTakeTheSteelStatesAndAreCopiedOnce()
+		{
+			// SLS1 for general and steel design; SC1 and SC2 (steel) both refer to ULS1, which is only a general combination
+			var all = ExportEdited("{ \"id\": 910,", "{ \"id\": 901, \"class\": \"LoadUsage\", \"name\": \"Steel\" },\n" +
+				"{ \"id\": 912, \"class\": \"LoadCombination\", \"name\": \"SLS1\", \"state\": \"Serviceability\", \"usages\": [900, 901], \"components\": [[610, 1.0], [611, 1.0]] },\n" +
+				"{ \"id\": 913, \"class\": \"LoadCombination\", \"name\": \"SC1\", \"state\": \"Ultimate\", \"usages\": [901], \"components\": [[910, 1.0]] },\n" +
+				"{ \"id\": 914, \"class\": \"LoadCombination\", \"name\": \"SC2\", \"state\": \"Ultimate\", \"usages\": [901], \"components\": [[910, 0.5], [612, 1.0]] },\n{ \"id\": 910,");
+			string[][] heads = all.Where(r => r.Item1 == "LOADCOMB" && r.Item3[0].StartsWith("NAME=")).Select(r => r.Item3).ToArray();
+			Func<string, string, string[]> states = (type, name) => heads.Where(h => h[1] == type && h[5].StartsWith(name + ":")).Select(h => h[2]).ToArray();
+			Assert.Equal(new[] { "ACTIVE" }, states("GEN", "SLS1"));
+			Assert.Equal(new[] { "SERVICE" }, states("STEEL", "SLS1"));
+			Assert.Equal(new[] { "STRENGTH" }, states("STEEL", "ULS1"));
+		}
+
+		[Fact]
+		public void FloorLoadTypesKeepEveryLoadCase()
+		{
+			ExptDatabase.instance.Initialize();
+			ExCmdRvt2DALVITIX.UnitFactor = new UnitConvFactors("m", "kN");
+			double perPa = 1 / ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio;
+			ExptDatabase.cmdFloadType.addFloadType("F1", "", "DL", -1.5 * perPa, false, "LL", -3 * perPa, true, "", 0, false, "", 0, false);
+			StringBuilder sb = new StringBuilder();
+			ExptDatabase.cmdFloadType.writeCmd(ref sb);
+			Assert.Equal("DL|-1.5|NO|LL|-3|YES", string.Join("|", sb.ToString().Split('\n')[4].Split(',').Select(v => v.Trim())));
+		}
+
+		[Fact]
+		public void WritersUseTheDecimalPointUnderACommaCulture()
+		{
+			ExptDatabase.instance.Initialize();
+			ExCmdRvt2DALVITIX.UnitFactor = new UnitConvFactors("m", "kN");
+			ExptDatabase.cmdLoadComb.addLoadComb(new LoadComb { sName = "gLCB1", active = "ACTIVE", sDesc = "ULS1", arsAnals = new[] { "ST" }, arsLCNames = new[] { "DL" }, ardFactors = new[] { 1.35 } });
+			Gen.Material conc = new Gen.Material(0, MaterialType.CONC, "C24", 0, 0, false, "KS", "C24");
+			conc.fc = 2.5 / ExCmdRvt2DALVITIX.UnitFactor.StressRatio;
+			ExptDatabase.cmdMaterial.addMaterial(conc);
+			StringBuilder sb = new StringBuilder();
+			MemoryStream dgn = new MemoryStream();
+			StreamWriter sw = new StreamWriter(dgn);
+			CultureInfo was = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try {
+				ExptDatabase.cmdLoadComb.writeCmd(ref sb);
+				ExptDatabase.cmdMaterial.writeDgnMatlCmd(sw);
+				sw.Flush();
+			}
+			finally {
+				Thread.CurrentThread.CurrentCulture = was;
+			}
+			Assert.Contains("NAME=gLCB1,  GEN,  ACTIVE,  0,   0,  ULS1:   1.35DL\n", sb.ToString());
+			string[] row = Encoding.UTF8.GetString(dgn.ToArray()).Split('\n').Single(l => l.StartsWith(" 1,")).Split(',');
+			Assert.Equal(16, row.Length);
+			Assert.Equal(2.5, double.Parse(row[12], CultureInfo.InvariantCulture), 6);
 		}
 	}
 }
