@@ -235,22 +235,29 @@ namespace Gen
                 xxSpringValueId = BuiltInParameter.BOUNDARY_LINEAR_RESTRAINT_ROT_X;
                 BuiltInParameter yySpringValueId = BuiltInParameter.BOUNDARY_RESTRAINT_ROT_Y; // Structural Point Spring Ry
                 BuiltInParameter zzSpringValueId = BuiltInParameter.BOUNDARY_RESTRAINT_ROT_Z; // Structural Point Spring Rz
+                if (conditionsType == BCType.Line) // 선 경계조건의 회전 스프링은 ROT_X 하나뿐 (y_Rot, z_Rot = x_Rot)
+                    yySpringValueId = zzSpringValueId = xxSpringValueId;
+                // 선/면 스프링은 길이당/면적당 강성: 절점 스프링 단위비(PointSpringRatio)로 쓰기 전에 길이 단위비로 한 번(선), 두 번(면) 나눈다
+                double perLength = conditionsType == BCType.Line ? 1 / DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.LengthRatio
+                    : conditionsType == BCType.Area ? 1 / Math.Pow(DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.LengthRatio, 2) : 1;
 
 
-                double SDx = x_Trans == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, xSpringValueId,GroupTypeId.TranslationIn) : x_Trans==BCFixity.Fixed ? 100000000000000000d : 0d ;
-                double SDy = y_Trans == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, ySpringValueId, GroupTypeId.TranslationIn) : y_Trans==BCFixity.Fixed ? 100000000000000000d : 0d ;
-                double SDz = z_Trans == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, zSpringValueId, GroupTypeId.TranslationIn) : z_Trans==BCFixity.Fixed ? 100000000000000000d : 0d ;
-                double SRx = x_Rot == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, xxSpringValueId, GroupTypeId.RotationAbout) : x_Rot==BCFixity.Fixed ? 1.8786567716129948E+18 : 0d ;
-                double SRy = y_Rot == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, yySpringValueId, GroupTypeId.RotationAbout) : y_Rot==BCFixity.Fixed ? 1.8786567716129948E+18 : 0d ;
-                double SRz = z_Rot == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, zzSpringValueId, GroupTypeId.RotationAbout) : z_Rot==BCFixity.Fixed ? 1.8786567716129948E+18 : 0d ;
+                double SDx = x_Trans == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, xSpringValueId,GroupTypeId.TranslationIn) * perLength : x_Trans==BCFixity.Fixed ? 100000000000000000d : 0d ;
+                double SDy = y_Trans == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, ySpringValueId, GroupTypeId.TranslationIn) * perLength : y_Trans==BCFixity.Fixed ? 100000000000000000d : 0d ;
+                double SDz = z_Trans == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, zSpringValueId, GroupTypeId.TranslationIn) * perLength : z_Trans==BCFixity.Fixed ? 100000000000000000d : 0d ;
+                double SRx = x_Rot == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, xxSpringValueId, GroupTypeId.RotationAbout) * perLength : x_Rot==BCFixity.Fixed ? 1.8786567716129948E+18 : 0d ;
+                double SRy = y_Rot == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, yySpringValueId, GroupTypeId.RotationAbout) * perLength : y_Rot==BCFixity.Fixed ? 1.8786567716129948E+18 : 0d ;
+                double SRz = z_Rot == BCFixity.Spring ? Rvt.Query.Parameter.Get<double>(bc, zzSpringValueId, GroupTypeId.RotationAbout) * perLength : z_Rot==BCFixity.Fixed ? 1.8786567716129948E+18 : 0d ;
                 foreach (int item in nList)
                 {
                     addSpring(item, SDx, SDy, SDz, SRx, SRy, SRz, "");
                 }
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // 이 경계조건의 스프링을 쓰지 못한 까닭을 내보내기 로그에 남김
+                System.Diagnostics.Trace.WriteLine(string.Format("{0:G} *{1} {2}: {3}", DateTime.Now, CommandName, bc.Id.Value, ex));
             }
 
         }

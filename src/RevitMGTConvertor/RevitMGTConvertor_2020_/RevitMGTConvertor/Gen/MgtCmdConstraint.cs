@@ -187,9 +187,10 @@ namespace Gen
                     this.addConstraint(node, Rx, Ry, Rz, Tx, Ty, Tz, "");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                // 이 경계조건의 구속을 쓰지 못한 까닭을 내보내기 로그에 남김
+                System.Diagnostics.Trace.WriteLine(string.Format("{0:G} *{1} {2}: {3}", DateTime.Now, CommandName, bc.Id.Value, ex));
             }
             return;
         }
