@@ -134,6 +134,22 @@ namespace DALVITIX.Tests
 		}
 
 		[Fact]
+		public void LineSpringsAreWrittenInTheirOwnUnits()
+		{
+			// the wall's base line on springs: 1000 kN/m/m vertically, 1 kN*m/rad/m about the line
+			var all = ExportEdited("\"host\": 471, \"curve\": [[0, 0, 0], [0, 20, 0]] }", "\"host\": 471, \"curve\": [[0, 0, 0], [0, 20, 0]], \"params\": { " +
+				"\"BOUNDARY_DIRECTION_Z\": 2, \"BOUNDARY_LINEAR_RESTRAINT_Z\": 304800.0, \"BOUNDARY_DIRECTION_ROT_X\": 2, \"BOUNDARY_LINEAR_RESTRAINT_ROT_X\": 3280.84 } }");
+			var nodes = all.Where(r => r.Item1 == "NODE").Where(r => double.Parse(r.Item3[1]) == 0 && double.Parse(r.Item3[3]) == 0).Select(r => r.Item3[0]);
+			string[][] springs = all.Where(r => r.Item1 == "SPRING" && nodes.Contains(r.Item3[0])).Select(r => r.Item3).ToArray();
+			Assert.NotEmpty(springs);
+			Assert.Equal(nodes.Count(), springs.Length);
+			Assert.All(springs, r => {
+				Assert.Equal(1000, double.Parse(r[4]), 6);
+				Assert.All(r.Skip(5).Take(3), v => Assert.Equal(1, double.Parse(v), 4));
+			});
+		}
+
+		[Fact]
 		public void FloorLoadTypesKeepEveryLoadCase()
 		{
 			ExptDatabase.instance.Initialize();
