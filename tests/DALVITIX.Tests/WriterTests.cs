@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
+using Gen;
 using Xunit;
 
 namespace DALVITIX.Tests
@@ -24,6 +29,19 @@ namespace DALVITIX.Tests
 					rows.Add(Tuple.Create(cmd, lc, l.Split(',').Select(s => s.Trim()).ToArray()));
 			}
 			return rows;
+		}
+
+		// the rows of the export of examples/frame.json after the given text replacements (old, new, ...)
+		static List<Tuple<string, string, string[]>> ExportEdited(params string[] edits)
+		{
+			string dir = HostRun.TempDir(), model = Path.Combine(dir, "model.json"), mct = Path.Combine(dir, "model.mct");
+			string json = File.ReadAllText(HostRun.Example("frame.json"));
+			for (int i = 0; i < edits.Length; i += 2)
+				json = json.Replace(edits[i], edits[i + 1]);
+			File.WriteAllText(model, json);
+			MethodInfo answer = typeof(ExportTests).GetMethod("Answer", BindingFlags.NonPublic | BindingFlags.Static);
+			Assert.Equal(0, HostRun.Run(new[] { model, "DALVITIX.ExCmdRvt2DALVITIX" }, f => (bool)answer.Invoke(null, new object[] { f, mct, new List<string>() })));
+			return Rows(mct);
 		}
 
 		[Fact]
@@ -81,6 +99,94 @@ namespace DALVITIX.Tests
 			Assert.Equal(new[] { "NAME=gLCB1", "GEN", "INACTIVE", "0", "0" }, comb[0].Take(5));
 			Assert.Equal(new[] { "ST", "DL", "1.35", "ST", "LL", "1.5" }, comb[1]);
 			Assert.Equal(new[] { "ST", "DL", "1.35", "ST", "LL", "1.05", "ST", "WL", "1.5" }, comb[3]);
+		}
+
+		[Fact]
+		public void EdgePressuresFollowTheNonUniformLineLoadAlongTheEdges()
+		{
+			// a line load on the slab's edge from x = 0 to x = 18 ft: -1 kN/m at its start, -4 kN/m at its end
+			var all = ExportEdited("{ \"id\": 900,", "{ \"id\": 705, \"class\": \"LineLoad\", \"loadCase\": 611, \"host\": 470, \"curve\": [[0, 0, 12], [18, 0, 12]], " +
+				"\"force1\": [0, 0, -1000], \"force2\": [0, 0, -4000], \"moment1\": [0, 0, 0], \"moment2\": [0, 0, 0] },\n{ \"id\": 900,");
+			Dictionary<string, double> x = all.Where(r => r.Item1 == "NODE").ToDictionary(r => r.Item3[0], r => double.Parse(r.Item3[1]) / 0.3048);
+			var edges = all.Where(r => r.Item1 == "PRESSURE" && r.Item3[3] == "EDGE").Select(r => r.Item3).ToArray();
+			Assert.NotEmpty(edges);
+			foreach (string[] r in edges) {
+				string[] n = all.Single(e => e.Item1 == "ELEMENT" && e.Item3[0] == r[0]).Item3.Skip(4).Take(4).Where(v => v != "0").ToArray();
+				int k = int.Parse(r[4]) - 1;
+				Assert.Equal(-1 - 3 * x[n[k]] / 18, double.Parse(r[10]), 6);
+				Assert.Equal(-1 - 3 * x[n[(k + 1) % n.Length]] / 18, double.Parse(r[11]), 6);
+			}
+		}
+
+		[Fact]
+		public void SteelCombinationsTakeTheSteelStatesAndAreCopiedOnce()
+		{
+			// SLS1 for general and steel design; SC1 and SC2 (steel) both refer to ULS1, which is only a general combination
+			var all = ExportEdited("{ \"id\": 910,", "{ \"id\": 901, \"class\": \"LoadUsage\", \"name\": \"Steel\" },\n" +
+				"{ \"id\": 912, \"class\": \"LoadCombination\", \"name\": \"SLS1\", \"state\": \"Serviceability\", \"usages\": [900, 901], \"components\": [[610, 1.0], [611, 1.0]] },\n" +
+				"{ \"id\": 913, \"class\": \"LoadCombination\", \"name\": \"SC1\", \"state\": \"Ultimate\", \"usages\": [901], \"components\": [[910, 1.0]] },\n" +
+				"{ \"id\": 914, \"class\": \"LoadCombination\", \"name\": \"SC2\", \"state\": \"Ultimate\", \"usages\": [901], \"components\": [[910, 0.5], [612, 1.0]] },\n{ \"id\": 910,");
+			string[][] heads = all.Where(r => r.Item1 == "LOADCOMB" && r.Item3[0].StartsWith("NAME=")).Select(r => r.Item3).ToArray();
+			Func<string, string, string[]> states = (type, name) => heads.Where(h => h[1] == type && h[5].StartsWith(name + ":")).Select(h => h[2]).ToArray();
+			Assert.Equal(new[] { "ACTIVE" }, states("GEN", "SLS1"));
+			Assert.Equal(new[] { "SERVICE" }, states("STEEL", "SLS1"));
+			Assert.Equal(new[] { "STRENGTH" }, states("STEEL", "ULS1"));
+		}
+
+		[Fact]
+		public void LineSpringsAreWrittenInTheirOwnUnits()
+		{
+			// the wall's base line on springs: 1000 kN/m/m vertically, 1 kN*m/rad/m about the line
+			var all = ExportEdited("\"host\": 471, \"curve\": [[0, 0, 0], [0, 20, 0]] }", "\"host\": 471, \"curve\": [[0, 0, 0], [0, 20, 0]], \"params\": { " +
+				"\"BOUNDARY_DIRECTION_Z\": 2, \"BOUNDARY_LINEAR_RESTRAINT_Z\": 304800.0, \"BOUNDARY_DIRECTION_ROT_X\": 2, \"BOUNDARY_LINEAR_RESTRAINT_ROT_X\": 3280.84 } }");
+			var nodes = all.Where(r => r.Item1 == "NODE").Where(r => double.Parse(r.Item3[1]) == 0 && double.Parse(r.Item3[3]) == 0).Select(r => r.Item3[0]);
+			string[][] springs = all.Where(r => r.Item1 == "SPRING" && nodes.Contains(r.Item3[0])).Select(r => r.Item3).ToArray();
+			Assert.NotEmpty(springs);
+			Assert.Equal(nodes.Count(), springs.Length);
+			Assert.All(springs, r => {
+				Assert.Equal(1000, double.Parse(r[4]), 6);
+				Assert.All(r.Skip(5).Take(3), v => Assert.Equal(1, double.Parse(v), 4));
+			});
+		}
+
+		[Fact]
+		public void FloorLoadTypesKeepEveryLoadCase()
+		{
+			ExptDatabase.instance.Initialize();
+			ExCmdRvt2DALVITIX.UnitFactor = new UnitConvFactors("m", "kN");
+			double perPa = 1 / ExCmdRvt2DALVITIX.UnitFactor.AreaLoadRatio;
+			ExptDatabase.cmdFloadType.addFloadType("F1", "", "DL", -1.5 * perPa, false, "LL", -3 * perPa, true, "", 0, false, "", 0, false);
+			StringBuilder sb = new StringBuilder();
+			ExptDatabase.cmdFloadType.writeCmd(ref sb);
+			Assert.Equal("DL|-1.5|NO|LL|-3|YES", string.Join("|", sb.ToString().Split('\n')[4].Split(',').Select(v => v.Trim())));
+		}
+
+		[Fact]
+		public void WritersUseTheDecimalPointUnderACommaCulture()
+		{
+			ExptDatabase.instance.Initialize();
+			ExCmdRvt2DALVITIX.UnitFactor = new UnitConvFactors("m", "kN");
+			ExptDatabase.cmdLoadComb.addLoadComb(new LoadComb { sName = "gLCB1", active = "ACTIVE", sDesc = "ULS1", arsAnals = new[] { "ST" }, arsLCNames = new[] { "DL" }, ardFactors = new[] { 1.35 } });
+			Gen.Material conc = new Gen.Material(0, MaterialType.CONC, "C24", 0, 0, false, "KS", "C24");
+			conc.fc = 2.5 / ExCmdRvt2DALVITIX.UnitFactor.StressRatio;
+			ExptDatabase.cmdMaterial.addMaterial(conc);
+			StringBuilder sb = new StringBuilder();
+			MemoryStream dgn = new MemoryStream();
+			StreamWriter sw = new StreamWriter(dgn);
+			CultureInfo was = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try {
+				ExptDatabase.cmdLoadComb.writeCmd(ref sb);
+				ExptDatabase.cmdMaterial.writeDgnMatlCmd(sw);
+				sw.Flush();
+			}
+			finally {
+				Thread.CurrentThread.CurrentCulture = was;
+			}
+			Assert.Contains("NAME=gLCB1,  GEN,  ACTIVE,  0,   0,  ULS1:   1.35DL\n", sb.ToString());
+			string[] row = Encoding.UTF8.GetString(dgn.ToArray()).Split('\n').Single(l => l.StartsWith(" 1,")).Split(',');
+			Assert.Equal(16, row.Length);
+			Assert.Equal(2.5, double.Parse(row[12], CultureInfo.InvariantCulture), 6);
 		}
 	}
 }
