@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -39,8 +38,7 @@ namespace DALVITIX.Tests
 			for (int i = 0; i < edits.Length; i += 2)
 				json = json.Replace(edits[i], edits[i + 1]);
 			File.WriteAllText(model, json);
-			MethodInfo answer = typeof(ExportTests).GetMethod("Answer", BindingFlags.NonPublic | BindingFlags.Static);
-			Assert.Equal(0, HostRun.Run(new[] { model, "DALVITIX.ExCmdRvt2DALVITIX" }, f => (bool)answer.Invoke(null, new object[] { f, mct, new List<string>() })));
+			Assert.Equal(0, ExportTests.Export(mct, new List<string>(), model));
 			return Rows(mct);
 		}
 
