@@ -910,6 +910,7 @@ namespace DALVITIX.R2G
 
 		private void cbxCode_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			this.cbxName.SelectedIndex = -1;   // the name picked before goes with the list
 			this.cbxName.Items.Clear();
 			if (this.cbxCode.SelectedIndex == -1)
 			{

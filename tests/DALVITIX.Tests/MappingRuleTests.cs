@@ -158,6 +158,29 @@ namespace DALVITIX.Tests
 			Assert.Equal("Channel|C 300x90x9/13", reopened);
 		}
 
+		// a name picked under one code is not kept under another: OK asks for a name again
+		[Fact]
+		public void ANameIsPickedAgainAfterTheCodeChanges()
+		{
+			string seen = null;
+			EditNewSectionRule(HostRun.Example("frame.json"),
+				Step("DlgDefineSectionMapping", f => {
+					Pick(f, "cbxFamily", "W-Wide Flange");
+					Pick(f, "cbxType", "W12x26");
+					Pick(f, "cbxCode", "KS");
+					Pick(f, "cbxName", "H 300x150x6.5/9");
+					Pick(f, "cbxCode", "EN");
+					HostRun.Click(f, "buttonOK");
+				}),
+				Step("MessageBoxForm", f => {
+					seen = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+					f.Close();
+				}),
+				Step("DlgDefineSectionMapping", f => HostRun.Click(f, "buttonCancel")),
+				Step("DlgSectionCustomMappingRule", f => HostRun.Click(f, "cancelBtn")));
+			Assert.Equal("Invalid DB Type Mapping.", seen);
+		}
+
 		// the row b -> B takes h and keeps B
 		[Fact]
 		public void AParameterRowChangesItsRevitParameterAndKeepsItsCivilOne()

@@ -819,6 +819,7 @@ namespace DALVITIX.G2R
 
         private void cbxCode_SelectedIndexChanged(object sender, EventArgs e)
         {
+            cbxName.SelectedIndex = -1;   // the name picked before goes with the list
             cbxName.Items.Clear();
             if (cbxCode.SelectedIndex == -1) return;
 
