@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using Line = Autodesk.Revit.DB.Line;
@@ -51,7 +50,7 @@ namespace DALVITIX.Tests
 					f.BeginInvoke((Action)(() => HostRun.Click(f, "buttonOK")));
 					return true;
 				case "MessageBoxForm":
-					seen.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+					seen.Add(HostRun.MessageText(f));
 					f.Close();
 					return true;
 			}

@@ -58,5 +58,11 @@ namespace DALVITIX.Tests
 		{
 			Find<Button>(c, name).PerformClick();
 		}
+
+		// the text of Mono's message box
+		internal static string MessageText(Form f)
+		{
+			return (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+		}
 	}
 }

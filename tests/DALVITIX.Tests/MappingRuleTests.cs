@@ -173,7 +173,7 @@ namespace DALVITIX.Tests
 					HostRun.Click(f, "buttonOK");
 				}),
 				Step("MessageBoxForm", f => {
-					seen = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+					seen = HostRun.MessageText(f);
 					f.Close();
 				}),
 				Step("DlgDefineSectionMapping", f => HostRun.Click(f, "buttonCancel")),
@@ -230,7 +230,7 @@ namespace DALVITIX.Tests
 				}),
 				Step("MessageBoxForm", f => f.Close()),   // the type's section cannot be told without bf
 				Step("MessageBoxForm", f => {
-					seen = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+					seen = HostRun.MessageText(f);
 					f.Close();
 				}),
 				Step("DlgDefineSectionMapping", f => HostRun.Click(f, "buttonCancel")),
