@@ -17,22 +17,22 @@ namespace Autodesk.Revit.DB.IFC
 			List<double> areas = pts.Select(l => PlanarFace.Newell(l).GetLength()).ToList();
 
 			// containers of each loop, tested with a vertex not on the container's boundary
-			List<List<int>> outside = new List<List<int>>();
+			List<List<int>> containers = new List<List<int>>();
 			for (int i = 0; i < loops.Count; i++)
-				outside.Add(Enumerable.Range(0, loops.Count).Where(j => j != i && areas[j] > areas[i] &&
+				containers.Add(Enumerable.Range(0, loops.Count).Where(j => j != i && areas[j] > areas[i] &&
 					polys[i].Any(p => !PlanarFace.OnPolygon(polys[j], p) && PlanarFace.InPolygon(polys[j], p))).ToList());
 
 			List<IList<CurveLoop>> groups = new List<IList<CurveLoop>>();
 			Dictionary<int, List<CurveLoop>> byOuter = new Dictionary<int, List<CurveLoop>>();
 			for (int i = 0; i < loops.Count; i++)
-				if (outside[i].Count % 2 == 0)
+				if (containers[i].Count % 2 == 0)
 				{
 					byOuter[i] = new List<CurveLoop> { loops[i] };
 					groups.Add(byOuter[i]);
 				}
 			for (int i = 0; i < loops.Count; i++)
-				if (outside[i].Count % 2 == 1)
-					byOuter[outside[i].OrderBy(j => areas[j]).First()].Add(loops[i]);
+				if (containers[i].Count % 2 == 1)
+					byOuter[containers[i].OrderBy(j => areas[j]).First()].Add(loops[i]);
 			return groups;
 		}
 	}
