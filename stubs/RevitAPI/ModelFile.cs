@@ -92,7 +92,7 @@ namespace Autodesk.Revit.DB
 		}
 
 		// reads or writes one value: a JSON value named key <-> the property behind get/set
-		void X<T>(string key, Func<T> get, Action<T> set)
+		void Field<T>(string key, Func<T> get, Action<T> set)
 		{
 			if (write) {
 				JToken t = To(get());
@@ -143,105 +143,105 @@ namespace Autodesk.Revit.DB
 
 		void Map(Element e)
 		{
-			X("name", () => e is FamilyInstance || e is HostObject || e is AnalyticalLink || e.Name == "" ? null : e.Name, v => e.Name = v);
+			Field("name", () => e is FamilyInstance || e is HostObject || e is AnalyticalLink || e.Name == "" ? null : e.Name, v => e.Name = v);
 			switch (e) {
-				case Level l: X("elevation", () => l.Elevation, v => l.Elevation = v); break;
-				case Grid g: X("curve", () => g.Curve, v => g.Curve = v); break;
+				case Level l: Field("elevation", () => l.Elevation, v => l.Elevation = v); break;
+				case Grid g: Field("curve", () => g.Curve, v => g.Curve = v); break;
 				case Material m:
-					X("materialClass", () => m.MaterialClass, v => m.MaterialClass = v);
-					X("structuralAsset", () => m.StructuralAssetId, v => m.StructuralAssetId = v);
-					X("thermalAsset", () => m.ThermalAssetId, v => m.ThermalAssetId = v);
+					Field("materialClass", () => m.MaterialClass, v => m.MaterialClass = v);
+					Field("structuralAsset", () => m.StructuralAssetId, v => m.StructuralAssetId = v);
+					Field("thermalAsset", () => m.ThermalAssetId, v => m.ThermalAssetId = v);
 					break;
 				case PropertySetElement ps: Asset(ps); break;
-				case Family f: X("category", () => f.familyCategory, v => f.familyCategory = v); break;
+				case Family f: Field("category", () => f.familyCategory, v => f.familyCategory = v); break;
 				case FamilySymbol s:
-					X("family", () => s.familyId, v => s.familyId = v);
-					X("active", () => s.active, v => s.active = v);
+					Field("family", () => s.familyId, v => s.familyId = v);
+					Field("active", () => s.active, v => s.active = v);
 					break;
 				case HostObjAttributes h:
-					X("layers", () => h.structure.layers, v => h.structure.layers = v);
+					Field("layers", () => h.structure.layers, v => h.structure.layers = v);
 					if (h is WallType wt)
-						X("kind", () => wt.Kind, v => wt.Kind = v);
+						Field("kind", () => wt.Kind, v => wt.Kind = v);
 					break;
 				case FamilyInstance fi:
-					X("symbol", () => fi.typeId, v => fi.typeId = v);
-					X("structuralType", () => fi.structuralType, v => fi.structuralType = v);
-					X("curve", () => fi.curve, v => fi.curve = v);
-					X("point", () => fi.point, v => fi.point = v);
-					X("rotation", () => fi.rotation, v => fi.rotation = v);
-					X("host", () => Valid(fi.hostId), v => fi.hostId = v);
+					Field("symbol", () => fi.typeId, v => fi.typeId = v);
+					Field("structuralType", () => fi.structuralType, v => fi.structuralType = v);
+					Field("curve", () => fi.curve, v => fi.curve = v);
+					Field("point", () => fi.point, v => fi.point = v);
+					Field("rotation", () => fi.rotation, v => fi.rotation = v);
+					Field("host", () => Valid(fi.hostId), v => fi.hostId = v);
 					break;
 				case HostObject ho:
-					X("type", () => ho.typeId, v => ho.typeId = v);
-					X("outline", () => ho.outline, v => ho.outline = v);
-					X("openings", () => ho.openings, v => ho.openings = v);
+					Field("type", () => ho.typeId, v => ho.typeId = v);
+					Field("outline", () => ho.outline, v => ho.outline = v);
+					Field("openings", () => ho.openings, v => ho.openings = v);
 					break;
 				case AnalyticalElement ae:
-					X("physical", () => Valid(ae.physicalId), v => ae.physicalId = v);
-					X("role", () => ae.role, v => ae.role = v);
-					X("material", () => Valid(ae.materialId), v => ae.materialId = v);
+					Field("physical", () => Valid(ae.physicalId), v => ae.physicalId = v);
+					Field("role", () => ae.role, v => ae.role = v);
+					Field("material", () => Valid(ae.materialId), v => ae.materialId = v);
 					if (ae is AnalyticalMember am)
-						X("curve", () => am.curve, v => am.curve = v);
+						Field("curve", () => am.curve, v => am.curve = v);
 					if (ae is AnalyticalPanel ap) {
-						X("outline", () => ap.outline, v => ap.outline = v);
-						X("openings", () => ap.openings, v => ap.openings = v);
-						X("thickness", () => ap.thickness, v => ap.thickness = v);
+						Field("outline", () => ap.outline, v => ap.outline = v);
+						Field("openings", () => ap.openings, v => ap.openings = v);
+						Field("thickness", () => ap.thickness, v => ap.thickness = v);
 					}
 					break;
 				case BoundaryConditions bc:
-					X("host", () => bc.hostId, v => bc.hostId = v);
-					X("point", () => bc.point, v => bc.point = v);
-					X("curve", () => bc.loops?.Count == 1 && bc.loops[0].Count == 2 ? bc.loops[0] : null, v => bc.loops = new List<List<XYZ>> { v });
-					X("loops", () => bc.loops?.Count == 1 && bc.loops[0].Count == 2 ? null : bc.loops, v => bc.loops = v);
+					Field("host", () => bc.hostId, v => bc.hostId = v);
+					Field("point", () => bc.point, v => bc.point = v);
+					Field("curve", () => bc.loops?.Count == 1 && bc.loops[0].Count == 2 ? bc.loops[0] : null, v => bc.loops = new List<List<XYZ>> { v });
+					Field("loops", () => bc.loops?.Count == 1 && bc.loops[0].Count == 2 ? null : bc.loops, v => bc.loops = v);
 					if (!write)
 						bc.Init(bc.point != null ? 0 : bc.loops[0].Count == 2 ? 1 : 2);
 					break;
 				case LoadCase lc:
-					X("number", () => lc.Number, v => lc.Number = v);
-					X("nature", () => lc.NatureId, v => lc.NatureId = v);
+					Field("number", () => lc.Number, v => lc.Number = v);
+					Field("nature", () => lc.NatureId, v => lc.NatureId = v);
 					break;
 				case LoadCombination cb:
-					X("state", () => cb.State, v => cb.State = v);
-					X("type", () => cb.Type, v => cb.Type = v);
-					X("usages", () => cb.usages, v => cb.usages = v);
-					X("components", () => cb.components, v => cb.components = v);
+					Field("state", () => cb.State, v => cb.State = v);
+					Field("type", () => cb.Type, v => cb.Type = v);
+					Field("usages", () => cb.usages, v => cb.usages = v);
+					Field("components", () => cb.components, v => cb.components = v);
 					break;
 				case LoadBase ld:
-					X("host", () => Valid(ld.hostId), v => ld.hostId = v);
-					X("loadCase", () => ld.loadCaseId, v => ld.loadCaseId = v);
-					X("projected", () => ld.IsProjected, v => ld.IsProjected = v);
+					Field("host", () => Valid(ld.hostId), v => ld.hostId = v);
+					Field("loadCase", () => ld.loadCaseId, v => ld.loadCaseId = v);
+					Field("projected", () => ld.IsProjected, v => ld.IsProjected = v);
 					if (ld is PointLoad pl) {
-						X("point", () => pl.point, v => pl.point = v);
-						X("force", () => pl.ForceVector, v => pl.ForceVector = v);
-						X("moment", () => pl.MomentVector, v => pl.MomentVector = v);
+						Field("point", () => pl.point, v => pl.point = v);
+						Field("force", () => pl.ForceVector, v => pl.ForceVector = v);
+						Field("moment", () => pl.MomentVector, v => pl.MomentVector = v);
 					}
 					if (ld is LineLoad ll) {
-						X("curve", () => ll.curve, v => ll.curve = v);
-						X("force1", () => ll.ForceVector1, v => ll.ForceVector1 = v);
-						X("force2", () => ll.ForceVector2, v => ll.ForceVector2 = v);
-						X("moment1", () => ll.MomentVector1, v => ll.MomentVector1 = v);
-						X("moment2", () => ll.MomentVector2, v => ll.MomentVector2 = v);
+						Field("curve", () => ll.curve, v => ll.curve = v);
+						Field("force1", () => ll.ForceVector1, v => ll.ForceVector1 = v);
+						Field("force2", () => ll.ForceVector2, v => ll.ForceVector2 = v);
+						Field("moment1", () => ll.MomentVector1, v => ll.MomentVector1 = v);
+						Field("moment2", () => ll.MomentVector2, v => ll.MomentVector2 = v);
 					}
 					if (ld is AreaLoad al) {
-						X("loops", () => al.loops, v => al.loops = v);
-						X("force1", () => al.ForceVector1, v => al.ForceVector1 = v);
-						X("force2", () => al.ForceVector2, v => al.ForceVector2 = v);
-						X("force3", () => al.ForceVector3, v => al.ForceVector3 = v);
+						Field("loops", () => al.loops, v => al.loops = v);
+						Field("force1", () => al.ForceVector1, v => al.ForceVector1 = v);
+						Field("force2", () => al.ForceVector2, v => al.ForceVector2 = v);
+						Field("force3", () => al.ForceVector3, v => al.ForceVector3 = v);
 					}
 					break;
 				case AnalyticalLinkType lt:
-					X("fixity", () => new List<int> { (int)lt.TranslationX, (int)lt.TranslationY, (int)lt.TranslationZ, (int)lt.RotationX, (int)lt.RotationY, (int)lt.RotationZ }, v => {
+					Field("fixity", () => new List<int> { (int)lt.TranslationX, (int)lt.TranslationY, (int)lt.TranslationZ, (int)lt.RotationX, (int)lt.RotationY, (int)lt.RotationZ }, v => {
 						lt.TranslationX = (AnalyticalFixityState)v[0]; lt.TranslationY = (AnalyticalFixityState)v[1]; lt.TranslationZ = (AnalyticalFixityState)v[2];
 						lt.RotationX = (AnalyticalFixityState)v[3]; lt.RotationY = (AnalyticalFixityState)v[4]; lt.RotationZ = (AnalyticalFixityState)v[5]; });
 					break;
 				case AnalyticalLink lk:
-					X("type", () => lk.typeId, v => lk.typeId = v);
-					X("start", () => lk.Start, v => lk.Start = v);
-					X("end", () => lk.End, v => lk.End = v);
-					X("autoGenerated", () => lk.autoGenerated, v => lk.autoGenerated = v);
+					Field("type", () => lk.typeId, v => lk.typeId = v);
+					Field("start", () => lk.Start, v => lk.Start = v);
+					Field("end", () => lk.End, v => lk.End = v);
+					Field("autoGenerated", () => lk.autoGenerated, v => lk.autoGenerated = v);
 					break;
 			}
-			X("group", () => Valid(e.GroupId), v => e.GroupId = v);
+			Field("group", () => Valid(e.GroupId), v => e.GroupId = v);
 			Params(e);
 		}
 
@@ -252,13 +252,13 @@ namespace Autodesk.Revit.DB
 			if (write ? ps.structural != null : o["structural"] != null) {
 				StructuralAsset a = ps.structural ?? new StructuralAsset(ps.Name, StructuralAssetClass.Undefined);
 				var m = new ModelFile(write ? new JObject() : (JObject)o["structural"], write);
-				m.X("class", () => a.StructuralAssetClass, v => a.StructuralAssetClass = v);
-				m.X("behavior", () => a.Behavior, v => a.Behavior = v);
-				m.X("youngModulus", () => a.YoungModulus, v => a.YoungModulus = v);
-				m.X("poissonRatio", () => a.PoissonRatio, v => a.PoissonRatio = v);
-				m.X("shearModulus", () => a.ShearModulus, v => a.ShearModulus = v);
-				m.X("thermalExpansion", () => a.ThermalExpansionCoefficient, v => a.ThermalExpansionCoefficient = v);
-				m.X("density", () => a.Density, v => a.Density = v);
+				m.Field("class", () => a.StructuralAssetClass, v => a.StructuralAssetClass = v);
+				m.Field("behavior", () => a.Behavior, v => a.Behavior = v);
+				m.Field("youngModulus", () => a.YoungModulus, v => a.YoungModulus = v);
+				m.Field("poissonRatio", () => a.PoissonRatio, v => a.PoissonRatio = v);
+				m.Field("shearModulus", () => a.ShearModulus, v => a.ShearModulus = v);
+				m.Field("thermalExpansion", () => a.ThermalExpansionCoefficient, v => a.ThermalExpansionCoefficient = v);
+				m.Field("density", () => a.Density, v => a.Density = v);
 				ps.structural = a;
 				if (write)
 					o["structural"] = m.o;
@@ -266,9 +266,9 @@ namespace Autodesk.Revit.DB
 			if (write ? ps.thermal != null : o["thermal"] != null) {
 				ThermalAsset a = ps.thermal ?? new ThermalAsset(ps.Name, ThermalMaterialType.Solid);
 				var m = new ModelFile(write ? new JObject() : (JObject)o["thermal"], write);
-				m.X("specificHeat", () => a.SpecificHeat, v => a.SpecificHeat = v);
-				m.X("conductivity", () => a.ThermalConductivity, v => a.ThermalConductivity = v);
-				m.X("density", () => a.Density, v => a.Density = v);
+				m.Field("specificHeat", () => a.SpecificHeat, v => a.SpecificHeat = v);
+				m.Field("conductivity", () => a.ThermalConductivity, v => a.ThermalConductivity = v);
+				m.Field("density", () => a.Density, v => a.Density = v);
 				ps.thermal = a;
 				if (write)
 					o["thermal"] = m.o;
