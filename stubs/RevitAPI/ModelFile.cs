@@ -123,22 +123,22 @@ namespace Autodesk.Revit.DB
 
 		static XYZ Pt(JToken t) => new XYZ((double)t[0], (double)t[1], (double)t[2]);
 
-		static object From(JToken t, Type T)
+		static object From(JToken t, Type type)
 		{
-			T = Nullable.GetUnderlyingType(T) ?? T;
-			if (T == typeof(ElementId)) return new ElementId((long)t);
-			if (T == typeof(XYZ)) return Pt(t);
-			if (T == typeof(Curve)) return Line.CreateBound(Pt(t[0]), Pt(t[1]));
-			if (T.IsEnum) return Enum.Parse(T, (string)t);
-			if (T == typeof(List<XYZ>)) return t.Select(Pt).ToList();
-			if (T == typeof(List<List<XYZ>>)) return t.Select(l => l.Select(Pt).ToList()).ToList();
-			if (T == typeof(List<ElementId>)) return t.Select(i => new ElementId((long)i)).ToList();
-			if (T == typeof(List<LoadComponent>)) return t.Select(c => new LoadComponent(new ElementId((long)c[0]), (double)c[1])).ToList();
-			if (T == typeof(List<CompoundStructureLayer>))
+			type = Nullable.GetUnderlyingType(type) ?? type;
+			if (type == typeof(ElementId)) return new ElementId((long)t);
+			if (type == typeof(XYZ)) return Pt(t);
+			if (type == typeof(Curve)) return Line.CreateBound(Pt(t[0]), Pt(t[1]));
+			if (type.IsEnum) return Enum.Parse(type, (string)t);
+			if (type == typeof(List<XYZ>)) return t.Select(Pt).ToList();
+			if (type == typeof(List<List<XYZ>>)) return t.Select(l => l.Select(Pt).ToList()).ToList();
+			if (type == typeof(List<ElementId>)) return t.Select(i => new ElementId((long)i)).ToList();
+			if (type == typeof(List<LoadComponent>)) return t.Select(c => new LoadComponent(new ElementId((long)c[0]), (double)c[1])).ToList();
+			if (type == typeof(List<CompoundStructureLayer>))
 				return t.Select(l => new CompoundStructureLayer((double)l["width"],
 					(MaterialFunctionAssignment)Enum.Parse(typeof(MaterialFunctionAssignment), (string)l["function"] ?? "Structure"),
 					new ElementId((long?)l["material"] ?? -1))).ToList();
-			return t.ToObject(T);
+			return t.ToObject(type);
 		}
 
 		void Map(Element e)
