@@ -139,8 +139,6 @@ namespace Autodesk.Revit.DB.Structure
 			if (openings != null)
 				openings = openings.Select(o => o.Select(f).ToList()).ToList();
 		}
-
-		internal static AnalyticalPanel For(Element physical) => physical.Document.Add(new AnalyticalPanel { physicalId = physical.Id });
 	}
 
 	public class AnalyticalOpening : AnalyticalSurfaceBase
