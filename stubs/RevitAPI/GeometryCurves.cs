@@ -29,8 +29,7 @@ namespace Autodesk.Revit.DB
 
 		public SetComparisonResult Intersect(Curve curve)
 		{
-			IntersectionResultArray unused;
-			return Intersect(curve, out unused);
+			return Intersect(curve, out _);
 		}
 	}
 

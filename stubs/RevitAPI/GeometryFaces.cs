@@ -20,8 +20,7 @@ namespace Autodesk.Revit.DB
 
 		public FaceIntersectionFaceResult Intersect(Face face)
 		{
-			Curve unused;
-			return Intersect(face, out unused);
+			return Intersect(face, out _);
 		}
 	}
 
