@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 using REX.ContentGenerator;
 using REX.ContentGenerator.Families;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Autodesk.Revit.DB.Structure;
 
 namespace DALVITIX
 {

@@ -6,19 +6,11 @@ using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.UI;
 
-using REX.Common;
 using REX.Common.Geometry;
-using REX.Geometry;
-using REX.Geometry.Extensions;
 using REX.ContentGenerator.Geometry;
 using REX.ContentGenerator.Families;
 
-using DALVITIX.R2G;
-using RexFamText = REX.ContentGenerator.Families.Text;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using Point = System.Drawing.Point;
 using Color = System.Drawing.Color;
 using ComboBox = System.Windows.Forms.ComboBox;
