@@ -69,7 +69,7 @@ namespace DALVITIX.G2R
             dataGridView2.Columns[0].Width = dataGridView2.Width / 2;
             dataGridView2.Columns[1].Width = dataGridView2.Width / 2;
 
-            myFont = new Font("굴림", (float)9);
+            myFont = new Font("굴림", 9);
             ComboBoxItems1 = new string[] { "Angle", "Channel", "I-Section", "T-Section", "Box", "Pipe", "Double Angle", "Solid Rectangle", "Solid Round" };
 
             cbxShape.ItemHeight = 25;
@@ -209,9 +209,7 @@ namespace DALVITIX.G2R
             var param = palette.GetFamily(symbol, REX.ContentGenerator.Families.ECategoryType.Column) as REXFamilyType_ParamSection;
             REXSectionParamDescription sectionParam = param.Parameters;
 
-            var dims = sectionParam.Dimensions;
             ESectionType estyp = sectionParam.SectionType;
-            bool tapd = sectionParam.Tapered;
             Contour_Section data = sectionParam.GetContour(true); // 좌표계 변환시 곡선(arc, elipse)는 로컬좌표계에서 다각형으로 처리후 변환
 
             if (data.Shape.Count > 0 && pictureBox3 != null)
@@ -238,8 +236,6 @@ namespace DALVITIX.G2R
                 ExCmdRvt2DALVITIX.myTransaction.RollBack();
                 ExCmdRvt2DALVITIX.myTransaction.Start();
             }
-
-            var pointsForOutline = data.Shape;
 
             return estyp;
         }
@@ -288,7 +284,7 @@ namespace DALVITIX.G2R
 
             if (this.symbol != null)
             {
-                var estyp = RexAnalyze();
+                RexAnalyze();
             }
 
             g.FillRectangle(Brushes.White, pb.ClientRectangle);
@@ -347,7 +343,7 @@ namespace DALVITIX.G2R
                     break;
             }
 
-            this.cbxShape.SelectedIndex = GetShapeIndex(); ;
+            this.cbxShape.SelectedIndex = GetShapeIndex();
             cbxShape_SelectedIndexChanged(cbxShape, null);
         }
 
@@ -655,7 +651,7 @@ namespace DALVITIX.G2R
 
         private void GetGenParamValues()
         {
-            GenSizes = Enumerable.Repeat((double)0.0, 60).ToArray();
+            GenSizes = Enumerable.Repeat(0.0, 60).ToArray();
 
             if (IsNameMapping())
             {
@@ -708,13 +704,13 @@ namespace DALVITIX.G2R
             int y = 5;
 
             e.Graphics.FillRectangle(Brushes.Silver, e.Bounds);
-            e.Graphics.DrawString(ComboBoxItems1[e.Index], myFont, Brushes.Black, new Point((int)x, e.Bounds.Y + y));
+            e.Graphics.DrawString(ComboBoxItems1[e.Index], myFont, Brushes.Black, new Point(x, e.Bounds.Y + y));
             e.Graphics.DrawImage(ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
 
             if ((e.State & DrawItemState.Focus) == 0)
             {
                 e.Graphics.FillRectangle(Brushes.White, e.Bounds);
-                e.Graphics.DrawString(ComboBoxItems1[e.Index], myFont, Brushes.Black, new Point((int)x, e.Bounds.Y + y));
+                e.Graphics.DrawString(ComboBoxItems1[e.Index], myFont, Brushes.Black, new Point(x, e.Bounds.Y + y));
                 e.Graphics.DrawImage(ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
             }
         }
@@ -869,7 +865,6 @@ namespace DALVITIX.G2R
             {
                 if (row.Cells[1].Value == null) continue;
 
-                string _RvtParam = row.Cells[0].Value.ToString();
                 string _GenParam = row.Cells[1].Value.ToString();
 
                 if (GenParam == _GenParam) return true;

@@ -175,7 +175,7 @@ namespace DALVITIX.R2G
 		{
 			ComboBox cbx = (ComboBox)sender;
 			this.result.GenSection.shape = Gen.Section.Shapes[cbx.SelectedIndex];
-			this.pictureBox1.Image = (Image)Gen.Section.Images[cbx.SelectedIndex];
+			this.pictureBox1.Image = Gen.Section.Images[cbx.SelectedIndex];
 
 			string[] genParams = Gen.Section.Params[cbx.SelectedIndex];
 			this.cbxCode.SelectedIndex = -1;
@@ -320,12 +320,9 @@ namespace DALVITIX.R2G
             else
             {
                 var paramSection = (rvtFamType as REX.ContentGenerator.Families.REXFamilyType_ParamSection).Parameters;
-                var dims = paramSection.Dimensions;
-
                 ESectionType esType = paramSection.SectionType;
 
-                bool tapered = paramSection.Tapered;
-                Contour_Section contour = paramSection.GetContour(true) as Contour_Section;
+                Contour_Section contour = paramSection.GetContour(true);
 
                 while (contour.Shape.Count > 0 && pictureBox3 != null)
                 {
@@ -356,8 +353,6 @@ namespace DALVITIX.R2G
                     ExCmdRvt2DALVITIX.myTransaction.Start();
                 }
                 #endregion
-
-                var shape = contour.Shape;
 
                 return esType;
             }
@@ -967,7 +962,6 @@ namespace DALVITIX.R2G
 			{
 				if (row.Cells[1].Value != null)
 				{
-					string rvtParam = row.Cells[0].Value.ToString();
 					string genParam = row.Cells[1].Value.ToString();
 					if (GenParam == genParam)
 					{
