@@ -297,7 +297,6 @@ namespace DALVITIX.R2G
 
         private ESectionType RexAnalyze()
         {
-			#region
 			bool activate_flag = false;
 			if (!symbol.IsActive)
 			{
@@ -305,7 +304,6 @@ namespace DALVITIX.R2G
 				ExCmdRvt2DALVITIX.RvtDoc.Regenerate();
 				activate_flag = true;
 			}
-			#endregion
 
 			var rvtFamType = new REX.ContentGenerator.Converters.RVTFamilyConverter(ExCmdRvt2DALVITIX.RvtCmdContext, false).GetFamily(this.symbol, ECategoryType.OST_StructConnectionProfiles);
             if (rvtFamType == null)
@@ -324,7 +322,7 @@ namespace DALVITIX.R2G
 
                 Contour_Section contour = paramSection.GetContour(true);
 
-                while (contour.Shape.Count > 0 && pictureBox3 != null)
+                if (contour.Shape.Count > 0 && pictureBox3 != null)
                 {
                     if (RvtSectPath != null) RvtSectPath.Dispose();
                     RvtSectPath = new GraphicsPath();
@@ -343,16 +341,13 @@ namespace DALVITIX.R2G
                         var polyPoints = this.MakePolygon(curves, BoundBox, coeff, xstart, ystart);
                         this.RvtSectPath.AddPolygon(polyPoints.ToArray());
                     }
-                    break;
                 }
 
-                #region
                 if (activate_flag)
                 {
                     ExCmdRvt2DALVITIX.myTransaction.RollBack();
                     ExCmdRvt2DALVITIX.myTransaction.Start();
                 }
-                #endregion
 
                 return esType;
             }
