@@ -70,21 +70,21 @@ namespace DALVITIX.G2R
             dataGridView2.Columns[1].Width = dataGridView2.Width / 2;
 
             myFont = new Font("굴림", 9);
-            ComboBoxItems1 = new string[] { "Angle", "Channel", "I-Section", "T-Section", "Box", "Pipe", "Double Angle", "Solid Rectangle", "Solid Round" };
+            ShapeNames = new string[] { "Angle", "Channel", "I-Section", "T-Section", "Box", "Pipe", "Double Angle", "Solid Rectangle", "Solid Round" };
 
             cbxShape.ItemHeight = 25;
-            cbxShape.DataSource = ComboBoxItems1;
+            cbxShape.DataSource = ShapeNames;
 
-            ComboBoxItems2 = new Image[9];
-            ComboBoxItems2[0] = ResourcesSection.SecRegIcon01;
-            ComboBoxItems2[1] = ResourcesSection.SecRegIcon02;
-            ComboBoxItems2[2] = ResourcesSection.SecRegIcon03;
-            ComboBoxItems2[3] = ResourcesSection.SecRegIcon04;
-            ComboBoxItems2[4] = ResourcesSection.SecRegIcon05;
-            ComboBoxItems2[5] = ResourcesSection.SecRegIcon06;
-            ComboBoxItems2[6] = ResourcesSection.SecRegIcon07;
-            ComboBoxItems2[7] = ResourcesSection.SecRegIcon08;
-            ComboBoxItems2[8] = ResourcesSection.SecRegIcon09;
+            ShapeIcons = new Image[9];
+            ShapeIcons[0] = ResourcesSection.SecRegIcon01;
+            ShapeIcons[1] = ResourcesSection.SecRegIcon02;
+            ShapeIcons[2] = ResourcesSection.SecRegIcon03;
+            ShapeIcons[3] = ResourcesSection.SecRegIcon04;
+            ShapeIcons[4] = ResourcesSection.SecRegIcon05;
+            ShapeIcons[5] = ResourcesSection.SecRegIcon06;
+            ShapeIcons[6] = ResourcesSection.SecRegIcon07;
+            ShapeIcons[7] = ResourcesSection.SecRegIcon08;
+            ShapeIcons[8] = ResourcesSection.SecRegIcon09;
         }
 
         private void OnLoad(object sender, EventArgs e)
@@ -205,8 +205,8 @@ namespace DALVITIX.G2R
                 bTrx = true;
             }
 
-            REXConversion palette = new REX.ContentGenerator.Converters.RVTFamilyConverter(ExCmdRvt2DALVITIX.RvtCmdContext, false);
-            var param = palette.GetFamily(symbol, REX.ContentGenerator.Families.ECategoryType.Column) as REXFamilyType_ParamSection;
+            REXConversion converter = new REX.ContentGenerator.Converters.RVTFamilyConverter(ExCmdRvt2DALVITIX.RvtCmdContext, false);
+            var param = converter.GetFamily(symbol, REX.ContentGenerator.Families.ECategoryType.Column) as REXFamilyType_ParamSection;
             REXSectionParamDescription sectionParam = param.Parameters;
 
             ESectionType estyp = sectionParam.SectionType;
@@ -668,56 +668,56 @@ namespace DALVITIX.G2R
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
                     if (row.Cells[1].Value == null) continue;
-                    int iii = -1;
+                    int rvtIndex = -1;
                     string rvpara = row.Cells[0].Value.ToString().Trim();
                     for (int ii = 0; ii < list.Count; ii++)
                     {
                         if (rvpara == list[ii].Item1)
                         {
-                            iii = ii;
+                            rvtIndex = ii;
                             break;
                         }
                     }
-                    int jjj = -1;
+                    int genIndex = -1;
                     string genpara = row.Cells[1].Value.ToString();
                     if (genpara == "Ignore") continue;
                     for (int jj = 0; jj < paras.Length; jj++)
                     {
                         if (paras[jj] == genpara)
                         {
-                            jjj = jj;
+                            genIndex = jj;
                             break;
                         }
                     }
 
-                    if (iii < 0 || jjj < 0) continue;
-                    GenSizes[jjj] = list[iii].Item2;
+                    if (rvtIndex < 0 || genIndex < 0) continue;
+                    GenSizes[genIndex] = list[rvtIndex].Item2;
                 }
             }
         }
 
         #region - functor for drawing the shape combo
 
-        private void comboBox3_DrawItem(object sender, DrawItemEventArgs e)
+        private void cbxShape_DrawItem(object sender, DrawItemEventArgs e)
         {
-            int x = (int)(ComboBoxItems2[e.Index].Width * 1.5f);
+            int x = (int)(ShapeIcons[e.Index].Width * 1.5f);
             int y = 5;
 
             e.Graphics.FillRectangle(Brushes.Silver, e.Bounds);
-            e.Graphics.DrawString(ComboBoxItems1[e.Index], myFont, Brushes.Black, new Point(x, e.Bounds.Y + y));
-            e.Graphics.DrawImage(ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
+            e.Graphics.DrawString(ShapeNames[e.Index], myFont, Brushes.Black, new Point(x, e.Bounds.Y + y));
+            e.Graphics.DrawImage(ShapeIcons[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
 
             if ((e.State & DrawItemState.Focus) == 0)
             {
                 e.Graphics.FillRectangle(Brushes.White, e.Bounds);
-                e.Graphics.DrawString(ComboBoxItems1[e.Index], myFont, Brushes.Black, new Point(x, e.Bounds.Y + y));
-                e.Graphics.DrawImage(ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
+                e.Graphics.DrawString(ShapeNames[e.Index], myFont, Brushes.Black, new Point(x, e.Bounds.Y + y));
+                e.Graphics.DrawImage(ShapeIcons[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
             }
         }
 
         Font myFont;
-        string[] ComboBoxItems1;
-        Image[] ComboBoxItems2;
+        string[] ShapeNames;
+        Image[] ShapeIcons;
         #endregion
 
         private void SetControlStates()
@@ -1247,7 +1247,7 @@ namespace DALVITIX.G2R
             this.cbxShape.FormattingEnabled = true;
             resources.ApplyResources(this.cbxShape, "cbxShape");
             this.cbxShape.Name = "cbxShape";
-            this.cbxShape.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.comboBox3_DrawItem);
+            this.cbxShape.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.cbxShape_DrawItem);
             this.cbxShape.SelectedIndexChanged += new System.EventHandler(this.cbxShape_SelectedIndexChanged);
             // 
             // groupBox3

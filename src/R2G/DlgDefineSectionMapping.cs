@@ -39,8 +39,8 @@ namespace DALVITIX.R2G
 		private double[] GenSizes = null;
 		private GraphicsPath RvtSectPath = null;
 
-		private string[] ComboBoxItems1 = null;
-		private Image[] ComboBoxItems2 = null;
+		private string[] ShapeNames = null;
+		private Image[] ShapeIcons = null;
 		private Font myFont;
 
 		private ComboBox EditingControlCombo = null;
@@ -70,7 +70,7 @@ namespace DALVITIX.R2G
 			this.dataGridView2.Columns[1].Width = this.dataGridView2.Width / 2;
 
 			this.myFont = new Font("굴림", 9);
-			this.ComboBoxItems1 = new string[9]
+			this.ShapeNames = new string[9]
 			{
 				"Angle",
 				"Channel",
@@ -83,9 +83,9 @@ namespace DALVITIX.R2G
 				"Solid Round"
 			};
 			this.cbxShape.ItemHeight = 25;
-			this.cbxShape.DataSource = ComboBoxItems1;
+			this.cbxShape.DataSource = ShapeNames;
 
-			this.ComboBoxItems2 = new Image[9]
+			this.ShapeIcons = new Image[9]
 			{
 				ResourcesSection.SecRegIcon01,
 				ResourcesSection.SecRegIcon02,
@@ -780,25 +780,25 @@ namespace DALVITIX.R2G
 			}
         }
 
-		private void comboBox3_DrawItem(object sender, DrawItemEventArgs e)
+		private void cbxShape_DrawItem(object sender, DrawItemEventArgs e)
 		{
 			//drawing item image.
-			int imageSize = (int)(this.ComboBoxItems2[e.Index].Width * 1.5);
+			int imageSize = (int)(this.ShapeIcons[e.Index].Width * 1.5);
 
 			//y-axis to draw string.
-			int paddingLeft = 5;
+			int paddingTop = 5;
 
 			//draw selected item
 			e.Graphics.FillRectangle(Brushes.Silver, e.Bounds);
-			e.Graphics.DrawString(this.ComboBoxItems1[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingLeft)));
-			e.Graphics.DrawImage(this.ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
+			e.Graphics.DrawString(this.ShapeNames[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingTop)));
+			e.Graphics.DrawImage(this.ShapeIcons[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
 
 			//draw unselected item
 			if ((e.State & DrawItemState.Focus) == 0)
 			{
 				e.Graphics.FillRectangle(Brushes.White, e.Bounds);
-				e.Graphics.DrawString(this.ComboBoxItems1[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingLeft)));
-				e.Graphics.DrawImage(this.ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
+				e.Graphics.DrawString(this.ShapeNames[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingTop)));
+				e.Graphics.DrawImage(this.ShapeIcons[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
 			}
 		}
 
@@ -1350,7 +1350,7 @@ namespace DALVITIX.R2G
 			this.cbxShape.FormattingEnabled = true;
 			resources.ApplyResources(this.cbxShape, "cbxShape");
 			this.cbxShape.Name = "cbxShape";
-			this.cbxShape.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.comboBox3_DrawItem);
+			this.cbxShape.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.cbxShape_DrawItem);
 			this.cbxShape.SelectedIndexChanged += new System.EventHandler(this.cbxShape_SelectedIndexChanged);
 			// 
 			// groupBox3
