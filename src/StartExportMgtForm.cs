@@ -10,9 +10,9 @@ namespace DALVITIX{
     internal class NorbeviaCommonAppDataPath{
         internal static string Location{
             get{
-                string Common = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string Common2 = "Norbevia Link for Revit 2024(Civil)";
-                return Common + @"\MIDAS\" + Common2;
+                string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string productFolder = "Norbevia Link for Revit 2024(Civil)";
+                return appData + @"\MIDAS\" + productFolder;
             }
         }
     }
@@ -194,7 +194,7 @@ namespace DALVITIX{
         {
             String MgtFile = getMgtFileName();
             if (System.IO.File.Exists(MgtFile)
-                && (MessageBox.Show((IWin32Window)DALVITIX.ExCmdRvt2DALVITIX.JtHndle, String.Format(RevitMgtText.OverWriteFile, MgtFile),
+                && (MessageBox.Show(DALVITIX.ExCmdRvt2DALVITIX.JtHndle, String.Format(RevitMgtText.OverWriteFile, MgtFile),
                 RevitMgtText.ExistingFile, MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                 MessageBoxDefaultButton.Button1) == DialogResult.No))
             {
@@ -204,7 +204,7 @@ namespace DALVITIX{
             }
             String BackupFile = getBackupFileName();
             if (System.IO.File.Exists(BackupFile)
-                && (MessageBox.Show((IWin32Window)DALVITIX.ExCmdRvt2DALVITIX.JtHndle, String.Format(RevitMgtText.OverWriteFile, BackupFile),
+                && (MessageBox.Show(DALVITIX.ExCmdRvt2DALVITIX.JtHndle, String.Format(RevitMgtText.OverWriteFile, BackupFile),
                 RevitMgtText.ExistingFile, MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                 MessageBoxDefaultButton.Button1) == DialogResult.No))
             {
@@ -312,7 +312,7 @@ namespace DALVITIX{
                 MgtFileText.SelectionStart = MgtFileText.Text.Length;
             }
         }
-        private void secionFileBrowseBtn_Click(object sender, System.EventArgs e)
+        private void sectionFileBrowseBtn_Click(object sender, System.EventArgs e)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace DALVITIX{
             export_all = true;
         }
 
-        private void RdoBtnExpTargetSel_CheckedChanged(object sender, EventArgs e)
+        private void RdoBtnExpTargetVis_CheckedChanged(object sender, EventArgs e)
         {
             export_all = false;
         }
@@ -361,8 +361,7 @@ namespace DALVITIX{
         private void BtnExpTargetSel_Click(object sender, EventArgs e)
         {
             this.Hide();
-            List<Autodesk.Revit.DB.ElementId> selForExport = new List<Autodesk.Revit.DB.ElementId>();
-            ICollection<Autodesk.Revit.DB.ElementId> sel = ExCmdRvt2DALVITIX.RvtUIDoc.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, "Please pick elements to export, then Click Finish or Cancel buttons in the dialog bar.");
+            ExCmdRvt2DALVITIX.RvtUIDoc.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, "Please pick elements to export, then Click Finish or Cancel buttons in the dialog bar.");
 
             this.Show();
         }
@@ -590,7 +589,7 @@ namespace DALVITIX{
 			resources.ApplyResources(this.RdoBtnExpTargetVis, "RdoBtnExpTargetVis");
 			this.RdoBtnExpTargetVis.Name = "RdoBtnExpTargetVis";
 			this.RdoBtnExpTargetVis.UseVisualStyleBackColor = true;
-			this.RdoBtnExpTargetVis.CheckedChanged += new System.EventHandler(this.RdoBtnExpTargetSel_CheckedChanged);
+			this.RdoBtnExpTargetVis.CheckedChanged += new System.EventHandler(this.RdoBtnExpTargetVis_CheckedChanged);
 			// 
 			// RdoBtnExpTargetAll
 			// 
