@@ -6,19 +6,11 @@ using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.UI;
 
-using REX.Common;
 using REX.Common.Geometry;
-using REX.Geometry;
-using REX.Geometry.Extensions;
 using REX.ContentGenerator.Geometry;
 using REX.ContentGenerator.Families;
 
-using DALVITIX.R2G;
-using RexFamText = REX.ContentGenerator.Families.Text;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using Point = System.Drawing.Point;
 using Color = System.Drawing.Color;
 using ComboBox = System.Windows.Forms.ComboBox;
@@ -47,8 +39,8 @@ namespace DALVITIX.R2G
 		private double[] GenSizes = null;
 		private GraphicsPath RvtSectPath = null;
 
-		private string[] ComboBoxItems1 = null;
-		private Image[] ComboBoxItems2 = null;
+		private string[] ShapeNames = null;
+		private Image[] ShapeIcons = null;
 		private Font myFont;
 
 		private ComboBox EditingControlCombo = null;
@@ -78,7 +70,7 @@ namespace DALVITIX.R2G
 			this.dataGridView2.Columns[1].Width = this.dataGridView2.Width / 2;
 
 			this.myFont = new Font("굴림", 9);
-			this.ComboBoxItems1 = new string[9]
+			this.ShapeNames = new string[9]
 			{
 				"Angle",
 				"Channel",
@@ -91,9 +83,9 @@ namespace DALVITIX.R2G
 				"Solid Round"
 			};
 			this.cbxShape.ItemHeight = 25;
-			this.cbxShape.DataSource = ComboBoxItems1;
+			this.cbxShape.DataSource = ShapeNames;
 
-			this.ComboBoxItems2 = new Image[9]
+			this.ShapeIcons = new Image[9]
 			{
 				ResourcesSection.SecRegIcon01,
 				ResourcesSection.SecRegIcon02,
@@ -183,7 +175,7 @@ namespace DALVITIX.R2G
 		{
 			ComboBox cbx = (ComboBox)sender;
 			this.result.GenSection.shape = Gen.Section.Shapes[cbx.SelectedIndex];
-			this.pictureBox1.Image = (Image)Gen.Section.Images[cbx.SelectedIndex];
+			this.pictureBox1.Image = Gen.Section.Images[cbx.SelectedIndex];
 
 			string[] genParams = Gen.Section.Params[cbx.SelectedIndex];
 			this.cbxCode.SelectedIndex = -1;
@@ -305,7 +297,6 @@ namespace DALVITIX.R2G
 
         private ESectionType RexAnalyze()
         {
-			#region
 			bool activate_flag = false;
 			if (!symbol.IsActive)
 			{
@@ -313,7 +304,6 @@ namespace DALVITIX.R2G
 				ExCmdRvt2DALVITIX.RvtDoc.Regenerate();
 				activate_flag = true;
 			}
-			#endregion
 
 			var rvtFamType = new REX.ContentGenerator.Converters.RVTFamilyConverter(ExCmdRvt2DALVITIX.RvtCmdContext, false).GetFamily(this.symbol, ECategoryType.OST_StructConnectionProfiles);
             if (rvtFamType == null)
@@ -328,14 +318,11 @@ namespace DALVITIX.R2G
             else
             {
                 var paramSection = (rvtFamType as REX.ContentGenerator.Families.REXFamilyType_ParamSection).Parameters;
-                var dims = paramSection.Dimensions;
-
                 ESectionType esType = paramSection.SectionType;
 
-                bool tapered = paramSection.Tapered;
-                Contour_Section contour = paramSection.GetContour(true) as Contour_Section;
+                Contour_Section contour = paramSection.GetContour(true);
 
-                while (contour.Shape.Count > 0 && pictureBox3 != null)
+                if (contour.Shape.Count > 0 && pictureBox3 != null)
                 {
                     if (RvtSectPath != null) RvtSectPath.Dispose();
                     RvtSectPath = new GraphicsPath();
@@ -354,18 +341,13 @@ namespace DALVITIX.R2G
                         var polyPoints = this.MakePolygon(curves, BoundBox, coeff, xstart, ystart);
                         this.RvtSectPath.AddPolygon(polyPoints.ToArray());
                     }
-                    break;
                 }
 
-                #region
                 if (activate_flag)
                 {
                     ExCmdRvt2DALVITIX.myTransaction.RollBack();
                     ExCmdRvt2DALVITIX.myTransaction.Start();
                 }
-                #endregion
-
-                var shape = contour.Shape;
 
                 return esType;
             }
@@ -798,25 +780,25 @@ namespace DALVITIX.R2G
 			}
         }
 
-		private void comboBox3_DrawItem(object sender, DrawItemEventArgs e)
+		private void cbxShape_DrawItem(object sender, DrawItemEventArgs e)
 		{
 			//drawing item image.
-			int imageSize = (int)(this.ComboBoxItems2[e.Index].Width * 1.5);
+			int imageSize = (int)(this.ShapeIcons[e.Index].Width * 1.5);
 
 			//y-axis to draw string.
-			int paddingLeft = 5;
+			int paddingTop = 5;
 
 			//draw selected item
 			e.Graphics.FillRectangle(Brushes.Silver, e.Bounds);
-			e.Graphics.DrawString(this.ComboBoxItems1[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingLeft)));
-			e.Graphics.DrawImage(this.ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
+			e.Graphics.DrawString(this.ShapeNames[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingTop)));
+			e.Graphics.DrawImage(this.ShapeIcons[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
 
 			//draw unselected item
 			if ((e.State & DrawItemState.Focus) == 0)
 			{
 				e.Graphics.FillRectangle(Brushes.White, e.Bounds);
-				e.Graphics.DrawString(this.ComboBoxItems1[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingLeft)));
-				e.Graphics.DrawImage(this.ComboBoxItems2[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
+				e.Graphics.DrawString(this.ShapeNames[e.Index], this.myFont, Brushes.Black, new Point(imageSize, e.Bounds.Y + (paddingTop)));
+				e.Graphics.DrawImage(this.ShapeIcons[e.Index], new Point(e.Bounds.X, e.Bounds.Y));
 			}
 		}
 
@@ -975,7 +957,6 @@ namespace DALVITIX.R2G
 			{
 				if (row.Cells[1].Value != null)
 				{
-					string rvtParam = row.Cells[0].Value.ToString();
 					string genParam = row.Cells[1].Value.ToString();
 					if (GenParam == genParam)
 					{
@@ -1369,7 +1350,7 @@ namespace DALVITIX.R2G
 			this.cbxShape.FormattingEnabled = true;
 			resources.ApplyResources(this.cbxShape, "cbxShape");
 			this.cbxShape.Name = "cbxShape";
-			this.cbxShape.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.comboBox3_DrawItem);
+			this.cbxShape.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.cbxShape_DrawItem);
 			this.cbxShape.SelectedIndexChanged += new System.EventHandler(this.cbxShape_SelectedIndexChanged);
 			// 
 			// groupBox3
