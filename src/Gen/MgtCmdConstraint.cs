@@ -68,7 +68,7 @@ namespace Gen
                 BCType bcType =
                     (BCType)Rvt.Query.Parameter.Get(bc, BuiltInParameter.STRUCTURAL_BC_TYPE_PARAM, GroupTypeId.StructuralAnalysis);
 
-                if ((int)bcType == 0)
+                if (bcType == BCType.Point)
                 {
                     bcTRX = (BCFixity)Rvt.Query.Parameter.Get(bc, BuiltInParameter.STRUCTURAL_BC_TRANS_X, GroupTypeId.TranslationIn);
                     bcTRY = (BCFixity)Rvt.Query.Parameter.Get(bc, BuiltInParameter.STRUCTURAL_BC_TRANS_Y, GroupTypeId.TranslationIn);
@@ -100,7 +100,7 @@ namespace Gen
                 { return; }
 
                 System.Collections.Generic.List<int> conNode = new System.Collections.Generic.List<int>();
-                if ((int)bcType == 0)
+                if (bcType == BCType.Point)
                 {
                     int node = ExptDatabase.cmdNode.addNode(bc.Point.X, bc.Point.Y, bc.Point.Z);
                         conNode.Add(node);
@@ -175,16 +175,16 @@ namespace Gen
                     }
                 }
 
-                int Rx = bcTRX == BCFixity.Fixed ? 1 : 0;
-                int Ry = bcTRY == BCFixity.Fixed ? 1 : 0;
-                int Rz = bcTRZ == BCFixity.Fixed ? 1 : 0;
-                int Tx = bcRTX == BCFixity.Fixed ? 1 : 0;
-                int Ty = bcRTY == BCFixity.Fixed ? 1 : 0;
-                int Tz = bcRTZ == BCFixity.Fixed ? 1 : 0;
+                int Dx = bcTRX == BCFixity.Fixed ? 1 : 0;
+                int Dy = bcTRY == BCFixity.Fixed ? 1 : 0;
+                int Dz = bcTRZ == BCFixity.Fixed ? 1 : 0;
+                int Rx = bcRTX == BCFixity.Fixed ? 1 : 0;
+                int Ry = bcRTY == BCFixity.Fixed ? 1 : 0;
+                int Rz = bcRTZ == BCFixity.Fixed ? 1 : 0;
 
                 foreach (int node in conNode)
                 {
-                    this.addConstraint(node, Rx, Ry, Rz, Tx, Ty, Tz, "");
+                    this.addConstraint(node, Dx, Dy, Dz, Rx, Ry, Rz, "");
                 }
             }
             catch (Exception ex)
