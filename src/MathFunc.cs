@@ -83,8 +83,7 @@ namespace DALVITIX
         public static double mathCrossAngle(double[] Vector1, double[] Vector2)
 		{
 			double XX0 = mathAcos(mathDot(Vector1, Vector2));
-			double PI = 4.0 * Math.Atan(1.0);
-            double RAD2DEG = 180.0 / PI;
+            double RAD2DEG = 180.0 / Math.PI;
 
 			return XX0 * RAD2DEG;
 		}

@@ -197,7 +197,7 @@ namespace Gen
                 }
             }
 
-            if (start_release == (StructuralReleaseType)0)
+            if (start_release == StructuralReleaseType.Fixed)
             {
                 if (iEnd == 1)
                 {
@@ -221,7 +221,7 @@ namespace Gen
                     fr.flag_i = "000000";
                 }
             }
-            else if (start_release == (StructuralReleaseType)1)
+            else if (start_release == StructuralReleaseType.Pinned)
             {
                 //Fixed at start|Pinned at end
                 if (iEnd == 1)
@@ -245,7 +245,7 @@ namespace Gen
                     fr.flag_i = "000111";
                 }
             }
-            else if (start_release == (StructuralReleaseType)2)
+            else if (start_release == StructuralReleaseType.BendingMoment)
             {
                 //Horz: Pinned at Start|Pinned at end
                 if (iEnd == 1)
@@ -269,7 +269,7 @@ namespace Gen
                     fr.flag_i = "000011";
                 }
             }
-            else if (start_release == (StructuralReleaseType)3)
+            else if (start_release == StructuralReleaseType.UserDefined)
             {
                 //user-defined
 

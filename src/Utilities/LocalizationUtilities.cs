@@ -50,7 +50,7 @@ namespace DALVITIX
         public static string slabDepthFamilyParameter = "Slab Depth"; 
 
         private static bool m_cultureIsSet = false;
-        private static IntPtr m_moduleRes = (IntPtr)0; // handle to module res (DLL or EXE)
+        private static IntPtr m_moduleRes = IntPtr.Zero; // handle to module res (DLL or EXE)
         private static string csRevitResourcePath = "RevitENU.dll";
 
         public static string[] csConcreteRectangularBeam = {
@@ -246,7 +246,7 @@ namespace DALVITIX
         {
             try
             {
-                if (m_moduleRes == (IntPtr)0)
+                if (m_moduleRes == IntPtr.Zero)
                 {
                     m_moduleRes = LoadLibrary(getResourcePath());
                 }
