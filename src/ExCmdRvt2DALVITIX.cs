@@ -86,7 +86,7 @@ namespace DALVITIX
 				myTransaction.RollBack(); return Result.Failed;
 			}
 
-			if (!FindTntersects()) {
+			if (!FindIntersections()) {
 				System.Windows.Forms.MessageBox.Show("Failed to find model intersections.");
 				myTransaction.RollBack(); return Result.Failed;
 			}
@@ -270,7 +270,7 @@ namespace DALVITIX
 			return true;
 		}
 
-		private bool FindTntersects()
+		private bool FindIntersections()
 		{
 			ExportMgtProgressForm frm = new ExportMgtProgressForm();
 			frm.ProgressBarLableTitle = "Finding Model Intersections...";
@@ -344,9 +344,9 @@ namespace DALVITIX
 
 				foreach (Element elem in AnalyticalModels) {
 
-					AnalyticalElement aeFloor = elem as AnalyticalElement;
+					AnalyticalElement ae = elem as AnalyticalElement;
 
-					if (Rvt.Query.Type.IsFoundation((int)aeFloor.Category.Id.IntegerValue) == true) {
+					if (Rvt.Query.Type.IsFoundation(ae.Category.Id.IntegerValue) == true) {
 						frm.performStep();
 						frm.Update();
 						continue;
@@ -472,13 +472,13 @@ namespace DALVITIX
 							mb.amCurves.Add(lc.Curve);
 						}
 						else {
-							mb.amCurves.Add(aeFloor.GetCurve());
+							mb.amCurves.Add(ae.GetCurve());
 						}
 					}
 
 					mb.pe = RvtDoc.GetElement(
 								AnalyticalToPhysicalAssociationManager.GetAnalyticalToPhysicalAssociationManager(RvtDoc).GetAssociatedElementId(elem.Id));
-					mb.ae = aeFloor;
+					mb.ae = ae;
 					mb.AMID = mb.ae.Id.IntegerValue;
 					mb.PMID = mb.pe != null ? mb.pe.Id.IntegerValue : 0;
 
@@ -703,13 +703,13 @@ namespace DALVITIX
 				return;
 			}
 
-			Parameter typeYJusification = mb.pe.get_Parameter(BuiltInParameter.Y_JUSTIFICATION);
-			Parameter typeZJusification = mb.pe.get_Parameter(BuiltInParameter.Z_JUSTIFICATION);
+			Parameter typeYJustification = mb.pe.get_Parameter(BuiltInParameter.Y_JUSTIFICATION);
+			Parameter typeZJustification = mb.pe.get_Parameter(BuiltInParameter.Z_JUSTIFICATION);
 
-			if (typeYJusification != null && typeZJusification != null) {
+			if (typeYJustification != null && typeZJustification != null) {
 
-				YJustification typeY = (YJustification)typeYJusification.AsInteger();
-				ZJustification typeZ = (ZJustification)typeZJusification.AsInteger();
+				YJustification typeY = (YJustification)typeYJustification.AsInteger();
+				ZJustification typeZ = (ZJustification)typeZJustification.AsInteger();
 
 				switch (typeY) {
 

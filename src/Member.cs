@@ -152,16 +152,16 @@ namespace DALVITIX
 				parameters.Add(1.0);
 		}
 
-		protected void  DivideParamInterval(List<double> HardParam2, Curve cv)
+		protected void  DivideParamInterval(List<double> parameters, Curve cv)
 		{
-			HardParam2.Sort();
+			parameters.Sort();
 
-			int num = HardParam2.Count - 1;
+			int num = parameters.Count - 1;
 			for (int ii = 0; ii < num; ++ii)
 			{					
-                double p1 = HardParam2[ii];
+                double p1 = parameters[ii];
 				XYZ p1xyz = cv.Evaluate(p1, true);
-                double p2 = HardParam2[ii + 1];
+                double p2 = parameters[ii + 1];
 				XYZ p2xyz = cv.Evaluate(p2, true);
 				int iMulti = (int)(p1xyz.DistanceTo(p2xyz) / MeshSize);
 				if (cv.IsCyclic)
@@ -183,12 +183,12 @@ namespace DALVITIX
 					double fInterval = (p2 - p1) / iMulti;
 					for (int jj = 1; jj < iMulti; ++jj)
 					{
-						HardParam2.Add(p1 + fInterval * jj);
+						parameters.Add(p1 + fInterval * jj);
 					}
 				}
 			}
 
-			HardParam2.Sort();
+			parameters.Sort();
 
 		}
     }

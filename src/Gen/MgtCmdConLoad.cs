@@ -56,7 +56,7 @@ namespace Gen
         {
             m_cmdData.Add(new ConLoad(iNo, Fx, Fy, Fz, Mx, My, Mz, lcName));
         }
-        private void convertRevitPointLoadLineToDisplayUnit(ref ConLoad pLoad)
+        private void convertRevitPointLoadToDisplayUnit(ref ConLoad pLoad)
         {
             pLoad.Fx = pLoad.Fx * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.PointLoadRatio;
             pLoad.Fy = pLoad.Fy * DALVITIX.ExCmdRvt2DALVITIX.UnitFactor.PointLoadRatio;
@@ -124,7 +124,7 @@ namespace Gen
                     sb.AppendFormat(cul, "*{0}  ; {1}\n", m_cmdName, m_cmdComment);
                     sb.Append(m_cmdDesc + "\n");
                 }
-                convertRevitPointLoadLineToDisplayUnit(ref cLoad);
+                convertRevitPointLoadToDisplayUnit(ref cLoad);
                 sb.AppendFormat(cul, "   {0},  {1},  {2},  {3},   {4},  {5},  {6} \n", cLoad.iNo, cLoad.Fx, cLoad.Fy, cLoad.Fz, cLoad.Mx, cLoad.My, cLoad.Mz);
             }
             sb.Append("\n");

@@ -102,7 +102,7 @@ namespace Gen
 
         public List<XYZ> calcNodeOFCrossElem(Dictionary<Wall, List<Curve>> elemList)
         {
-            List<XYZ> retsult = new List<XYZ>();
+            List<XYZ> result = new List<XYZ>();
 
             List<Curve> curves = new List<Curve>();
             foreach (Wall item in elemList.Keys)
@@ -127,15 +127,15 @@ namespace Gen
                         {
                             XYZ xyz = (iter.Current as IntersectionResult)?.XYZPoint;
 
-                            if (xyz != null && retsult.Contains(xyz) == false)
+                            if (xyz != null && result.Contains(xyz) == false)
                             {
-                                retsult.Add(xyz);
+                                result.Add(xyz);
                             }
                         }
                     }
                 }
             }
-            return retsult;
+            return result;
         }
 
         public int getElementNumber(ElementType type, int iN1, int iN2, double angle)
@@ -323,18 +323,18 @@ namespace Gen
             IDictionaryEnumerator enumerator;
             enumerator = m_cmdData.GetEnumerator();
 
-            SortedList marineElements = new SortedList();
+            SortedList elementsByNumber = new SortedList();
 
             while (enumerator.MoveNext())
             {
-                marineElements.Add(enumerator.Value, enumerator.Key);
+                elementsByNumber.Add(enumerator.Value, enumerator.Key);
             }
 
-            IList marineList = marineElements.GetValueList();
+            IList elementList = elementsByNumber.GetValueList();
 
-            for (int i = 0; i < marineList.Count; i++)
+            for (int i = 0; i < elementList.Count; i++)
             {
-                MGTElement el = (MGTElement)marineList[i];
+                MGTElement el = (MGTElement)elementList[i];
                 if (el.iN1 != el.iN2)
                 {
                     // 겹치는 plate, wall shape검토 후 Gen에서 제어를 위해 notation이 필요한 경우만.

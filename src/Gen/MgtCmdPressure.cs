@@ -74,7 +74,7 @@ namespace Gen
         /// <summary>
         /// Revit梁要素の分布荷重データ（Revit内部単位系:SI内部単位で保存されている）からMGT用データ形式（SI）へ変換します。 
         /// </summary>
-        private void convertRevitBeamLoadPressureToDisplayUnit(ref Pressure pre)
+        private void convertRevitPressureToDisplayUnit(ref Pressure pre)
         {
             if (pre.lType == "EDGE")
             {
@@ -353,7 +353,7 @@ namespace Gen
                     sb.Append(m_cmdDesc + "\n");
                 }
                 //Revitから取得する値は内部単位系で値が入っているためMGTの単位系での出力が必要
-                convertRevitBeamLoadPressureToDisplayUnit(ref pre);
+                convertRevitPressureToDisplayUnit(ref pre);
                 if (pre.lType == "EDGE")
                 {
                     sb.AppendFormat(culture, "   {0},  {1},  {2},  {3},   {4},  {5},  {6},  {7},  {8},  {9},  {10},  {11},  {12}\n",

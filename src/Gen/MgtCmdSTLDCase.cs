@@ -78,8 +78,8 @@ namespace Gen
         #region override functions
         public override void Convert()
 		{
-            FilteredElementCollector famCollector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
-            IList<Element> cases = famCollector.OfClass(typeof(Autodesk.Revit.DB.Structure.LoadCase)).ToElements();
+            FilteredElementCollector collector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
+            IList<Element> cases = collector.OfClass(typeof(Autodesk.Revit.DB.Structure.LoadCase)).ToElements();
 			foreach(Element e in cases)
 			{
                 LoadCase ld = e as LoadCase;

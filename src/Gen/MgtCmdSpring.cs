@@ -38,14 +38,14 @@ namespace Gen
         #region override functions
         public override void Convert()
 		{
-            FilteredElementCollector famCollector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
-            IList<Element> bcList = famCollector.OfClass(typeof(Autodesk.Revit.DB.Structure.BoundaryConditions)).ToElements();
+            FilteredElementCollector collector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
+            IList<Element> bcList = collector.OfClass(typeof(Autodesk.Revit.DB.Structure.BoundaryConditions)).ToElements();
             foreach (Element e in bcList)
             {
-                BoundaryConditions fi = e as BoundaryConditions;
-                if (fi != null)
+                BoundaryConditions bc = e as BoundaryConditions;
+                if (bc != null)
                 {  
-                    getBoundaryConditions(fi);
+                    getBoundaryConditions(bc);
                 }
             }          
 		}

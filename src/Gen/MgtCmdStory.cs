@@ -63,9 +63,9 @@ namespace Gen
         #region override functions
         public override void Convert()
 		{
-            FilteredElementCollector famCollector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
-            IList<Element> cases = famCollector.OfClass(typeof(Autodesk.Revit.DB.Level)).ToElements();
-            foreach (Element e in cases)
+            FilteredElementCollector collector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
+            IList<Element> levels = collector.OfClass(typeof(Autodesk.Revit.DB.Level)).ToElements();
+            foreach (Element e in levels)
             {
                 Autodesk.Revit.DB.Level lvl = e as Autodesk.Revit.DB.Level;
 
