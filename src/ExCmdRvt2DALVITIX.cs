@@ -371,7 +371,7 @@ namespace DALVITIX
 
 						IEnumerator<GeometryObject> solidit = mb.ams.get_Geometry(MyOptions).GetEnumerator();
 						while (solidit.MoveNext()) {
-							Autodesk.Revit.DB.GeometryObject sol1 = (GeometryObject)solidit.Current;
+							GeometryObject sol1 = solidit.Current;
 
 							Solid solid = sol1 as Solid;
 							if (null == solid) {
@@ -600,11 +600,11 @@ namespace DALVITIX
 				if (!myMappingRule.FindSectMapping(fs, smr)) {
 
 					// 단면 명칭이 동일한지 살펴보고 자동 매핑
-					string fsName = fs.Name.ToString();
+					string fsName = fs.Name;
 					MappingRule.DelegateConvSect(ref fsName);
 
 					foreach (GenExpt.GenSectEntry gse in listGenSection) {
-						string sectName2 = gse.name.ToString();
+						string sectName2 = gse.name;
 						MappingRule.DelegateConvSect(ref sectName2);
 
 						if (fsName == sectName2) {

@@ -205,7 +205,7 @@ namespace Gen
 
             for (int i = 0; i < host.myElemList.Count; i++)
             {
-                int item = (int)host.myElemList[i];
+                int item = host.myElemList[i];
                 for (int j = 0; j < 6; j++)
                 {
                     if (j < 3)

@@ -161,7 +161,7 @@ namespace Gen
             {
                 if (member.eElemType == ElementType.COLUMN)
                 {
-                    var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE);
+                    var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE);
                     if (parmBuiltIn != null)
                     {
                         start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
@@ -169,7 +169,7 @@ namespace Gen
                 }
                 else
                 {
-                    var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE);
+                    var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE);
                     if (parmBuiltIn != null)
                     {
                         start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
@@ -180,7 +180,7 @@ namespace Gen
             {
                 if (member.eElemType == ElementType.COLUMN)
                 {
-                    var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE);
+                    var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE);
                     if (parmBuiltIn != null)
                     {
                         start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
@@ -189,7 +189,7 @@ namespace Gen
                 else
                 {
                     //beam, brace
-                    var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE);
+                    var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE);
                     if (parmBuiltIn != null)
                     {
                         start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
@@ -281,7 +281,7 @@ namespace Gen
                 case ElementType.BRACE:
                     if (iEnd == 1)
                     {
-                        var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_FORCE_X);
+                        var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_FORCE_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Fxj = parmBuiltIn.AsInteger();
@@ -292,7 +292,7 @@ namespace Gen
                             flag.Replace('0', '1', 0, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_FORCE_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_FORCE_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Fyj = parmBuiltIn.AsInteger();
@@ -303,7 +303,7 @@ namespace Gen
                             flag.Replace('0', '1', 1, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_FORCE_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_FORCE_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Fzj = parmBuiltIn.AsInteger();
@@ -314,7 +314,7 @@ namespace Gen
                             flag.Replace('0', '1', 2, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_MOMENT_X);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_MOMENT_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Mxj = parmBuiltIn.AsInteger();
@@ -325,7 +325,7 @@ namespace Gen
                             flag.Replace('0', '1', 3, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_MOMENT_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_MOMENT_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Myj = parmBuiltIn.AsInteger();
@@ -336,7 +336,7 @@ namespace Gen
                             flag.Replace('0', '1', 4, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_MOMENT_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE_MOMENT_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Mzj = parmBuiltIn.AsInteger();
@@ -349,7 +349,7 @@ namespace Gen
                     }
                     else
                     {
-                        var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_FORCE_X);
+                        var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_FORCE_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Fxi = parmBuiltIn.AsInteger();
@@ -360,7 +360,7 @@ namespace Gen
                             flag.Replace('0', '1', 0, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_FORCE_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_FORCE_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Fyi = parmBuiltIn.AsInteger();
@@ -371,7 +371,7 @@ namespace Gen
                             flag.Replace('0', '1', 1, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_FORCE_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_FORCE_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Fzi = parmBuiltIn.AsInteger();
@@ -382,7 +382,7 @@ namespace Gen
                             flag.Replace('0', '1', 2, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_MOMENT_X);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_MOMENT_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Mxi = parmBuiltIn.AsInteger();
@@ -393,7 +393,7 @@ namespace Gen
                             flag.Replace('0', '1', 3, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_MOMENT_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_MOMENT_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Myi = parmBuiltIn.AsInteger();
@@ -404,7 +404,7 @@ namespace Gen
                             flag.Replace('0', '1', 4, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_MOMENT_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE_MOMENT_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Mzi = parmBuiltIn.AsInteger();
@@ -420,7 +420,7 @@ namespace Gen
                 case ElementType.COLUMN:
                     if (iEnd == 1)
                     {
-                        var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_FORCE_X);
+                        var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_FORCE_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Fxj = parmBuiltIn.AsInteger();
@@ -431,7 +431,7 @@ namespace Gen
                             flag.Replace('0', '1', 0, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_FORCE_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_FORCE_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Fyj = parmBuiltIn.AsInteger();
@@ -442,7 +442,7 @@ namespace Gen
                             flag.Replace('0', '1', 1, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_FORCE_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_FORCE_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Fzj = parmBuiltIn.AsInteger();
@@ -453,7 +453,7 @@ namespace Gen
                             flag.Replace('0', '1', 2, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_MOMENT_X);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_MOMENT_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Mxj = parmBuiltIn.AsInteger();
@@ -464,7 +464,7 @@ namespace Gen
                             flag.Replace('0', '1', 3, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_MOMENT_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_MOMENT_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Myj = parmBuiltIn.AsInteger();
@@ -475,7 +475,7 @@ namespace Gen
                             flag.Replace('0', '1', 4, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_MOMENT_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE_MOMENT_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Mzj = parmBuiltIn.AsInteger();
@@ -488,7 +488,7 @@ namespace Gen
                     }
                     else
                     {
-                        var parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_FORCE_X);
+                        var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_FORCE_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Fxi = parmBuiltIn.AsInteger();
@@ -499,7 +499,7 @@ namespace Gen
                             flag.Replace('0', '1', 0, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_FORCE_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_FORCE_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Fyi = parmBuiltIn.AsInteger();
@@ -510,7 +510,7 @@ namespace Gen
                             flag.Replace('0', '1', 1, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_FORCE_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_FORCE_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Fzi = parmBuiltIn.AsInteger();
@@ -521,7 +521,7 @@ namespace Gen
                             flag.Replace('0', '1', 2, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_MOMENT_X);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_MOMENT_X);
                         if (parmBuiltIn != null)
                         {
                             fr.Mxi = parmBuiltIn.AsInteger();
@@ -532,7 +532,7 @@ namespace Gen
                             flag.Replace('0', '1', 3, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_MOMENT_Y);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_MOMENT_Y);
                         if (parmBuiltIn != null)
                         {
                             fr.Myi = parmBuiltIn.AsInteger();
@@ -543,7 +543,7 @@ namespace Gen
                             flag.Replace('0', '1', 4, 1);
                         }
 
-                        parmBuiltIn = (member.ae as Element).get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_MOMENT_Z);
+                        parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE_MOMENT_Z);
                         if (parmBuiltIn != null)
                         {
                             fr.Mzi = parmBuiltIn.AsInteger();

@@ -135,7 +135,7 @@ namespace Gen
         public int getMaterialNumber(MaterialType type, string mName, string DB)
         {
             
-            Material m = (Material)new Material(0, type, mName, 0, 0, false, DB, "");
+            Material m = new Material(0, type, mName, 0, 0, false, DB, "");
             object val = m_cmdData[m];
             if (val == null)
                 return -1;
@@ -149,7 +149,7 @@ namespace Gen
         {
 
                 
-            Material m = (Material)new Material(0, type, mName, false, elast, poisn, thermal, den, fu, fy, fc);
+            Material m = new Material(0, type, mName, false, elast, poisn, thermal, den, fu, fy, fc);
             object val = m_cmdData[m];
             if (val == null)
                 return -1;

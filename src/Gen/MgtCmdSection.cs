@@ -444,7 +444,7 @@ namespace Gen
             while (idEnum.MoveNext())
                 fromValues2SortedKeys.Add(idEnum.Value, idEnum.Key);
 
-            IList ilist = (IList)fromValues2SortedKeys.GetValueList();
+            IList ilist = fromValues2SortedKeys.GetValueList();
             for (int index = 0; index < ilist.Count; index++)
             {
                 Section objSection = (Section)ilist[index];

@@ -55,7 +55,7 @@ namespace Gen
             try
             {
                 //BoundaryConditionsType
-                BCType conditionsType = (BCType)Rvt.Query.Parameter.Get<BCType>(bc, BuiltInParameter.BOUNDARY_CONDITIONS_TYPE, GroupTypeId.StructuralAnalysis);
+                BCType conditionsType = Rvt.Query.Parameter.Get<BCType>(bc, BuiltInParameter.BOUNDARY_CONDITIONS_TYPE, GroupTypeId.StructuralAnalysis);
 
                 BCFixity x_Trans;
                 BCFixity y_Trans;

@@ -17,7 +17,7 @@ namespace Rvt
 
     public IntersectionManager()
     {
-      this.mapIXPoint = new Dictionary<XYZ, List<Member>>((IEqualityComparer<XYZ>) new myXYZComparer());
+      this.mapIXPoint = new Dictionary<XYZ, List<Member>>(new myXYZComparer());
       this.mapIXCurve = new Dictionary<Curve, List<Member>>();
       this.mapIXCurveParam = new Dictionary<Curve, List<double>>();
     }
@@ -228,7 +228,7 @@ namespace Rvt
       // Curve 위 20%의 모든 지점이 두 면 중 한 면에만 속하면 아웃
       int outsideCount = 0;
       int nInspecPoints = 5;
-      double step = 1.0 / (double) nInspecPoints;
+      double step = 1.0 / nInspecPoints;
       double param = 0.0;
       for (int i = 0; i < nInspecPoints; i++)
       {

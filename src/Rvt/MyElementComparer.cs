@@ -7,7 +7,7 @@ namespace Rvt
   {
     public bool Equals(Element left, Element right)
     {
-      return left.Id.Equals((object) right.Id);
+      return left.Id.Equals(right.Id);
     }
 
     public int GetHashCode(Element type)
