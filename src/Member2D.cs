@@ -598,7 +598,7 @@ namespace DALVITIX
                     continue;
                 if (cmdElem.getElement(n).m_cesr == Gen.CheckElemShapeResult.Nonpass)
                 {
-                    sb.AppendFormat("{0}", ";;;");
+                    sb.Append(";;;");
                 }
                 sb.AppendFormat("   {0}, {1}, {2}, {3}\n", n, 1, iMemberIndex, name);
             }

@@ -340,7 +340,7 @@ namespace Gen
                     // 겹치는 plate, wall shape검토 후 Gen에서 제어를 위해 notation이 필요한 경우만.
                     if (el.m_cesr == CheckElemShapeResult.Nonpass)
                     {
-                        sb.AppendFormat(ci, ";;;", new object[] { });
+                        sb.Append(";;;");
                     }
 
                     switch (el.type)

@@ -120,7 +120,7 @@ namespace Gen
                 else
                 {
                     loadCaseName = everyLoadComb.sDesc;
-                };
+                }
                 
                 if (loadCaseName == sRevitLoadCaseName)
                 {

@@ -214,9 +214,9 @@ namespace Gen
             //線荷重に対応する辺面荷重を追加する。
             Pressure pre = new Pressure();
             pre.bProj = lload.IsProjected;
-            pre.cmd = ("PRES");
-            pre.eType = ("PLATE");
-            pre.lType = ("EDGE");
+            pre.cmd = "PRES";
+            pre.eType = "PLATE";
+            pre.lType = "EDGE";
             pre.lcName = lload.LoadCaseName;
 
             var P1 = lload.ForceVector1;
@@ -235,7 +235,7 @@ namespace Gen
                     {
                         pre.iEl = tuple.Item1;
                         pre.iEdge = tuple.Item2;
-                        pre.dir = (dir_cnd[j]);
+                        pre.dir = dir_cnd[j];
                         if (lload.IsUniform)
                         {
                             pre.PU = V1[j];

@@ -131,9 +131,6 @@ namespace Gen
         #region override functions
         public override void Convert()
 		{
-            FilteredElementCollector famCollector = new FilteredElementCollector(DALVITIX.ExCmdRvt2DALVITIX.RvtDoc);
-            IList<Element> bcList = famCollector.OfClass(typeof(Autodesk.Revit.DB.Structure.BoundaryConditions)).ToElements();
-           
 		}
         
 
@@ -164,7 +161,7 @@ namespace Gen
 
                 if (thk.dTHIK_IN == 0 && thk.dTHIK_OUT == 0)
                 {
-                    sb.AppendFormat(culture, ";;;");
+                    sb.Append(";;;");
                 }
 
                 sb.AppendFormat(culture, "   {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}\n",

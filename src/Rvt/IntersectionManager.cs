@@ -153,7 +153,7 @@ namespace Rvt
     {
       if (this.mapIXCurveParam.TryGetValue(key, out value))
         return true;
-      else; return false;
+      return false;
     }
 
     public void Add(Curve key, List<double> value)
@@ -165,7 +165,7 @@ namespace Rvt
     {
       if (this.mapIXCurveParam.ContainsKey(key))
         return true;
-      else; return false;
+      return false;
     }
 
     public Dictionary<Curve, List<double>>.Enumerator GetEnumerator()

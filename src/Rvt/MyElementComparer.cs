@@ -12,10 +12,7 @@ namespace Rvt
 
     public int GetHashCode(Element type)
     {
-      int hCode = type.Id.GetHashCode();
-      type.GetHashCode();
-      type.Id.Value.GetHashCode();
-      return hCode;
+      return type.Id.GetHashCode();
     }
   }
 }
