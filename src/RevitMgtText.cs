@@ -36,7 +36,7 @@ namespace DALVITIX
         public const string SummaryEditThick = "Thicknesses edited: ";
         public const string SummaryEditSection = "Sections edited: ";
         public const string SummaryEditMaterial = "Materials edited: ";
-        public const string SummaryDetele = "Members deleted: ";
+        public const string SummaryDelete = "Members deleted: ";
         public const string SummaryNewMember = "Members added: ";
         public const string SummarySetDefault = "with the default section";
         public const string SummaryEditMember = "Members edited: ";

@@ -1292,7 +1292,7 @@ namespace DALVITIX.G2R
                                              RevitMgtText.SummaryComplete;
 
 
-            summaryStrings[3] = RevitMgtText.SummaryDetele +
+            summaryStrings[3] = RevitMgtText.SummaryDelete +
                                              Summary.NumDeletedMem.ToString() + " " +
                                              RevitMgtText.SummaryComplete;
             //-------------------------------------------------------------------------
