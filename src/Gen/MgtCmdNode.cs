@@ -60,9 +60,8 @@ namespace Gen
 
         public override int GetHashCode()
         {
-            int hashKey = 83;
             // Equals takes nodes within PRECISION as equal: only a hash equal for all nodes keeps every such pair together
-            return hashKey;
+            return 83;
         }
 
         public string toString()
