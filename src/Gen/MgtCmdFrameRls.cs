@@ -156,7 +156,7 @@ namespace Gen
 
         protected void getFrameReleaseValue(DALVITIX.Member member, int iEnd, ref FrameRls fr)
         {
-            StructuralReleaseType start_release = 0;
+            StructuralReleaseType releaseType = StructuralReleaseType.Fixed;
             if (iEnd == 1)
             {
                 if (member.eElemType == ElementType.COLUMN)
@@ -164,7 +164,7 @@ namespace Gen
                     var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_END_RELEASE);
                     if (parmBuiltIn != null)
                     {
-                        start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
+                        releaseType = (StructuralReleaseType)parmBuiltIn.AsInteger();
                     }
                 }
                 else
@@ -172,7 +172,7 @@ namespace Gen
                     var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_END_RELEASE);
                     if (parmBuiltIn != null)
                     {
-                        start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
+                        releaseType = (StructuralReleaseType)parmBuiltIn.AsInteger();
                     }
                 }
             }
@@ -183,7 +183,7 @@ namespace Gen
                     var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_COLUMN_START_RELEASE);
                     if (parmBuiltIn != null)
                     {
-                        start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
+                        releaseType = (StructuralReleaseType)parmBuiltIn.AsInteger();
                     }
                 }
                 else
@@ -192,12 +192,12 @@ namespace Gen
                     var parmBuiltIn = member.ae.get_Parameter(BuiltInParameter.STRUCTURAL_START_RELEASE);
                     if (parmBuiltIn != null)
                     {
-                        start_release = ((StructuralReleaseType)parmBuiltIn.AsInteger());
+                        releaseType = (StructuralReleaseType)parmBuiltIn.AsInteger();
                     }
                 }
             }
 
-            if (start_release == StructuralReleaseType.Fixed)
+            if (releaseType == StructuralReleaseType.Fixed)
             {
                 if (iEnd == 1)
                 {
@@ -221,7 +221,7 @@ namespace Gen
                     fr.flag_i = "000000";
                 }
             }
-            else if (start_release == StructuralReleaseType.Pinned)
+            else if (releaseType == StructuralReleaseType.Pinned)
             {
                 //Fixed at start|Pinned at end
                 if (iEnd == 1)
@@ -245,7 +245,7 @@ namespace Gen
                     fr.flag_i = "000111";
                 }
             }
-            else if (start_release == StructuralReleaseType.BendingMoment)
+            else if (releaseType == StructuralReleaseType.BendingMoment)
             {
                 //Horz: Pinned at Start|Pinned at end
                 if (iEnd == 1)
@@ -269,7 +269,7 @@ namespace Gen
                     fr.flag_i = "000011";
                 }
             }
-            else if (start_release == StructuralReleaseType.UserDefined)
+            else if (releaseType == StructuralReleaseType.UserDefined)
             {
                 //user-defined
 
