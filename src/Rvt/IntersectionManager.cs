@@ -17,7 +17,7 @@ namespace Rvt
 
     public IntersectionManager()
     {
-      this.mapIXPoint = new Dictionary<XYZ, List<Member>>((IEqualityComparer<XYZ>) new myXYZComparer());
+      this.mapIXPoint = new Dictionary<XYZ, List<Member>>(new myXYZComparer());
       this.mapIXCurve = new Dictionary<Curve, List<Member>>();
       this.mapIXCurveParam = new Dictionary<Curve, List<double>>();
     }
@@ -153,7 +153,7 @@ namespace Rvt
     {
       if (this.mapIXCurveParam.TryGetValue(key, out value))
         return true;
-      else; return false;
+      return false;
     }
 
     public void Add(Curve key, List<double> value)
@@ -165,7 +165,7 @@ namespace Rvt
     {
       if (this.mapIXCurveParam.ContainsKey(key))
         return true;
-      else; return false;
+      return false;
     }
 
     public Dictionary<Curve, List<double>>.Enumerator GetEnumerator()
@@ -228,7 +228,7 @@ namespace Rvt
       // Curve 위 20%의 모든 지점이 두 면 중 한 면에만 속하면 아웃
       int outsideCount = 0;
       int nInspecPoints = 5;
-      double step = 1.0 / (double) nInspecPoints;
+      double step = 1.0 / nInspecPoints;
       double param = 0.0;
       for (int i = 0; i < nInspecPoints; i++)
       {

@@ -7,15 +7,12 @@ namespace Rvt
   {
     public bool Equals(Element left, Element right)
     {
-      return left.Id.Equals((object) right.Id);
+      return left.Id.Equals(right.Id);
     }
 
     public int GetHashCode(Element type)
     {
-      int hCode = type.Id.GetHashCode();
-      type.GetHashCode();
-      type.Id.Value.GetHashCode();
-      return hCode;
+      return type.Id.GetHashCode();
     }
   }
 }
