@@ -76,8 +76,8 @@ namespace DALVITIX
                 Elems.ReadMgtOriginal(ref lineStr);
                 Materials.ReadMgtOriginal(ref lineStr);
                 Stories.ReadMgtOriginal(ref lineStr);
-                OriginalSections.ReadRevisedMGTCmd(ref lineStr);
-                OriginalThicknesses.ReadRevisedMGTCmd(ref lineStr);
+                OriginalSections.ReadMGTCmd(ref lineStr);
+                OriginalThicknesses.ReadMGTCmd(ref lineStr);
             }
             catch (System.Exception eMessage)
             {
@@ -112,9 +112,9 @@ namespace DALVITIX
                 Elems.ReadMgtRevised(ref lineStr);
                 Materials.ReadMgtRevised(ref lineStr);
                 Stories.ReadMgtRevised(ref lineStr);
-                RevisedSections.ReadRevisedMGTCmd(ref lineStr);
-                RevisedMaterials.ReadRevisedMGTCmd(ref lineStr);
-                RevisedThicknesses.ReadRevisedMGTCmd(ref lineStr);
+                RevisedSections.ReadMGTCmd(ref lineStr);
+                RevisedMaterials.ReadMGTCmd(ref lineStr);
+                RevisedThicknesses.ReadMGTCmd(ref lineStr);
             }
             catch (System.Exception eMessage)
             {

@@ -10,7 +10,7 @@ namespace DALVITIX.G2R
 	/// </summary>
 	class GenMatlDict : Dictionary<int, Gen.Material>
 	{
-        internal void ReadRevisedMGTCmd(ref string[] strArr)
+        internal void ReadMGTCmd(ref string[] strArr)
 		{
             bool bReadFile = false;
             try

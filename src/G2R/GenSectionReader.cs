@@ -13,7 +13,7 @@ namespace DALVITIX.G2R
 		/// <summary>
 		/// Read MGT contents
 		/// </summary>
-		internal void ReadRevisedMGTCmd(ref string[] strArr)
+		internal void ReadMGTCmd(ref string[] strArr)
 		{
             bool bReadFile = false;
             try
