@@ -26,7 +26,7 @@ namespace DALVITIX.G2R
 			idMap.gen = int.Parse(revArr[1].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			idMap.type = revArr[2].ToString().Trim();
 
-			myKey key = new myKey((int)idMap.revit.Value, idMap.gen);
+			IdPair key = new IdPair((int)idMap.revit.Value, idMap.gen);
 			
 			if (!origiHashtable.ContainsKey(key))
 			    origiHashtable.Add(key, idMap);
@@ -34,15 +34,15 @@ namespace DALVITIX.G2R
 			return true;
 		}
 
-        private struct myKey
+        private struct IdPair
         {
-            public readonly int Dimension1;
-            public readonly int Dimension2;
+            public readonly int RevitId;
+            public readonly int GenId;
 
-            public myKey(int p1, int p2)
+            public IdPair(int revitId, int genId)
             {
-                Dimension1 = p1;
-                Dimension2 = p2;
+                RevitId = revitId;
+                GenId = genId;
             }
         }
     }
