@@ -16,9 +16,9 @@ namespace DALVITIX
     {
         public Result Execute(ExternalCommandData RvtExtCmdData, ref string message, ElementSet elements)
         {
-            ExCmdDALVITIX2Rvt CCmdmIT2Rvt = new ExCmdDALVITIX2Rvt();
+            ExCmdDALVITIX2Rvt cmd = new ExCmdDALVITIX2Rvt();
 
-            return CCmdmIT2Rvt.Execute(RvtExtCmdData, ref message, elements);
+            return cmd.Execute(RvtExtCmdData, ref message, elements);
         }
     }
 
