@@ -2030,7 +2030,7 @@ namespace DALVITIX.G2R
 
             return bSucceeded;
         }
-        private FloorType getDefaultFloorTypeId()
+        private FloorType getDefaultFloorType()
         {
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
             {
@@ -2118,7 +2118,7 @@ namespace DALVITIX.G2R
             else // thickness does not Exist --> if Original exist,  nothing should be done
             {
                 // read template revit floortype
-                newFloorType = getDefaultFloorTypeId();
+                newFloorType = getDefaultFloorType();
             }
 
 
@@ -2164,7 +2164,7 @@ namespace DALVITIX.G2R
             }
             return newFloorType;
         }
-        private WallType getDefaultWallTypeId()
+        private WallType getDefaultWallType()
         {
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
             {
@@ -2238,7 +2238,7 @@ namespace DALVITIX.G2R
             else // thickness does not Exist
             {
                 // read template revit walltype
-                newWallType = getDefaultWallTypeId();
+                newWallType = getDefaultWallType();
             }
 
 
