@@ -36,8 +36,8 @@ namespace DALVITIX.G2R
         private HashSet<int> ElementsProcessed = new HashSet<int>();
         private FamilySymbol ColumnSymbolRef;
         private FamilySymbol BeamSymbolRef;
-        private Dictionary<string, MaterialEditDelegator> Delegators = new Dictionary<string, MaterialEditDelegator>();
-        private Dictionary<string, MaterialGetDelegator> Delegators2 = new Dictionary<string, MaterialGetDelegator>();
+        private Dictionary<string, MaterialEditDelegator> MaterialEditors = new Dictionary<string, MaterialEditDelegator>();
+        private Dictionary<string, MaterialGetDelegator> MaterialGetters = new Dictionary<string, MaterialGetDelegator>();
         private UpdateSummaryInfo Summary;
         #endregion
 
@@ -45,13 +45,13 @@ namespace DALVITIX.G2R
         public RvtUpdater()
         {
             // initialize delegators for given element types
-            Delegators.Add("Wall", EditWallMaterial);
-            Delegators.Add("FamilyInstance", EditFamilyInstanceMaterial);
-            Delegators.Add("Floor", EditFloorMaterial);
+            MaterialEditors.Add("Wall", EditWallMaterial);
+            MaterialEditors.Add("FamilyInstance", EditFamilyInstanceMaterial);
+            MaterialEditors.Add("Floor", EditFloorMaterial);
 
-            Delegators2.Add("Wall", GetWallMaterial);
-            Delegators2.Add("FamilyInstance", GetFamilyInstanceMaterial);
-            Delegators2.Add("Floor", GetFloorMaterial);
+            MaterialGetters.Add("Wall", GetWallMaterial);
+            MaterialGetters.Add("FamilyInstance", GetFamilyInstanceMaterial);
+            MaterialGetters.Add("Floor", GetFloorMaterial);
         }
         #endregion
 
@@ -233,7 +233,7 @@ namespace DALVITIX.G2R
         private delegate bool MaterialGetDelegator(Element e, ref Material m);
         public bool GetMaterial(Element e, ref Material m)
         {
-            return Delegators2[e.GetType().Name](e, ref m);
+            return MaterialGetters[e.GetType().Name](e, ref m);
         }
         private bool GetFamilyInstanceMaterial(Element e, ref Material m)
         {
@@ -298,7 +298,7 @@ namespace DALVITIX.G2R
         }
         public bool ChangeMaterial(Element e, Material m)
         {
-            return Delegators[e.GetType().Name](e, m);
+            return MaterialEditors[e.GetType().Name](e, m);
         }
         private bool EditFamilyInstanceMaterial(Element e, Material m)
         {
