@@ -1390,16 +1390,16 @@ namespace DALVITIX.G2R
             bool result = false;
             newElevation = new double[2] { 0, 0 };
 
-            XYZ original_iN1 = GetNodeEndPoint(ele.iN1);
-            XYZ original_iN2 = GetNodeEndPoint(ele.iN2);
-            XYZ new_iN1 = original_iN1;
-            XYZ new_iN2 = original_iN2;
+            XYZ revised_iN1 = GetNodeEndPoint(ele.iN1);
+            XYZ revised_iN2 = GetNodeEndPoint(ele.iN2);
+            XYZ org_iN1 = revised_iN1;
+            XYZ org_iN2 = revised_iN2;
 
             Gen.MGTElement orgEle = (Gen.MGTElement)(ImptDatabase.Elems.OrgDeepCopy[ele.iEL]);
             if (ele.iN1 != orgEle.iN1)
             {
                 // new node or edited node
-                new_iN1 = GetNodeEndPoint(orgEle.iN1);
+                org_iN1 = GetNodeEndPoint(orgEle.iN1);
             }
             else // compare Node data... then change value if needed
             {
@@ -1408,7 +1408,7 @@ namespace DALVITIX.G2R
                     if (ele.iN1 == n.iNo) // found changed node
                     {
                         Gen.MGTNode oN1 = (Gen.MGTNode)(ImptDatabase.Nodes.OrgDeepCopy[n.iNo]);
-                        new_iN1 = new XYZ(oN1.cx, oN1.cy, oN1.cz);
+                        org_iN1 = new XYZ(oN1.cx, oN1.cy, oN1.cz);
 
                         break;
                     }
@@ -1417,7 +1417,7 @@ namespace DALVITIX.G2R
             if (ele.iN2 != orgEle.iN2)
             {
                 // new node or edited node
-                new_iN2 = GetNodeEndPoint(orgEle.iN2);
+                org_iN2 = GetNodeEndPoint(orgEle.iN2);
             }
             else // compare Node data... then change value if needed
             {
@@ -1426,24 +1426,24 @@ namespace DALVITIX.G2R
                     if (ele.iN2 == n.iNo) // found changed node
                     {
                         Gen.MGTNode oN2 = (Gen.MGTNode)(ImptDatabase.Nodes.OrgDeepCopy[n.iNo]);
-                        new_iN2 = new XYZ(oN2.cx, oN2.cy, oN2.cz);
+                        org_iN2 = new XYZ(oN2.cx, oN2.cy, oN2.cz);
                         break;
                     }
                 }
             }
 
-            if ((original_iN1.X - new_iN1.X < PRECISION) && (original_iN1.X - new_iN1.X > -PRECISION) &&
-                (original_iN1.Y - new_iN1.Y < PRECISION) && (original_iN1.Y - new_iN1.Y > -PRECISION))
+            if ((revised_iN1.X - org_iN1.X < PRECISION) && (revised_iN1.X - org_iN1.X > -PRECISION) &&
+                (revised_iN1.Y - org_iN1.Y < PRECISION) && (revised_iN1.Y - org_iN1.Y > -PRECISION))
             {
-                newElevation[0] = original_iN1.Z - new_iN1.Z;
+                newElevation[0] = revised_iN1.Z - org_iN1.Z;
                 if (newElevation[0] > PRECISION || newElevation[0] < -PRECISION)
                 {
                     result = true;
                 }
-                if ((original_iN2.X - new_iN2.X < PRECISION) && (original_iN2.X - new_iN2.X > -PRECISION) &&
-                    (original_iN2.Y - new_iN2.Y < PRECISION) && (original_iN2.Y - new_iN2.Y > -PRECISION))
+                if ((revised_iN2.X - org_iN2.X < PRECISION) && (revised_iN2.X - org_iN2.X > -PRECISION) &&
+                    (revised_iN2.Y - org_iN2.Y < PRECISION) && (revised_iN2.Y - org_iN2.Y > -PRECISION))
                 {
-                    newElevation[1] = original_iN2.Z - new_iN2.Z;
+                    newElevation[1] = revised_iN2.Z - org_iN2.Z;
                     if (newElevation[1] > PRECISION || newElevation[1] < -PRECISION)
                     {
                         result = true;
