@@ -168,7 +168,7 @@ namespace DALVITIX.G2R
             foreach (KeyValuePair<int, MaterialMappingResult> pair in matMapResult)
             {
                 Gen.Material revised = ImptDatabase.RevisedMaterials[pair.Key];
-                MaterialMappingResult mmr = pair.Value as MaterialMappingResult;
+                MaterialMappingResult mmr = pair.Value;
 
                 // Make new Revit material or, Find Existence...
                 if (mmr.RvtMaterial == null)
@@ -211,7 +211,7 @@ namespace DALVITIX.G2R
             foreach (KeyValuePair<int, MaterialMappingResult> pair in matMapResult)
             {
                 Gen.Material revised = ImptDatabase.RevisedMaterials[pair.Key];
-                MaterialMappingResult result = pair.Value as MaterialMappingResult;
+                MaterialMappingResult result = pair.Value;
 
                 foreach (ElementId id in result.members)
                 {
@@ -636,10 +636,10 @@ namespace DALVITIX.G2R
             // find changed section info in Gen database ....
             foreach (KeyValuePair<int, Gen.Section> pair in ImptDatabase.RevisedSections)
             {
-                Gen.Section genRevised = pair.Value as Gen.Section;
+                Gen.Section genRevised = pair.Value;
                 if (ImptDatabase.OriginalSections.ContainsKey(pair.Key))
                 {
-                    Gen.Section original = ImptDatabase.OriginalSections[pair.Key] as Gen.Section;
+                    Gen.Section original = ImptDatabase.OriginalSections[pair.Key];
                     if (original.CompareTo(genRevised) == 0)
                     {
                         // section data is unchanged, but the members using it
@@ -850,7 +850,7 @@ namespace DALVITIX.G2R
 
             foreach (int secId in changedGenSections)
             {
-                Gen.Section s = ImptDatabase.RevisedSections[secId] as Gen.Section;
+                Gen.Section s = ImptDatabase.RevisedSections[secId];
                 GenExpt.GenSectEntry codeGenSect = new GenExpt.GenSectEntry();
                 codeGenSect.code    = s.DB;
                 codeGenSect.shape   = s.shape;
@@ -963,8 +963,8 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<SectionMappingKey, SectionMappingResult> pair in secMapResult)
             {
-                Gen.Section revised = ImptDatabase.RevisedSections[pair.Key.GenSectionKey] as Gen.Section;
-                SectionMappingResult result = pair.Value as SectionMappingResult;
+                Gen.Section revised = ImptDatabase.RevisedSections[pair.Key.GenSectionKey];
+                SectionMappingResult result = pair.Value;
 
                 if (result.eMappedBy == MappedBy.Manual)
                 {
@@ -1075,8 +1075,8 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<SectionMappingKey, SectionMappingResult> pair in secMapResult)
             {
-                Gen.Section section = ImptDatabase.RevisedSections[pair.Key.GenSectionKey] as Gen.Section;
-                SectionMappingResult result = pair.Value as SectionMappingResult;
+                Gen.Section section = ImptDatabase.RevisedSections[pair.Key.GenSectionKey];
+                SectionMappingResult result = pair.Value;
 
                 // new and re-made members of this section take the new type too
                 if (pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Column) RvtRevisedColumnSections[pair.Key.GenSectionKey] = result.RvtSymbolColumn;
@@ -1184,10 +1184,10 @@ namespace DALVITIX.G2R
         {
             foreach (int iSec in ImptDatabase.RevisedSections.Keys)
             {
-                Gen.Section revised = ImptDatabase.RevisedSections[iSec] as Gen.Section;
+                Gen.Section revised = ImptDatabase.RevisedSections[iSec];
                 if (ImptDatabase.OriginalSections.ContainsKey(iSec))
                 {
-                    Gen.Section original = ImptDatabase.OriginalSections[iSec] as Gen.Section;
+                    Gen.Section original = ImptDatabase.OriginalSections[iSec];
                     if (revised.CompareTo(original) != 0)
                     {
                         ElementId revitEleId = IDMAP.GetRevitID(iSec, "section");
@@ -1232,10 +1232,10 @@ namespace DALVITIX.G2R
         {
             foreach (int iPROP in ImptDatabase.RevisedThicknesses.Keys)
             {
-                Gen.Thickness revised = ImptDatabase.RevisedThicknesses[iPROP] as Gen.Thickness;
+                Gen.Thickness revised = ImptDatabase.RevisedThicknesses[iPROP];
                 if (ImptDatabase.OriginalSections.ContainsKey(iPROP))
                 {
-                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[iPROP] as Gen.Thickness;
+                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[iPROP];
                     if (revised.CompareTo(original) != 0)
                     {
                         ElementId floorTypeEleId = IDMAP.GetRevitID(iPROP, "s-thickness");
@@ -1567,7 +1567,7 @@ namespace DALVITIX.G2R
                 // Angle Data
                 if (bReExcuted || angleChangedOfEle(ele))
                 {
-                    foreach (object par in ((FamilyInstance)ele_FamInst).Parameters)
+                    foreach (object par in ele_FamInst.Parameters)
                     {
                         Parameter p = par as Parameter;
                         if (p != null && p.Definition.Name == "Cross-Section Rotation")
@@ -2063,7 +2063,7 @@ namespace DALVITIX.G2R
         }
         private FloorType GetFloorType(int iPROP)
         {
-            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP] as Gen.Thickness;
+            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP];
 
             if (thickness.dTHIK_IN == 0) // to ignore 
             {
@@ -2197,7 +2197,7 @@ namespace DALVITIX.G2R
         }
         private WallType GetWallType(int iPROP)
         {
-            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP] as Gen.Thickness;
+            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP];
             double tInFeet = thickness.dTHIK_IN / MgtCompareBase.UnitFactor.LengthRatio;
             string typeName = String.Format("WALLTYPE {0}", thickness.dTHIK_IN);
             WallType newWallType = null;
@@ -2366,8 +2366,8 @@ namespace DALVITIX.G2R
                 }
                 else // revised data...?
                 {
-                    Gen.Thickness revised = ImptDatabase.RevisedThicknesses[ele.iPRO] as Gen.Thickness;
-                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[ele.iPRO] as Gen.Thickness;
+                    Gen.Thickness revised = ImptDatabase.RevisedThicknesses[ele.iPRO];
+                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[ele.iPRO];
 
                     if (revised.CompareTo(original) != 0)
                     {
@@ -2854,7 +2854,7 @@ namespace DALVITIX.G2R
             {
                 return null;
             }
-            Gen.Section genSec = ImptDatabase.RevisedSections[iSec] as Gen.Section;
+            Gen.Section genSec = ImptDatabase.RevisedSections[iSec];
             if (genSec.type != Gen.SectionType.DBUSER || genSec.shape != "SB")
             {
                 return null;
@@ -2931,7 +2931,7 @@ namespace DALVITIX.G2R
             {
                 return null;
             }
-            Gen.Section genSec = ImptDatabase.RevisedSections[iSec] as Gen.Section;
+            Gen.Section genSec = ImptDatabase.RevisedSections[iSec];
             if (genSec.type != Gen.SectionType.DBUSER || genSec.shape != "SB")
             {
                 return null;
