@@ -161,7 +161,7 @@ namespace DALVITIX.G2R
 			ele.iPRO	= int.Parse(revArr[3].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			ele.iN1		= int.Parse(revArr[4].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			ele.iN2		= int.Parse(revArr[5].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
-			if( (int)ele.type < 4 ) // have angle
+			if( ele.type < Gen.ElementType.TENSTR ) // have angle
 				ele.angle	= double.Parse(revArr[6].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 
 			origiHashtable.Add(ele.iEL, ele );
@@ -196,7 +196,7 @@ namespace DALVITIX.G2R
 			ele.iPRO	= int.Parse(revArr[3].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			ele.iN1		= int.Parse(revArr[4].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			ele.iN2		= int.Parse(revArr[5].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
-			if( (int)ele.type < 4 ) // have angle
+			if( ele.type < Gen.ElementType.TENSTR ) // have angle
 				ele.angle	= double.Parse(revArr[6].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture);
 			origiArraylist.Add( ele );
 			return true;
