@@ -1938,7 +1938,7 @@ namespace DALVITIX.G2R
                 Console.WriteLine(outputStr);
                 Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
                                                     outputStr));
-                return bSucceeded = false;
+                return false;
             }
             outputStr = RevitMgtText.FinishModifyElement + ele.iEL.ToString();
             Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
@@ -2308,7 +2308,7 @@ namespace DALVITIX.G2R
             {
                 if (ele.iN1 != orgEle.iN1 || ele.iN2 != orgEle.iN2)
                 {
-                    return bChanged = true;
+                    return true;
                 }
                 else // compare Node data... then change value if needed
                 {
@@ -2316,7 +2316,7 @@ namespace DALVITIX.G2R
                     {
                         if (ele.iN1 == n.iNo || ele.iN2 == n.iNo)
                         {
-                            return bChanged = true;
+                            return true;
                         }
                     }
                 }
@@ -2327,7 +2327,7 @@ namespace DALVITIX.G2R
                 if (ele.iN1 != orgEle.iN1 || ele.iN2 != orgEle.iN2
                     || ele.iN3 != orgEle.iN3 || ele.iN4 != orgEle.iN4)
                 {
-                    return bChanged = true;
+                    return true;
                 }
                 else // compare Node data... then change value if needed
                 {
@@ -2336,7 +2336,7 @@ namespace DALVITIX.G2R
                         if (ele.iN1 == n.iNo || ele.iN2 == n.iNo ||
                             ele.iN3 == n.iNo || ele.iN4 == n.iNo)
                         {
-                            return bChanged = true;
+                            return true;
                         }
                     }
                 }
@@ -2354,7 +2354,7 @@ namespace DALVITIX.G2R
             Gen.MGTElement orgEle = (Gen.MGTElement)(ImptDatabase.Elems.OrgDeepCopy[ele.iEL]);
             if (ele.iPRO != orgEle.iPRO)
             {
-                return bChanged = true;
+                return true;
             }
             else // check orignal thicknesss data....
             {
@@ -2390,14 +2390,13 @@ namespace DALVITIX.G2R
             if (ele.angle - orgEle.angle > PRECISION ||
                 ele.angle - orgEle.angle < -PRECISION)
             {
-                return bChanged = true;
+                return true;
             }
             return bChanged;
         }
 
         private XYZ GetNodeEndPoint(int id)
         {
-            XYZ result = new XYZ();
             // first, cheking changed nodes
             if (DiffNodes.Count != 0)
             {
@@ -2405,13 +2404,13 @@ namespace DALVITIX.G2R
                 {
                     if (id == node.iNo)
                     {
-                        return result = new XYZ(node.cx, node.cy, node.cz);
+                        return new XYZ(node.cx, node.cy, node.cz);
                     }
                 }
             }
 
             Gen.MGTNode n = (Gen.MGTNode)(ImptDatabase.Nodes.OrgDeepCopy[id]);
-            return result = new XYZ(n.cx, n.cy, n.cz);
+            return new XYZ(n.cx, n.cy, n.cz);
         }
         private bool UpdateNodes() // modified....
         {
@@ -2538,10 +2537,9 @@ namespace DALVITIX.G2R
                             }
                         }
 
-                        NorbeviaMember em;
-                        PrimaryElements.TryGetValue(e.iEL, out em);
+                        NorbeviaMember m;
+                        PrimaryElements.TryGetValue(e.iEL, out m);
 
-                        NorbeviaMember m = em;
                         if (e.Flag == Gen.MemberStatus.Edit)
                         {
                             if (!editedGenMembers.ContainsKey(e.iEL))
@@ -2841,7 +2839,7 @@ namespace DALVITIX.G2R
                 Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
                                                     outputStr));
                 Summary.NumAddedMemExcp++;
-                return bSucceeded = false;
+                return false;
             }
             outputStr = RevitMgtText.FinishAddNewElement + ele.iEL.ToString() + "-" + newRElementId.Value.ToString();
             Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
@@ -3141,7 +3139,7 @@ namespace DALVITIX.G2R
                     }
                     if (DefaultBeamSection != null && DefaultColumnSection != null)
                     {
-                        return bFound = true;
+                        return true;
                     }
                 }
             }
