@@ -9,9 +9,6 @@ using System.Drawing;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.REX.Framework;
-using ChildCollection = System.Collections.Generic.IEnumerable<object>;
-using TypeDictionary = System.Collections.Generic.Dictionary<System.Type, object>;
-using IDictionaryEnumerator = System.Collections.IDictionaryEnumerator;
 using REX.GeometryLT;
 
 namespace DALVITIX.G2R
