@@ -58,15 +58,15 @@ namespace DALVITIX.G2R
 				int iTh;
 				bool bRCFactor;
 				double dRCFactor, dValue;
-				Gen.Thickness knsTemp;
+				Gen.Thickness thickness;
 
 				iTh			= int.Parse(revArr[0].ToString().Trim(), ExCmdDALVITIX2Rvt.Culture );
 				bRCFactor	= (revArr[2].ToString().Trim() == "YES");
 				dRCFactor	= double.Parse(revArr[3].ToString(), ExCmdDALVITIX2Rvt.Culture );
 				dValue		= double.Parse(revArr[4].ToString(), ExCmdDALVITIX2Rvt.Culture );
         
-				knsTemp = new Gen.Thickness(iTh, sType, bRCFactor, dRCFactor, dValue );
-				Add( iTh, knsTemp);
+				thickness = new Gen.Thickness(iTh, sType, bRCFactor, dRCFactor, dValue );
+				Add( iTh, thickness);
 			}
 			else
 			{
