@@ -92,16 +92,16 @@ namespace DALVITIX
 
         public bool ReadMgtRevised(string filename)
         {
-            EnLib oldMgtLib = new EnLib();
+            EnLib newMgtLib = new EnLib();
             int iRead = 0;
 
             try
             {
-                iRead = oldMgtLib.EnFileOpenReadMode(filename);
+                iRead = newMgtLib.EnFileOpenReadMode(filename);
 
-                StringBuilder sText = oldMgtLib.EnFileReadToEnd(iRead);
+                StringBuilder sText = newMgtLib.EnFileReadToEnd(iRead);
 
-                oldMgtLib.EnFileClose(iRead);
+                newMgtLib.EnFileClose(iRead);
 
                 string seps = "\r\n";
                 string[] lineStr = sText.ToString().Split(seps.ToCharArray());
@@ -120,7 +120,7 @@ namespace DALVITIX
             {
                 string str = eMessage.ToString();
                 System.Diagnostics.Trace.WriteLine(string.Format("{0:G} {1}", System.DateTime.Now.ToString(), str));
-                oldMgtLib.EnFileClose(iRead);
+                newMgtLib.EnFileClose(iRead);
                 return false;
             }
 
