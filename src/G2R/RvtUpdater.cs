@@ -84,8 +84,6 @@ namespace DALVITIX.G2R
                 return false;
             }
 
-            Hashtable diffMem = ImptDatabase.Members.DiffMemberList;
-
             int total = DiffElems.Count + DiffNodes.Count;
             ExCmdDALVITIX2Rvt.ProgressForm.progressMaximum = total;
             ExCmdDALVITIX2Rvt.ProgressForm.progressStep = 1;
@@ -207,7 +205,6 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<int, MaterialMappingResult> pair in matMapResult)
             {
-                Gen.Material revised = ImptDatabase.RevisedMaterials[pair.Key];
                 MaterialMappingResult result = pair.Value;
 
                 foreach (ElementId id in result.members)
@@ -368,9 +365,6 @@ namespace DALVITIX.G2R
         {
             string myName = "New Structural Asset";
             bool bExist = false;
-
-            Document doc = Rvt.Query.Family.GetCurDoc();
-            Autodesk.Revit.DB.Settings mySetting = doc.Settings;
 
             do
             {
@@ -1072,7 +1066,6 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<SectionMappingKey, SectionMappingResult> pair in secMapResult)
             {
-                Gen.Section section = ImptDatabase.RevisedSections[pair.Key.GenSectionKey];
                 SectionMappingResult result = pair.Value;
 
                 // new and re-made members of this section take the new type too
@@ -1507,7 +1500,6 @@ namespace DALVITIX.G2R
                 if (sectionsChangedOfEle(ele))
                 {
                     //Section Property is handled by UpdateSections() 
-                    FamilySymbol sym = ele_FamInst.Symbol;
                     ElementId revitRefEleId = ElementId.InvalidElementId;
                     FamilySymbol ss = null;
                     revitRefEleId = IDMAP.GetRevitID(ele.iPRO, "section");
@@ -1569,7 +1561,6 @@ namespace DALVITIX.G2R
                         Parameter p = par as Parameter;
                         if (p != null && p.Definition.Name == "Cross-Section Rotation")
                         {
-                            double angle = p.AsDouble();
                             double ang = ele.angle * Math.PI / 180.0;
                             p.Set(ang);
 
@@ -1774,7 +1765,6 @@ namespace DALVITIX.G2R
             {
                 throw new Exception("Can not find iMatKey in revised Material Map");
             }
-            Gen.MaterialType genMatlType = ImptDatabase.RevisedMaterials[iMat].type;
 
             Material first_rMat = RvtRevisedMaterials[iMat] as Material;
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
@@ -2793,7 +2783,6 @@ namespace DALVITIX.G2R
                 if (symbol != null && symbol.Category != null)
                 {
                     if (!symbol.IsActive) symbol.Activate();
-                    string catName = symbol.Category.Name;
                     if (bColumn == false)// Beam or Brace
                     {
                         if (IsBeam(ref endp1, ref endp2))
@@ -3086,8 +3075,6 @@ namespace DALVITIX.G2R
                                     Autodesk.Revit.DB.Level baseLevel, Autodesk.Revit.DB.Level topLevel,
                                     FamilySymbol braceType, bool isXDirection, bool useDefaultSection, int iMat)
         {
-            double levelElevation = topLevel.Elevation;
-            double baseElevation = baseLevel.Elevation;
             XYZ newend1 = endp1;
             XYZ newend2 = endp2;
 
