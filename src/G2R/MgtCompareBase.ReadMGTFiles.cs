@@ -27,8 +27,7 @@ namespace DALVITIX.G2R
             // *COMMAND row is skipped(only its subcommands are processed)
 			for(int i=1; i<command.Count; i++)
 			{
-                var commandDataList = new ArrayList(command);
-				string cmd = commandDataList[i].ToString().Trim();
+				string cmd = command[i].ToString().Trim();
                 if (cmd == ";" || cmd.IndexOf(";", 0)==0)   // comments are skipped
 					continue;
 				else if(cmd.IndexOf(";", 0)>0)	// removing strings after ";"
