@@ -2862,18 +2862,18 @@ namespace DALVITIX.G2R
             {
                 if (ColumnSymbolRef == null) // reference familysymbol for duplication
                 {
-                    List<string> contains = new List<string>();
+                    List<string> typeNames = new List<string>();
                     foreach (FamilySymbol s in revitFamilySymbols)
                     {
                         if (s != null && s.Category != null &&
                             s.Category.Id.Value == (long)BuiltInCategory.OST_StructuralColumns)
                         {
-                            contains.Add(s.Name);
+                            typeNames.Add(s.Name);
                         }
                     }
                     SelectReferenceSymbolDlg ds = new SelectReferenceSymbolDlg(
                                     "Select a rectangle FamilySymbol for new column section.",
-                                    contains);
+                                    typeNames);
                     if (ds.ShowDialog() == DialogResult.OK)
                     {
                         // re-search
@@ -2939,18 +2939,18 @@ namespace DALVITIX.G2R
             {
                 if (BeamSymbolRef == null)
                 {
-                    List<string> contains = new List<string>();
+                    List<string> typeNames = new List<string>();
                     foreach (FamilySymbol s in revitFamilySymbols)
                     {
                         if (s != null && s.Category != null &&
                             s.Category.Id.Value == (long)BuiltInCategory.OST_StructuralFraming)
                         {
-                            contains.Add(s.Name);
+                            typeNames.Add(s.Name);
                         }
                     }
                     SelectReferenceSymbolDlg ds = new SelectReferenceSymbolDlg(
                                     "Select a rectangle FamilySymbol for new frame section.",
-                                    contains);
+                                    typeNames);
                     if (ds.ShowDialog() == DialogResult.OK)
                     {
                         // re-search
