@@ -76,8 +76,8 @@ namespace DALVITIX
                 Elems.ReadMgtOriginal(ref lineStr);
                 Materials.ReadMgtOriginal(ref lineStr);
                 Stories.ReadMgtOriginal(ref lineStr);
-                OriginalSections.ReadRevisedMGTCmd(ref lineStr);
-                OriginalThicknesses.ReadRevisedMGTCmd(ref lineStr);
+                OriginalSections.ReadMGTCmd(ref lineStr);
+                OriginalThicknesses.ReadMGTCmd(ref lineStr);
             }
             catch (System.Exception eMessage)
             {
@@ -92,16 +92,16 @@ namespace DALVITIX
 
         public bool ReadMgtRevised(string filename)
         {
-            EnLib oldMgtLib = new EnLib();
+            EnLib newMgtLib = new EnLib();
             int iRead = 0;
 
             try
             {
-                iRead = oldMgtLib.EnFileOpenReadMode(filename);
+                iRead = newMgtLib.EnFileOpenReadMode(filename);
 
-                StringBuilder sText = oldMgtLib.EnFileReadToEnd(iRead);
+                StringBuilder sText = newMgtLib.EnFileReadToEnd(iRead);
 
-                oldMgtLib.EnFileClose(iRead);
+                newMgtLib.EnFileClose(iRead);
 
                 string seps = "\r\n";
                 string[] lineStr = sText.ToString().Split(seps.ToCharArray());
@@ -112,15 +112,15 @@ namespace DALVITIX
                 Elems.ReadMgtRevised(ref lineStr);
                 Materials.ReadMgtRevised(ref lineStr);
                 Stories.ReadMgtRevised(ref lineStr);
-                RevisedSections.ReadRevisedMGTCmd(ref lineStr);
-                RevisedMaterials.ReadRevisedMGTCmd(ref lineStr);
-                RevisedThicknesses.ReadRevisedMGTCmd(ref lineStr);
+                RevisedSections.ReadMGTCmd(ref lineStr);
+                RevisedMaterials.ReadMGTCmd(ref lineStr);
+                RevisedThicknesses.ReadMGTCmd(ref lineStr);
             }
             catch (System.Exception eMessage)
             {
                 string str = eMessage.ToString();
                 System.Diagnostics.Trace.WriteLine(string.Format("{0:G} {1}", System.DateTime.Now.ToString(), str));
-                oldMgtLib.EnFileClose(iRead);
+                newMgtLib.EnFileClose(iRead);
                 return false;
             }
 

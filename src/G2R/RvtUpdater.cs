@@ -9,9 +9,6 @@ using System.Drawing;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.REX.Framework;
-using ChildCollection = System.Collections.Generic.IEnumerable<object>;
-using TypeDictionary = System.Collections.Generic.Dictionary<System.Type, object>;
-using IDictionaryEnumerator = System.Collections.IDictionaryEnumerator;
 using REX.GeometryLT;
 
 namespace DALVITIX.G2R
@@ -36,8 +33,8 @@ namespace DALVITIX.G2R
         private HashSet<int> ElementsProcessed = new HashSet<int>();
         private FamilySymbol ColumnSymbolRef;
         private FamilySymbol BeamSymbolRef;
-        private Dictionary<string, MaterialEditDelegator> Delegators = new Dictionary<string, MaterialEditDelegator>();
-        private Dictionary<string, MaterialGetDelegator> Delegators2 = new Dictionary<string, MaterialGetDelegator>();
+        private Dictionary<string, MaterialEditDelegator> MaterialEditors = new Dictionary<string, MaterialEditDelegator>();
+        private Dictionary<string, MaterialGetDelegator> MaterialGetters = new Dictionary<string, MaterialGetDelegator>();
         private UpdateSummaryInfo Summary;
         #endregion
 
@@ -45,13 +42,13 @@ namespace DALVITIX.G2R
         public RvtUpdater()
         {
             // initialize delegators for given element types
-            Delegators.Add("Wall", EditWallMaterial);
-            Delegators.Add("FamilyInstance", EditFamilyInstanceMaterial);
-            Delegators.Add("Floor", EditFloorMaterial);
+            MaterialEditors.Add("Wall", EditWallMaterial);
+            MaterialEditors.Add("FamilyInstance", EditFamilyInstanceMaterial);
+            MaterialEditors.Add("Floor", EditFloorMaterial);
 
-            Delegators2.Add("Wall", GetWallMaterial);
-            Delegators2.Add("FamilyInstance", GetFamilyInstanceMaterial);
-            Delegators2.Add("Floor", GetFloorMaterial);
+            MaterialGetters.Add("Wall", GetWallMaterial);
+            MaterialGetters.Add("FamilyInstance", GetFamilyInstanceMaterial);
+            MaterialGetters.Add("Floor", GetFloorMaterial);
         }
         #endregion
 
@@ -86,8 +83,6 @@ namespace DALVITIX.G2R
             {
                 return false;
             }
-
-            Hashtable diffMem = ImptDatabase.Members.DiffMemberList;
 
             int total = DiffElems.Count + DiffNodes.Count;
             ExCmdDALVITIX2Rvt.ProgressForm.progressMaximum = total;
@@ -168,7 +163,7 @@ namespace DALVITIX.G2R
             foreach (KeyValuePair<int, MaterialMappingResult> pair in matMapResult)
             {
                 Gen.Material revised = ImptDatabase.RevisedMaterials[pair.Key];
-                MaterialMappingResult mmr = pair.Value as MaterialMappingResult;
+                MaterialMappingResult mmr = pair.Value;
 
                 // Make new Revit material or, Find Existence...
                 if (mmr.RvtMaterial == null)
@@ -210,8 +205,7 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<int, MaterialMappingResult> pair in matMapResult)
             {
-                Gen.Material revised = ImptDatabase.RevisedMaterials[pair.Key];
-                MaterialMappingResult result = pair.Value as MaterialMappingResult;
+                MaterialMappingResult result = pair.Value;
 
                 foreach (ElementId id in result.members)
                 {
@@ -233,7 +227,7 @@ namespace DALVITIX.G2R
         private delegate bool MaterialGetDelegator(Element e, ref Material m);
         public bool GetMaterial(Element e, ref Material m)
         {
-            return Delegators2[e.GetType().Name](e, ref m);
+            return MaterialGetters[e.GetType().Name](e, ref m);
         }
         private bool GetFamilyInstanceMaterial(Element e, ref Material m)
         {
@@ -298,7 +292,7 @@ namespace DALVITIX.G2R
         }
         public bool ChangeMaterial(Element e, Material m)
         {
-            return Delegators[e.GetType().Name](e, m);
+            return MaterialEditors[e.GetType().Name](e, m);
         }
         private bool EditFamilyInstanceMaterial(Element e, Material m)
         {
@@ -371,9 +365,6 @@ namespace DALVITIX.G2R
         {
             string myName = "New Structural Asset";
             bool bExist = false;
-
-            Document doc = Rvt.Query.Family.GetCurDoc();
-            Autodesk.Revit.DB.Settings mySetting = doc.Settings;
 
             do
             {
@@ -636,10 +627,10 @@ namespace DALVITIX.G2R
             // find changed section info in Gen database ....
             foreach (KeyValuePair<int, Gen.Section> pair in ImptDatabase.RevisedSections)
             {
-                Gen.Section genRevised = pair.Value as Gen.Section;
+                Gen.Section genRevised = pair.Value;
                 if (ImptDatabase.OriginalSections.ContainsKey(pair.Key))
                 {
-                    Gen.Section original = ImptDatabase.OriginalSections[pair.Key] as Gen.Section;
+                    Gen.Section original = ImptDatabase.OriginalSections[pair.Key];
                     if (original.CompareTo(genRevised) == 0)
                     {
                         // section data is unchanged, but the members using it
@@ -850,7 +841,7 @@ namespace DALVITIX.G2R
 
             foreach (int secId in changedGenSections)
             {
-                Gen.Section s = ImptDatabase.RevisedSections[secId] as Gen.Section;
+                Gen.Section s = ImptDatabase.RevisedSections[secId];
                 GenExpt.GenSectEntry codeGenSect = new GenExpt.GenSectEntry();
                 codeGenSect.code    = s.DB;
                 codeGenSect.shape   = s.shape;
@@ -963,8 +954,8 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<SectionMappingKey, SectionMappingResult> pair in secMapResult)
             {
-                Gen.Section revised = ImptDatabase.RevisedSections[pair.Key.GenSectionKey] as Gen.Section;
-                SectionMappingResult result = pair.Value as SectionMappingResult;
+                Gen.Section revised = ImptDatabase.RevisedSections[pair.Key.GenSectionKey];
+                SectionMappingResult result = pair.Value;
 
                 if (result.eMappedBy == MappedBy.Manual)
                 {
@@ -1075,8 +1066,7 @@ namespace DALVITIX.G2R
 
             foreach (KeyValuePair<SectionMappingKey, SectionMappingResult> pair in secMapResult)
             {
-                Gen.Section section = ImptDatabase.RevisedSections[pair.Key.GenSectionKey] as Gen.Section;
-                SectionMappingResult result = pair.Value as SectionMappingResult;
+                SectionMappingResult result = pair.Value;
 
                 // new and re-made members of this section take the new type too
                 if (pair.Key.type == Autodesk.Revit.DB.Structure.StructuralType.Column) RvtRevisedColumnSections[pair.Key.GenSectionKey] = result.RvtSymbolColumn;
@@ -1184,10 +1174,10 @@ namespace DALVITIX.G2R
         {
             foreach (int iSec in ImptDatabase.RevisedSections.Keys)
             {
-                Gen.Section revised = ImptDatabase.RevisedSections[iSec] as Gen.Section;
+                Gen.Section revised = ImptDatabase.RevisedSections[iSec];
                 if (ImptDatabase.OriginalSections.ContainsKey(iSec))
                 {
-                    Gen.Section original = ImptDatabase.OriginalSections[iSec] as Gen.Section;
+                    Gen.Section original = ImptDatabase.OriginalSections[iSec];
                     if (revised.CompareTo(original) != 0)
                     {
                         ElementId revitEleId = IDMAP.GetRevitID(iSec, "section");
@@ -1232,10 +1222,10 @@ namespace DALVITIX.G2R
         {
             foreach (int iPROP in ImptDatabase.RevisedThicknesses.Keys)
             {
-                Gen.Thickness revised = ImptDatabase.RevisedThicknesses[iPROP] as Gen.Thickness;
+                Gen.Thickness revised = ImptDatabase.RevisedThicknesses[iPROP];
                 if (ImptDatabase.OriginalSections.ContainsKey(iPROP))
                 {
-                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[iPROP] as Gen.Thickness;
+                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[iPROP];
                     if (revised.CompareTo(original) != 0)
                     {
                         ElementId floorTypeEleId = IDMAP.GetRevitID(iPROP, "s-thickness");
@@ -1390,16 +1380,16 @@ namespace DALVITIX.G2R
             bool result = false;
             newElevation = new double[2] { 0, 0 };
 
-            XYZ original_iN1 = GetNodeEndPoint(ele.iN1);
-            XYZ original_iN2 = GetNodeEndPoint(ele.iN2);
-            XYZ new_iN1 = original_iN1;
-            XYZ new_iN2 = original_iN2;
+            XYZ revised_iN1 = GetNodeEndPoint(ele.iN1);
+            XYZ revised_iN2 = GetNodeEndPoint(ele.iN2);
+            XYZ org_iN1 = revised_iN1;
+            XYZ org_iN2 = revised_iN2;
 
             Gen.MGTElement orgEle = (Gen.MGTElement)(ImptDatabase.Elems.OrgDeepCopy[ele.iEL]);
             if (ele.iN1 != orgEle.iN1)
             {
                 // new node or edited node
-                new_iN1 = GetNodeEndPoint(orgEle.iN1);
+                org_iN1 = GetNodeEndPoint(orgEle.iN1);
             }
             else // compare Node data... then change value if needed
             {
@@ -1408,7 +1398,7 @@ namespace DALVITIX.G2R
                     if (ele.iN1 == n.iNo) // found changed node
                     {
                         Gen.MGTNode oN1 = (Gen.MGTNode)(ImptDatabase.Nodes.OrgDeepCopy[n.iNo]);
-                        new_iN1 = new XYZ(oN1.cx, oN1.cy, oN1.cz);
+                        org_iN1 = new XYZ(oN1.cx, oN1.cy, oN1.cz);
 
                         break;
                     }
@@ -1417,7 +1407,7 @@ namespace DALVITIX.G2R
             if (ele.iN2 != orgEle.iN2)
             {
                 // new node or edited node
-                new_iN2 = GetNodeEndPoint(orgEle.iN2);
+                org_iN2 = GetNodeEndPoint(orgEle.iN2);
             }
             else // compare Node data... then change value if needed
             {
@@ -1426,24 +1416,24 @@ namespace DALVITIX.G2R
                     if (ele.iN2 == n.iNo) // found changed node
                     {
                         Gen.MGTNode oN2 = (Gen.MGTNode)(ImptDatabase.Nodes.OrgDeepCopy[n.iNo]);
-                        new_iN2 = new XYZ(oN2.cx, oN2.cy, oN2.cz);
+                        org_iN2 = new XYZ(oN2.cx, oN2.cy, oN2.cz);
                         break;
                     }
                 }
             }
 
-            if ((original_iN1.X - new_iN1.X < PRECISION) && (original_iN1.X - new_iN1.X > -PRECISION) &&
-                (original_iN1.Y - new_iN1.Y < PRECISION) && (original_iN1.Y - new_iN1.Y > -PRECISION))
+            if ((revised_iN1.X - org_iN1.X < PRECISION) && (revised_iN1.X - org_iN1.X > -PRECISION) &&
+                (revised_iN1.Y - org_iN1.Y < PRECISION) && (revised_iN1.Y - org_iN1.Y > -PRECISION))
             {
-                newElevation[0] = original_iN1.Z - new_iN1.Z;
+                newElevation[0] = revised_iN1.Z - org_iN1.Z;
                 if (newElevation[0] > PRECISION || newElevation[0] < -PRECISION)
                 {
                     result = true;
                 }
-                if ((original_iN2.X - new_iN2.X < PRECISION) && (original_iN2.X - new_iN2.X > -PRECISION) &&
-                    (original_iN2.Y - new_iN2.Y < PRECISION) && (original_iN2.Y - new_iN2.Y > -PRECISION))
+                if ((revised_iN2.X - org_iN2.X < PRECISION) && (revised_iN2.X - org_iN2.X > -PRECISION) &&
+                    (revised_iN2.Y - org_iN2.Y < PRECISION) && (revised_iN2.Y - org_iN2.Y > -PRECISION))
                 {
-                    newElevation[1] = original_iN2.Z - new_iN2.Z;
+                    newElevation[1] = revised_iN2.Z - org_iN2.Z;
                     if (newElevation[1] > PRECISION || newElevation[1] < -PRECISION)
                     {
                         result = true;
@@ -1510,7 +1500,6 @@ namespace DALVITIX.G2R
                 if (sectionsChangedOfEle(ele))
                 {
                     //Section Property is handled by UpdateSections() 
-                    FamilySymbol sym = ele_FamInst.Symbol;
                     ElementId revitRefEleId = ElementId.InvalidElementId;
                     FamilySymbol ss = null;
                     revitRefEleId = IDMAP.GetRevitID(ele.iPRO, "section");
@@ -1567,12 +1556,11 @@ namespace DALVITIX.G2R
                 // Angle Data
                 if (bReExcuted || angleChangedOfEle(ele))
                 {
-                    foreach (object par in ((FamilyInstance)ele_FamInst).Parameters)
+                    foreach (object par in ele_FamInst.Parameters)
                     {
                         Parameter p = par as Parameter;
                         if (p != null && p.Definition.Name == "Cross-Section Rotation")
                         {
-                            double angle = p.AsDouble();
                             double ang = ele.angle * Math.PI / 180.0;
                             p.Set(ang);
 
@@ -1777,7 +1765,6 @@ namespace DALVITIX.G2R
             {
                 throw new Exception("Can not find iMatKey in revised Material Map");
             }
-            Gen.MaterialType genMatlType = ImptDatabase.RevisedMaterials[iMat].type;
 
             Material first_rMat = RvtRevisedMaterials[iMat] as Material;
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
@@ -1938,7 +1925,7 @@ namespace DALVITIX.G2R
                 Console.WriteLine(outputStr);
                 Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
                                                     outputStr));
-                return bSucceeded = false;
+                return false;
             }
             outputStr = RevitMgtText.FinishModifyElement + ele.iEL.ToString();
             Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
@@ -2030,7 +2017,7 @@ namespace DALVITIX.G2R
 
             return bSucceeded;
         }
-        private FloorType getDefaultFloorTypeId()
+        private FloorType getDefaultFloorType()
         {
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
             {
@@ -2063,7 +2050,7 @@ namespace DALVITIX.G2R
         }
         private FloorType GetFloorType(int iPROP)
         {
-            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP] as Gen.Thickness;
+            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP];
 
             if (thickness.dTHIK_IN == 0) // to ignore 
             {
@@ -2118,7 +2105,7 @@ namespace DALVITIX.G2R
             else // thickness does not Exist --> if Original exist,  nothing should be done
             {
                 // read template revit floortype
-                newFloorType = getDefaultFloorTypeId();
+                newFloorType = getDefaultFloorType();
             }
 
 
@@ -2164,7 +2151,7 @@ namespace DALVITIX.G2R
             }
             return newFloorType;
         }
-        private WallType getDefaultWallTypeId()
+        private WallType getDefaultWallType()
         {
             foreach (DictionaryEntry deID in ImptDatabase.IDs.Mapping)
             {
@@ -2197,7 +2184,7 @@ namespace DALVITIX.G2R
         }
         private WallType GetWallType(int iPROP)
         {
-            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP] as Gen.Thickness;
+            Gen.Thickness thickness = ImptDatabase.RevisedThicknesses[iPROP];
             double tInFeet = thickness.dTHIK_IN / MgtCompareBase.UnitFactor.LengthRatio;
             string typeName = String.Format("WALLTYPE {0}", thickness.dTHIK_IN);
             WallType newWallType = null;
@@ -2238,7 +2225,7 @@ namespace DALVITIX.G2R
             else // thickness does not Exist
             {
                 // read template revit walltype
-                newWallType = getDefaultWallTypeId();
+                newWallType = getDefaultWallType();
             }
 
 
@@ -2308,7 +2295,7 @@ namespace DALVITIX.G2R
             {
                 if (ele.iN1 != orgEle.iN1 || ele.iN2 != orgEle.iN2)
                 {
-                    return bChanged = true;
+                    return true;
                 }
                 else // compare Node data... then change value if needed
                 {
@@ -2316,7 +2303,7 @@ namespace DALVITIX.G2R
                     {
                         if (ele.iN1 == n.iNo || ele.iN2 == n.iNo)
                         {
-                            return bChanged = true;
+                            return true;
                         }
                     }
                 }
@@ -2327,7 +2314,7 @@ namespace DALVITIX.G2R
                 if (ele.iN1 != orgEle.iN1 || ele.iN2 != orgEle.iN2
                     || ele.iN3 != orgEle.iN3 || ele.iN4 != orgEle.iN4)
                 {
-                    return bChanged = true;
+                    return true;
                 }
                 else // compare Node data... then change value if needed
                 {
@@ -2336,7 +2323,7 @@ namespace DALVITIX.G2R
                         if (ele.iN1 == n.iNo || ele.iN2 == n.iNo ||
                             ele.iN3 == n.iNo || ele.iN4 == n.iNo)
                         {
-                            return bChanged = true;
+                            return true;
                         }
                     }
                 }
@@ -2354,7 +2341,7 @@ namespace DALVITIX.G2R
             Gen.MGTElement orgEle = (Gen.MGTElement)(ImptDatabase.Elems.OrgDeepCopy[ele.iEL]);
             if (ele.iPRO != orgEle.iPRO)
             {
-                return bChanged = true;
+                return true;
             }
             else // check orignal thicknesss data....
             {
@@ -2366,8 +2353,8 @@ namespace DALVITIX.G2R
                 }
                 else // revised data...?
                 {
-                    Gen.Thickness revised = ImptDatabase.RevisedThicknesses[ele.iPRO] as Gen.Thickness;
-                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[ele.iPRO] as Gen.Thickness;
+                    Gen.Thickness revised = ImptDatabase.RevisedThicknesses[ele.iPRO];
+                    Gen.Thickness original = ImptDatabase.OriginalThicknesses[ele.iPRO];
 
                     if (revised.CompareTo(original) != 0)
                     {
@@ -2390,14 +2377,13 @@ namespace DALVITIX.G2R
             if (ele.angle - orgEle.angle > PRECISION ||
                 ele.angle - orgEle.angle < -PRECISION)
             {
-                return bChanged = true;
+                return true;
             }
             return bChanged;
         }
 
         private XYZ GetNodeEndPoint(int id)
         {
-            XYZ result = new XYZ();
             // first, cheking changed nodes
             if (DiffNodes.Count != 0)
             {
@@ -2405,13 +2391,13 @@ namespace DALVITIX.G2R
                 {
                     if (id == node.iNo)
                     {
-                        return result = new XYZ(node.cx, node.cy, node.cz);
+                        return new XYZ(node.cx, node.cy, node.cz);
                     }
                 }
             }
 
             Gen.MGTNode n = (Gen.MGTNode)(ImptDatabase.Nodes.OrgDeepCopy[id]);
-            return result = new XYZ(n.cx, n.cy, n.cz);
+            return new XYZ(n.cx, n.cy, n.cz);
         }
         private bool UpdateNodes() // modified....
         {
@@ -2538,10 +2524,9 @@ namespace DALVITIX.G2R
                             }
                         }
 
-                        NorbeviaMember em;
-                        PrimaryElements.TryGetValue(e.iEL, out em);
+                        NorbeviaMember m;
+                        PrimaryElements.TryGetValue(e.iEL, out m);
 
-                        NorbeviaMember m = em;
                         if (e.Flag == Gen.MemberStatus.Edit)
                         {
                             if (!editedGenMembers.ContainsKey(e.iEL))
@@ -2798,7 +2783,6 @@ namespace DALVITIX.G2R
                 if (symbol != null && symbol.Category != null)
                 {
                     if (!symbol.IsActive) symbol.Activate();
-                    string catName = symbol.Category.Name;
                     if (bColumn == false)// Beam or Brace
                     {
                         if (IsBeam(ref endp1, ref endp2))
@@ -2841,7 +2825,7 @@ namespace DALVITIX.G2R
                 Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
                                                     outputStr));
                 Summary.NumAddedMemExcp++;
-                return bSucceeded = false;
+                return false;
             }
             outputStr = RevitMgtText.FinishAddNewElement + ele.iEL.ToString() + "-" + newRElementId.Value.ToString();
             Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(),
@@ -2854,7 +2838,7 @@ namespace DALVITIX.G2R
             {
                 return null;
             }
-            Gen.Section genSec = ImptDatabase.RevisedSections[iSec] as Gen.Section;
+            Gen.Section genSec = ImptDatabase.RevisedSections[iSec];
             if (genSec.type != Gen.SectionType.DBUSER || genSec.shape != "SB")
             {
                 return null;
@@ -2878,18 +2862,18 @@ namespace DALVITIX.G2R
             {
                 if (ColumnSymbolRef == null) // reference familysymbol for duplication
                 {
-                    List<string> contains = new List<string>();
+                    List<string> typeNames = new List<string>();
                     foreach (FamilySymbol s in revitFamilySymbols)
                     {
                         if (s != null && s.Category != null &&
                             s.Category.Id.Value == (long)BuiltInCategory.OST_StructuralColumns)
                         {
-                            contains.Add(s.Name);
+                            typeNames.Add(s.Name);
                         }
                     }
                     SelectReferenceSymbolDlg ds = new SelectReferenceSymbolDlg(
                                     "Select a rectangle FamilySymbol for new column section.",
-                                    contains);
+                                    typeNames);
                     if (ds.ShowDialog() == DialogResult.OK)
                     {
                         // re-search
@@ -2931,7 +2915,7 @@ namespace DALVITIX.G2R
             {
                 return null;
             }
-            Gen.Section genSec = ImptDatabase.RevisedSections[iSec] as Gen.Section;
+            Gen.Section genSec = ImptDatabase.RevisedSections[iSec];
             if (genSec.type != Gen.SectionType.DBUSER || genSec.shape != "SB")
             {
                 return null;
@@ -2955,18 +2939,18 @@ namespace DALVITIX.G2R
             {
                 if (BeamSymbolRef == null)
                 {
-                    List<string> contains = new List<string>();
+                    List<string> typeNames = new List<string>();
                     foreach (FamilySymbol s in revitFamilySymbols)
                     {
                         if (s != null && s.Category != null &&
                             s.Category.Id.Value == (long)BuiltInCategory.OST_StructuralFraming)
                         {
-                            contains.Add(s.Name);
+                            typeNames.Add(s.Name);
                         }
                     }
                     SelectReferenceSymbolDlg ds = new SelectReferenceSymbolDlg(
                                     "Select a rectangle FamilySymbol for new frame section.",
-                                    contains);
+                                    typeNames);
                     if (ds.ShowDialog() == DialogResult.OK)
                     {
                         // re-search
@@ -3091,8 +3075,6 @@ namespace DALVITIX.G2R
                                     Autodesk.Revit.DB.Level baseLevel, Autodesk.Revit.DB.Level topLevel,
                                     FamilySymbol braceType, bool isXDirection, bool useDefaultSection, int iMat)
         {
-            double levelElevation = topLevel.Elevation;
-            double baseElevation = baseLevel.Elevation;
             XYZ newend1 = endp1;
             XYZ newend2 = endp2;
 
@@ -3141,7 +3123,7 @@ namespace DALVITIX.G2R
                     }
                     if (DefaultBeamSection != null && DefaultColumnSection != null)
                     {
-                        return bFound = true;
+                        return true;
                     }
                 }
             }
