@@ -46,7 +46,7 @@ namespace DALVITIX
 		internal static UnitConvFactors UnitFactor;
 
 		private delegate bool MaterialGetDelegator(Element e, ref Material m);
-		private Dictionary<string, MaterialGetDelegator> Delegators2 = new Dictionary<string, MaterialGetDelegator>();
+		private Dictionary<string, MaterialGetDelegator> MaterialGetters = new Dictionary<string, MaterialGetDelegator>();
 
 		internal static string DisplayUnitType = "";
 		private Dictionary<ElementId, int> amID2ListMemberIdx;
@@ -56,10 +56,10 @@ namespace DALVITIX
 		//////////////////////////////////////////////////////////////////////////////////
 		public ExCmdRvt2DALVITIX()					 
 		{
-			Delegators2.Clear();
-			Delegators2.Add("Wall", new MaterialGetDelegator(GetWallMaterial));
-			Delegators2.Add("FamilyInstance", new MaterialGetDelegator(GetFamilyInstanceMaterial));
-			Delegators2.Add("Floor", new MaterialGetDelegator(GetFloorMaterial));
+			MaterialGetters.Clear();
+			MaterialGetters.Add("Wall", new MaterialGetDelegator(GetWallMaterial));
+			MaterialGetters.Add("FamilyInstance", new MaterialGetDelegator(GetFamilyInstanceMaterial));
+			MaterialGetters.Add("Floor", new MaterialGetDelegator(GetFloorMaterial));
 		}
 
 		public Result Execute(ExternalCommandData RvtExtCmdData, ref string message, ElementSet elements)

@@ -20,13 +20,9 @@ namespace Autodesk.REX.Framework
 }
 
 // namespaces the add-in imports without using a member of them
-namespace REX.Common { internal static class NamespaceMarker { } }
-namespace REX.Geometry { internal static class NamespaceMarker { } }
-namespace REX.Geometry.Extensions { internal static class NamespaceMarker { } }
 namespace REX.Geometry.Mathematics { internal static class NamespaceMarker { } }
 namespace REX.GeometryLT { internal static class NamespaceMarker { } }
 namespace REX.ContentGeneratorLT { internal static class NamespaceMarker { } }
-namespace REX.ContentGenerator.Families.Text { internal static class NamespaceMarker { } }
 
 namespace REX.Common.Geometry
 {
@@ -125,7 +121,6 @@ namespace REX.ContentGenerator.Families
 	{
 		public REXSectionParamDimensions Dimensions { get; internal set; }
 		public ESectionType SectionType { get; internal set; }
-		public bool Tapered => false;
 
 		public Contour_Section GetContour(bool start)
 		{

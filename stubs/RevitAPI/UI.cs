@@ -122,8 +122,3 @@ namespace Autodesk.Revit.DB.Mechanical
 {
 	public enum DuctSystemType { UndefinedSystemType = 0 }
 }
-
-namespace Autodesk.Revit.DB.ExtensibleStorage
-{
-	public enum AccessLevel { Public = 1, Vendor = 2, Application = 3 }
-}
