@@ -112,7 +112,7 @@ namespace DALVITIX
 					bAppend = true;
 					sb_failure.AppendFormat(usCulture,
 											  "\tAnalytical model [{0}] of physical model [{1}] named as {2}\n",
-											  mb.AMID.ToString(), mb.PMID.ToString(), (mb.pe ?? mb.ae).Name);
+											  mb.AMID.ToString(), mb.PMID.ToString(), mb.SourceElement.Name);
 				}
 			}
 
@@ -1309,7 +1309,7 @@ namespace DALVITIX
 		private FilteredElementCollector FindIntersectingElements(Document RvtDoc, Member mb)
 		{
 			//Member -> BoundingBox -> BoundingBoxIntersectsFilter -> FilteredElementCollector 검색 
-			BoundingBoxXYZ bb = (mb.pe ?? mb.ae).get_BoundingBox(null);
+			BoundingBoxXYZ bb = mb.SourceElement.get_BoundingBox(null);
 			if (bb == null) {
 				return null;
 			}

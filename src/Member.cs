@@ -17,6 +17,7 @@ namespace DALVITIX
         public bool IsCurve { get; private set; }
 		public Autodesk.Revit.DB.Element pe { get; set; }
 		public AnalyticalElement ae { get; set; }        
+		public Autodesk.Revit.DB.Element SourceElement => pe ?? ae;   // the physical element, or the analytical one when it has none
         public AnalyticalPanel ams { get; set; }
         public IList<Curve> amCurves { get; set; }
         public Face amFace { get; set; }

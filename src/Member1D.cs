@@ -77,7 +77,7 @@ namespace DALVITIX
                     if (e > 0)
                     {
                         myElemList.Add(e);
-                        ExptDatabase.IDs.Add(new IDMAP((pe ?? ae).Id, e, "element"));
+                        ExptDatabase.IDs.Add(new IDMAP(SourceElement.Id, e, "element"));
                     }
                 }
             }

@@ -497,7 +497,7 @@ namespace DALVITIX
                         else
                         {
                             // ID MAP
-                            ExptDatabase.IDs.Add(new IDMAP((pe ?? ae).Id, newElemNum, "element"));
+                            ExptDatabase.IDs.Add(new IDMAP(SourceElement.Id, newElemNum, "element"));
                         }
                     }
                     else
@@ -510,7 +510,7 @@ namespace DALVITIX
                         }
                         else
                         {
-                            ExptDatabase.IDs.Add(new IDMAP((pe ?? ae).Id, newElemNum, "element"));
+                            ExptDatabase.IDs.Add(new IDMAP(SourceElement.Id, newElemNum, "element"));
                         }
                     }
                     myElemList.Add(newElemNum);
@@ -590,7 +590,7 @@ namespace DALVITIX
             if (myElemList.Count == 0)
                 return;
 
-            string name = Utils.RemoveMgtReservedChars((pe ?? ae).Name);
+            string name = Utils.RemoveMgtReservedChars(SourceElement.Name);
 
             foreach (int n in myElemList)
             {
@@ -609,8 +609,8 @@ namespace DALVITIX
             if (myElemList.Count == 0)
                 return;
 
-            string name = Utils.RemoveMgtReservedChars((pe ?? ae).Name);
-            string myMib = string.Format("{0}_{1}", (pe ?? ae).Name, iMemberIndex);
+            string name = Utils.RemoveMgtReservedChars(SourceElement.Name);
+            string myMib = string.Format("{0}_{1}", SourceElement.Name, iMemberIndex);
             myMib = Utils.RemoveMgtReservedChars(myMib);
 
             // etype - 1:보, 2:바닥, 3:벽
@@ -637,7 +637,7 @@ namespace DALVITIX
             if (myElemList.Count == 0)
                 return;
 
-            string myMib = string.Format("{0}_{1}", (pe ?? ae).Name, iMemberIndex);
+            string myMib = string.Format("{0}_{1}", SourceElement.Name, iMemberIndex);
             myMib = Utils.RemoveMgtReservedChars(myMib);
 
             sb.AppendFormat("   {0}, {1}, {2}, {3}, {4}\n", myMib, 4, iMatl, iThik, 0);

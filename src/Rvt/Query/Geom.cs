@@ -94,7 +94,7 @@ namespace Rvt.Query
                                         double.MinValue, double.MinValue, double.MinValue };
       foreach (Member member in ListMember)
       {
-        BoundingBoxXYZ bBox = (member.pe ?? member.ae).get_BoundingBox(perspectiveView);
+        BoundingBoxXYZ bBox = member.SourceElement.get_BoundingBox(perspectiveView);
         // It occurs sometimes..
         if (bBox != null)
         {
